@@ -1,0 +1,69 @@
+using System.Threading;
+using System.Windows;
+using System.Windows.Interop;
+using System.Reactive.Subjects;
+using Microsoft.FSharp.Core;
+using EpicPenUI;
+using ViewModel;
+using HotkeyChord = System.Tuple<System.Windows.Input.ModifierKeys, Microsoft.FSharp.Core.FSharpOption<System.Windows.Input.ModifierKeys>, Microsoft.FSharp.Core.FSharpOption<System.Windows.Input.ModifierKeys>, System.Windows.Input.Key>;
+
+public static partial class MainApp
+{
+    internal sealed partial class HotkeyBindingHandler : FSharpFunc<RoutedEventArgs, Unit>
+    {
+        public override Unit Invoke(RoutedEventArgs args)
+        {
+            // Captured on the UI thread while the Loaded event runs, so handlers can post hotkey
+            // work back to this thread later.
+            var context = SynchronizationContext.Current;
+            // The window handle exists only once the window has loaded, which is why the hook is
+            // added here and not earlier.
+            var source = HwndSource.FromHwnd(new WindowInteropHelper(parentWindow).Handle);
+            // The hook must be added before listening starts, or hotkey messages sent to this
+            // window would not reach the hook.
+            source.AddHook(new HwndSourceHook(new HotKeyWindowHook().Invoke));
+
+            BindHotkey(new InkVisibleHotkeyHandler(viewModel, settingsVewModel, parentWindow, context), false, new InkVisibleHotkeyAction(viewModel), settingsVewModel.InkVisibleHotkey);
+            BindHotkey(new CursorHotkeyHandler(viewModel, settingsVewModel, parentWindow, context), false, new CursorHotkeyAction(viewModel), settingsVewModel.CursorHotkey);
+            BindHotkey(new PencilHotkeyHandler(viewModel, settingsVewModel, parentWindow, context), false, new PencilHotkeyAction(viewModel), settingsVewModel.PencilHotkey);
+            BindHotkey(new LineHotkeyHandler(viewModel, settingsVewModel, parentWindow, context), true, new LineHotkeyAction(viewModel), settingsVewModel.LineHotKey);
+            BindHotkey(new EllipseHotkeyHandler(viewModel, settingsVewModel, parentWindow, context), true, new EllipseHotkeyAction(viewModel), settingsVewModel.EllipseHotKey);
+            BindHotkey(new RectangleHotkeyHandler(viewModel, settingsVewModel, parentWindow, context), true, new RectangleHotkeyAction(viewModel), settingsVewModel.RectangleHotKey);
+            BindHotkey(new ArrowHotkeyHandler(viewModel, settingsVewModel, parentWindow, context), true, new ArrowHotkeyAction(viewModel), settingsVewModel.ArrowHotKey);
+            BindHotkey(new TextHotkeyHandler(viewModel, settingsVewModel, parentWindow, context), true, new TextHotkeyAction(viewModel), settingsVewModel.TextHotKey);
+            BindHotkey(new HighlighterHotkeyHandler(viewModel, settingsVewModel, parentWindow, context), false, new HighlighterHotkeyAction(viewModel), settingsVewModel.HighlighterHotkey);
+            BindHotkey(new EraserHotkeyHandler(viewModel, settingsVewModel, parentWindow, context), false, new EraserHotkeyAction(viewModel), settingsVewModel.EraserHotkey);
+            BindHotkey(new StrokeSizeUpHotkeyHandler(viewModel, settingsVewModel, parentWindow, context), false, new StrokeSizeUpHotkeyAction(viewModel), settingsVewModel.StrokeSizeUpHotkey);
+            BindHotkey(new StrokeSizeDownHotkeyHandler(viewModel, settingsVewModel, parentWindow, context), false, new StrokeSizeDownHotkeyAction(viewModel), settingsVewModel.StrokeSizeDownHotkey);
+            // Unlike the other bindings, this one reuses the existing toggleLastColor action
+            // instead of creating a new action object.
+            BindHotkey(new LastColorHotkeyHandler(viewModel, settingsVewModel, parentWindow, context), false, toggleLastColor, settingsVewModel.LastColorHotkey);
+            BindHotkey(new UndoHotkeyHandler(viewModel, settingsVewModel, parentWindow, context), false, new UndoHotkeyAction(viewModel), settingsVewModel.UndoHotkey);
+            BindHotkey(new ClearScreenHotkeyHandler(viewModel, settingsVewModel, parentWindow, context), false, new ClearScreenHotkeyAction(viewModel), settingsVewModel.ClearScreenHotkey);
+            BindHotkey(new WhiteboardHotkeyHandler(viewModel, settingsVewModel, parentWindow, context), true, new WhiteboardHotkeyAction(viewModel), settingsVewModel.WhiteboardHotKey);
+            BindHotkey(new BlackboardHotkeyHandler(viewModel, settingsVewModel, parentWindow, context), true, new BlackboardHotkeyAction(viewModel), settingsVewModel.BlackboardHotKey);
+            // Takes the same UndoHotkey subject as the undo binding above, so one chord is bound
+            // twice, with a different binder and action each time.
+            BindHotkey(new ShortcutBindingFactoryAlt(viewModel, settingsVewModel, parentWindow, context), false, new TriggerUndoHandler(viewModel), settingsVewModel.UndoHotkey);
+            BindHotkey(new ShortcutBindingFactoryThird(viewModel, settingsVewModel, parentWindow, context), false, new TakeScreenshotHotkeyAction(viewModel), settingsVewModel.TakeScreenshotHotkey);
+
+            // Runs only after every binding above is in place, so the first hotkeys received
+            // already have handlers.
+            HotKeyManager.startListening();
+            // Unit has no instance in C#; null stands for F#'s unit value.
+            return null;
+        }
+
+        private static void BindHotkey(
+            FSharpFunc<bool, FSharpFunc<FSharpFunc<Unit, Unit>, FSharpFunc<BehaviorSubject<HotkeyChord>, Unit>>> binder,
+            bool flag,
+            FSharpFunc<Unit, Unit> action,
+            BehaviorSubject<HotkeyChord> hotkey)
+        {
+            // The binder is applied in curried form: the flag and the action yield a function that
+            // is then given the hotkey subject, so the binding is set up when that last argument
+            // is supplied.
+            FSharpFunc<bool, FSharpFunc<Unit, Unit>>.InvokeFast(binder, flag, action).Invoke(hotkey);
+        }
+    }
+}
