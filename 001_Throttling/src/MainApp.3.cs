@@ -13,7 +13,6 @@ using static TextSurface;
 using FsXaml;
 using System.Reactive.Linq;
 using System.Runtime.InteropServices;
-using System.Reactive;
 
 using ViewModel;
 using ViewModel.ViewModel;

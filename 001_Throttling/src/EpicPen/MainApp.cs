@@ -1,3 +1,4 @@
+using System.Windows.Input;
 using Hotkey = System.Tuple<System.Windows.Input.ModifierKeys, Microsoft.FSharp.Core.FSharpOption<System.Windows.Input.ModifierKeys>, Microsoft.FSharp.Core.FSharpOption<System.Windows.Input.ModifierKeys>, System.Windows.Input.Key>;
 using Microsoft.FSharp.Collections;
 using Microsoft.FSharp.Control;
@@ -12,8 +13,6 @@ using System.Windows;
 using System.Windows.Forms;
 using System.Windows.Ink;
 
-namespace EpicPen {
-    using global::System.Windows.Input;
 
     public static partial class MainApp
     {
@@ -214,4 +213,3 @@ namespace EpicPen {
             }
         }
     }
-}
