@@ -277,7 +277,7 @@ public static class CaptureSurface
 
             switch (state.Tag)
             {
-                case DragState.Tags.Move:    // mouse move
+                case 1:    // mouse move (DragState.Dragging)
                     var rect = new Rect(start, end);
 
                     // Grows the rect by one pixel on every side, so the outline sits just outside
@@ -293,12 +293,12 @@ public static class CaptureSurface
                     selectionRectangle.Visibility = Visibility.Visible;
 
                     break;
-                case DragState.Tags.Down:   // mouse down
+                case 0:   // mouse down (DragState.Start)
                     selectionGeometry.Rect = new Rect();
                     selectionRectangle.Visibility = Visibility.Hidden;
 
                     break;
-                case DragState.Tags.Up:   // mouse up
+                case 2:   // mouse up (DragState.End)
 
                     // The stored rect is the raw start to end rect without the one-pixel inflate
                     // used for the outline, so the capture excludes that border.

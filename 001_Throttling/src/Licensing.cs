@@ -212,6 +212,39 @@ public static partial class Licensing
         }
     }
 
+    /// <summary>
+    /// The processor id used where none can be read: the processor has no ProcessorID, or WMI is not
+    /// there (Mono).
+    /// </summary>
+    internal static string defaultProcessorId(Unit unitVar)
+    {
+        return $@"0000000000000000";
+    }
+
+    /// <summary>
+    /// The SHA-256 of the text's UTF-8 bytes, as 64 lowercase hex digits.
+    /// </summary>
+    internal static string stringToHash(string text)
+    {
+        using (System.Security.Cryptography.SHA256 sha = System.Security.Cryptography.SHA256.Create())
+        {
+            byte[] hash = sha.ComputeHash(System.Text.Encoding.UTF8.GetBytes(text));
+            return BitConverter.ToString(hash).Replace($@"-", $@"").ToLowerInvariant();
+        }
+    }
+
+    /// <summary>
+    /// The licence server's address: the environment variable LICENCE_SERVER where it is set (tests
+    /// point it at the stand-in under stubs/LicenceServer), else the fixed address.
+    /// </summary>
+    internal static string licenceServer
+    {
+        get
+        {
+            return Environment.GetEnvironmentVariable($@"LICENCE_SERVER") ?? $@"https://licensing.example";
+        }
+    }
+
     public static string activationCodeToString(ushort activationCode_0, ushort activationCode_1, ushort activationCode_2, ushort activationCode_3, ushort activationCode_4, ushort activationCode_5)
     {
         FSharpList<string> items = ListModule.Map(new ActivationPartFormatter(), FSharpList<ushort>.Cons(activationCode_0, FSharpList<ushort>.Cons(activationCode_1, FSharpList<ushort>.Cons(activationCode_2, FSharpList<ushort>.Cons(activationCode_3, FSharpList<ushort>.Cons(activationCode_4, FSharpList<ushort>.Cons(activationCode_5, FSharpList<ushort>.Empty)))))));
@@ -584,7 +617,7 @@ public static partial class Licensing
         {
             // The first %s receives the hashed device id and the second receives the activation
             // code, matching the argument order in the call below.
-            FSharpFunc<string, FSharpFunc<string, string>> urlFormat = PrintfModule.PrintFormatToStringThen<FSharpFunc<string, FSharpFunc<string, string>>>(new PrintfFormat<FSharpFunc<string, FSharpFunc<string, string>>, Unit, string, string, Tuple<string, string>>($@"https://licensing.example/api/verifyActivation?deviceId=%s&activationCode=%s"));
+            FSharpFunc<string, FSharpFunc<string, string>> urlFormat = PrintfModule.PrintFormatToStringThen<FSharpFunc<string, FSharpFunc<string, string>>>(new PrintfFormat<FSharpFunc<string, FSharpFunc<string, string>>, Unit, string, string, Tuple<string, string>>(licenceServer + $@"/api/verifyActivation?deviceId=%s&activationCode=%s"));
             // Both derived values go into the query string unescaped. The hex-and-dash code needs
             // no escaping; the hash text is inserted as stringToHash returns it.
             HttpWebRequest request = WebRequest.CreateHttp(FSharpFunc<string, string>.InvokeFast<string>(new PartialFormatBinder(urlFormat), generateUnuiqueMachineId(this.ActivationPart1, this.ActivationPart2, this.ActivationPart3, this.ActivationPart4, this.ActivationPart5, this.ActivationPart6), activationCodeToString(this.ActivationPart1, this.ActivationPart2, this.ActivationPart3, this.ActivationPart4, this.ActivationPart5, this.ActivationPart6)));

@@ -7,8 +7,7 @@ using System.Windows.Ink;
 using Microsoft.FSharp.Collections;
 using Microsoft.FSharp.Control;
 using Microsoft.FSharp.Core;
-using TextSurface;
-using ViewModel.ViewModel;
+using static ViewModel.ViewModel;
 using SecondaryScreen = System.Tuple<System.Windows.Window, int, Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, System.Collections.Generic.IEnumerable<System.Windows.Ink.Stroke>>, Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, System.Collections.Generic.IEnumerable<TextSurface.TextItem>>, Microsoft.FSharp.Core.FSharpFunc<bool, Microsoft.FSharp.Core.Unit>, System.IObservable<bool>>;
 
 public static partial class MainApp
@@ -121,11 +120,10 @@ public static partial class MainApp
 
         public override FSharpAsync<ActivationResult> Invoke(Unit unitValue)
         {
-            // RefreshLicenceView runs before the result is handed on, so the view reflects the
-            // licence state before the caller sees the result.
-            RefreshLicenceView(viewModel, systemLang, settingsVewModel, currentLicence, null);
-            // The original activation result is passed through unchanged, whatever the refresh
-            // did.
+            // The settings, with the licence as the result left it, are saved before the result is
+            // handed on, so settings.json holds that licence before the caller sees the result.
+            SaveSettings(viewModel, systemLang, settingsVewModel, currentLicence, null);
+            // The original activation result is passed through unchanged, whatever the save did.
             return AsyncPrimitives.MakeAsync<ActivationResult>(new SuccessContinuation(activationResult));
         }
     }
@@ -220,12 +218,12 @@ public static partial class MainApp
                 statusUpdate = ExtraTopLevelOperators.DefaultAsyncBuilder.Zero();
             }
 
-            // The view refresh is delayed so that it runs after the licence ref and subject have
+            // The settings save is delayed so that it runs after the licence ref and subject have
             // been updated above, and reads the new currentLicence value.
             FSharpAsync<ActivationResult> refresh = ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<ActivationResult>(new DeferredActivationResult(viewModel, systemLang, settingsVewModel, currentLicence, activationResult));
             FSharpFunc<Unit, FSharpAsync<ActivationResult>> next = new ComputationProvider(refresh);
             // The state change has already happened synchronously; statusUpdate is an empty step,
-            // and the refresh runs after it, so the async chain always ends by returning the same
+            // and the save runs after it, so the async chain always ends by returning the same
             // activationResult it received.
             return AsyncPrimitives.MakeAsync<ActivationResult>(new SequentialActivation(statusUpdate, next));
         }
@@ -305,6 +303,16 @@ public static partial class MainApp
             // here stops two attempts from running at once.
             return AttemptLicenceActivation(viewModel, systemLang, settingsVewModel, licencingStatus, currentLicence, activationCode);
         }
+    }
+
+    /// <summary>
+    /// Asks the licence server about the code, then sets currentLicence and licencingStatus from the
+    /// answer (ActivationResultHandler) and saves the settings. Nothing runs until the async is
+    /// started.
+    /// </summary>
+    internal static FSharpAsync<ActivationResult> AttemptLicenceActivation(ToolsViewModel viewModel, Lang systemLang, SettingsViewModel settingsVewModel, BehaviorSubject<LicencingStatus> licencingStatus, FSharpRef<FSharpOption<LicenceSettings>> currentLicence, Tuple<ushort, ushort, ushort, ushort, ushort, ushort> activationCode)
+    {
+        return ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<ActivationResult>(new ActivationAttempt(viewModel, systemLang, settingsVewModel, licencingStatus, currentLicence, activationCode));
     }
 
     [Serializable]

@@ -127,7 +127,7 @@ public static partial class MainApp
             ObservableModule.subscribe<ViewModel.ViewModel.LicencingStatus>(
                 new LicencingStatusForwarder(aboutViewModel.LicencingStatus), licencingStatus);
 
-            Window window = EpicPenUI.createWindow(viewModel, settingsVewModel, aboutViewModel, upgradeViewModel);
+            Window window = ToolsUI.createWindow(viewModel, settingsVewModel, aboutViewModel, upgradeViewModel);
             // Owner ties the About window to the main window for z-order and minimising.
             window.Owner = parentWindow;
             window.Show();

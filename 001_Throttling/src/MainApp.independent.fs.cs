@@ -8,11 +8,10 @@ using System.Threading;
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Interop;
-using EpicPenUI;
 using FSharp.Control.Reactive;
 using Microsoft.FSharp.Control;
 using Microsoft.FSharp.Core;
-using ViewModel.ViewModel;
+using static ViewModel.ViewModel;
 
 public static partial class MainApp
 {
@@ -32,7 +31,7 @@ public static partial class MainApp
         public override FSharpFunc<string, string> Invoke(string arg20)
         {
             var innerFunc = this.InnerFunc;
-            return (FSharpFunc<string, string>)(new StringFuncResult(innerFunc.Invoke(arg20)));
+            return (FSharpFunc<string, string>)(new StringFuncForwarder(innerFunc.Invoke(arg20)));
         }
     }
 
@@ -129,7 +128,7 @@ public static partial class MainApp
             if ((settingsVewModel.SaveScreenShotMode.Value.Tag == 1))
             {
                 var timeNow = DateTime.Now;
-                var filename = screenShotFileName(settingsVewModel, timeNow, 1);
+                var filename = GetScreenshotFileName(settingsVewModel, timeNow, 1);
 
                 var filepath = Path.Combine(settingsVewModel.SaveScreenFolderPath.Value, filename);
                 // Using disposes the FileStream after the writer finishes. File.Create overwrites
@@ -207,7 +206,7 @@ public static partial class MainApp
             Bitmap screenShot;
             System.Drawing.Rectangle screenRectangle;
             // VirtualScreen spans all monitors, so a full capture covers every display. Its X and
-            // Y can be negative on multi-monitor layouts, yet BitBlt below copies from source 0,0.
+            // Y can be negative on multi-monitor layouts, so BitBlt below copies from them.
             screenRectangle = System.Windows.Forms.SystemInformation.VirtualScreen;
 
             IntPtr hdcSrc;
@@ -223,7 +222,7 @@ public static partial class MainApp
                 var hBitmapOld = SelectObject(hdcDest, hBitmap);
                 // CaptureBlt is combined with SourceCopy so layered windows drawn over the desktop
                 // are included in the copy.
-                var b = BitBlt(hdcDest, 0, 0, screenRectangle.Width, screenRectangle.Height, hdcSrc, 0, 0, CopyPixelOperation.SourceCopy | CopyPixelOperation.CaptureBlt);
+                var b = BitBlt(hdcDest, 0, 0, screenRectangle.Width, screenRectangle.Height, hdcSrc, screenRectangle.X, screenRectangle.Y, CopyPixelOperation.SourceCopy | CopyPixelOperation.CaptureBlt);
                 // FromHbitmap makes a GDI+ bitmap from the handle, so hBitmap can be deselected
                 // and deleted right after without losing the image.
                 var image = Image.FromHbitmap(hBitmap);
@@ -316,7 +315,7 @@ public static partial class MainApp
 
         public override Unit Invoke(Tuple<FSharpOption<Rect>, bool> tupledArg)
         {
-            takeScreenShot(viewModel, settingsVewModel, tupledArg);
+            StartScreenshot(viewModel, settingsVewModel, tupledArg);
             return null;
         }
     }
@@ -347,7 +346,7 @@ public static partial class MainApp
             }
             else
             {
-                takeScreenShot(viewModel, settingsVewModel, new Tuple<FSharpOption<Rect>, bool>(null, false));
+                StartScreenshot(viewModel, settingsVewModel, new Tuple<FSharpOption<Rect>, bool>(null, false));
                 return null;
             }
         }

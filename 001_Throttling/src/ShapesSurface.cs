@@ -238,6 +238,19 @@ public static partial class ShapesSurface
         }
     }
 
+    /// <summary>
+    /// The pen size's thickness on all five preview elements, so the preview is drawn as thick as
+    /// the stroke it becomes.
+    /// </summary>
+    internal static void ApplyStrokeThickness(Line line, Ellipse ellipse, Rectangle rectangle, Line arrowLine1, Line arrowLine2, double thickness)
+    {
+        line.StrokeThickness = thickness;
+        ellipse.StrokeThickness = thickness;
+        rectangle.StrokeThickness = thickness;
+        arrowLine1.StrokeThickness = thickness;
+        arrowLine2.StrokeThickness = thickness;
+    }
+
     internal static void CreateShapeFromDrag(BehaviorSubject<ViewModel.ViewModel.PenSize> penSize, FSharpFunc<Tuple<DrawnShape, Color, double>, Unit> newLine, BehaviorSubject<ViewModel.ViewModel.Color> color, BehaviorSubject<ViewModel.ViewModel.BrushMode> brushMode, Line line, Ellipse ellipse, Rectangle rectangle, Line arrowLine1, Line arrowLine2, Point startPoint, Point dragPoint, Unit unitVar)
     {
         ShapesSurface.DrawnShape shape;

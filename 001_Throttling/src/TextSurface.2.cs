@@ -120,24 +120,24 @@ public static partial class TextSurface
 		{
 			HorizontalAlignment = HorizontalAlignment.Left,
 			VerticalAlignment = VerticalAlignment.Top,
-			Cursor = Cursors.Hand,
+			Cursor = System.Windows.Input.Cursors.Hand,
 			Visibility = Visibility.Hidden
 		};
 		BehaviorSubject<bool> subject2 = new BehaviorSubject<bool>(false);
 		// Drag flag, starting false. It is fed by presses and releases on the move handle and by
 		// presses on the canvas.
-		disposable = ObservableModule.subscribe<bool>(new TextSurface.BoolSubjectPusher(subject2), Observable.Merge<bool>(Observable.Merge<bool>(ObservableModule.map<MouseButtonEventArgs, bool>(new TextSurface.AlwaysTrueMouseButtonPredicate(), RuntimeHelpers.CreateEvent<MouseButtonEventHandler, MouseButtonEventArgs>(new TextSurface.AttachMoveCircleMouseDownHandler(textMoveCircle), new TextSurface.DetachMoveCircleMouseDownHandler(textMoveCircle), new TextSurface.MouseButtonHandlerFactory2())), ObservableModule.map<MouseButtonEventArgs, bool>(new TextSurface.MouseButtonNeverHandled(), RuntimeHelpers.CreateEvent<MouseButtonEventHandler, MouseButtonEventArgs>(new TextSurface.MoveCircleMouseUpAttacher(textMoveCircle), new TextSurface.MoveCircleMouseUpDetacher(textMoveCircle), new TextSurface.MouseButtonHandlerBuilder()))), ObservableModule.map<MouseButtonEventArgs, bool>(new TextSurface.MouseButtonAlwaysIgnored(), RuntimeHelpers.CreateEvent<MouseButtonEventHandler, MouseButtonEventArgs>(new TextSurface.CanvasButtonDownAdder(canvas), new TextSurface.CanvasButtonDownRemover(canvas), new TextSurface.CanvasButtonHandlerFactory()))));
+		disposable = ObservableModule.subscribe<bool>(new TextSurface.BoolSubjectPusher(subject2), Observable.Merge<bool>(Observable.Merge<bool>(ObservableModule.map<MouseButtonEventArgs, bool>(new TextSurface.AlwaysTrueMouseButtonPredicate(), RuntimeHelpers.CreateEvent<MouseButtonEventHandler, MouseButtonEventArgs>(new TextSurface.AttachMoveCircleMouseDownHandler(textMoveCircle), new TextSurface.DetachMoveCircleMouseDownHandler(textMoveCircle), new TextSurface.MouseButtonHandlerFactory())), ObservableModule.map<MouseButtonEventArgs, bool>(new TextSurface.AlwaysFalseMouseButtonPredicate(), RuntimeHelpers.CreateEvent<MouseButtonEventHandler, MouseButtonEventArgs>(new TextSurface.MoveCircleMouseUpAttacher(textMoveCircle), new TextSurface.MoveCircleMouseUpDetacher(textMoveCircle), new TextSurface.MouseButtonHandlerFactory()))), ObservableModule.map<MouseButtonEventArgs, bool>(new TextSurface.AlwaysFalseMouseButtonPredicate(), RuntimeHelpers.CreateEvent<MouseButtonEventHandler, MouseButtonEventArgs>(new TextSurface.PreviewMouseDownAdder(canvas), new TextSurface.PreviewMouseDownRemover(canvas), new TextSurface.MouseButtonHandlerFactory()))));
 		behaviorSubject = subject2;
 		TextSurface.GridMoveAndTagUpdater gridMoveAndTagUpdater = new TextSurface.GridMoveAndTagUpdater(textBox2, grid);
 		TextSurface.IsDraggingPredicate isDraggingPredicate = new TextSurface.IsDraggingPredicate(behaviorSubject);
-		IObservable<Tuple<Point, Tuple<double, double>>> source = ObservableModule.map<MouseButtonEventArgs, Tuple<Point, Tuple<double, double>>>(new TextSurface.MousePositionProjector(canvas, grid), RuntimeHelpers.CreateEvent<MouseButtonEventHandler, MouseButtonEventArgs>(new TextSurface.MoveCircleDownAdder(textMoveCircle), new TextSurface.MoveCircleDownRemover(textMoveCircle), new TextSurface.MouseButtonHandlerCreator()));
+		IObservable<Tuple<Point, Tuple<double, double>>> source = ObservableModule.map<MouseButtonEventArgs, Tuple<Point, Tuple<double, double>>>(new TextSurface.MousePositionProjector(canvas, grid), RuntimeHelpers.CreateEvent<MouseButtonEventHandler, MouseButtonEventArgs>(new TextSurface.AttachMoveCircleMouseDownHandler(textMoveCircle), new TextSurface.DetachMoveCircleMouseDownHandler(textMoveCircle), new TextSurface.MouseButtonHandlerFactory()));
 		// Pairs each canvas mouse position with the last press on the handle. The pair passes only
 		// while the drag flag is set.
-		disposable = ObservableModule.subscribe<Tuple<Point, Tuple<Point, Tuple<double, double>>>>(gridMoveAndTagUpdater, ObservableModule.filter<Tuple<Point, Tuple<Point, Tuple<double, double>>>>(isDraggingPredicate, ObservableModule.combineLatest<Point, Tuple<Point, Tuple<double, double>>>(ObservableModule.map<MouseEventArgs, Point>(new TextSurface.MouseLocationSelector(canvas), RuntimeHelpers.CreateEvent<MouseEventHandler, MouseEventArgs>(new TextSurface.CanvasMoveAdder(canvas), new TextSurface.CanvasMoveRemover(canvas), new TextSurface.CanvasMoveHandlerFactory())), source)));
+		disposable = ObservableModule.subscribe<Tuple<Point, Tuple<Point, Tuple<double, double>>>>(gridMoveAndTagUpdater, ObservableModule.filter<Tuple<Point, Tuple<Point, Tuple<double, double>>>>(isDraggingPredicate, ObservableModule.combineLatest<Point, Tuple<Point, Tuple<double, double>>>(ObservableModule.map<MouseEventArgs, Point>(new TextSurface.CommitCanvasMousePosition(canvas), RuntimeHelpers.CreateEvent<MouseEventHandler, MouseEventArgs>(new TextSurface.PreviewCanvasMouseMoveSubscribe(canvas), new TextSurface.PreviewCanvasMouseMoveUnsubscribe(canvas), new TextSurface.MouseMoveHandlerFactory())), source)));
 		// Marks the handle press handled, so the bubbling event does not reach canvas handlers
 		// that skip handled events.
-		CommonExtensions.AddToObservable<MouseButtonEventArgs>(RuntimeHelpers.CreateEvent<MouseButtonEventHandler, MouseButtonEventArgs>(new TextSurface.MoveCircleMouseDownAttacherAlt(textMoveCircle), new TextSurface.MoveCircleMouseDownDetacherAlt(textMoveCircle), new TextSurface.MouseButtonHandlerProvider()), new TextSurface.MouseButtonHandledMarker());
-		disposable = ObservableModule.subscribe<TextChangedEventArgs>(new TextSurface.MoveCircleVisibilityUpdater(textBox2, textMoveCircle), RuntimeHelpers.CreateEvent<TextChangedEventHandler, TextChangedEventArgs>(new TextSurface.TextBoxChangedAttacher(textBox2), new TextSurface.TextBoxChangedDetacher(textBox2), new TextSurface.TextChangedHandlerFactory2()));
+		CommonExtensions.AddToObservable<MouseButtonEventArgs>(RuntimeHelpers.CreateEvent<MouseButtonEventHandler, MouseButtonEventArgs>(new TextSurface.AttachMoveCircleMouseDownHandler(textMoveCircle), new TextSurface.DetachMoveCircleMouseDownHandler(textMoveCircle), new TextSurface.MouseButtonHandlerFactory()), new TextSurface.MouseButtonHandledMarker());
+		disposable = ObservableModule.subscribe<TextChangedEventArgs>(new TextSurface.MoveCircleVisibilityUpdater(textBox2, textMoveCircle), RuntimeHelpers.CreateEvent<TextChangedEventHandler, TextChangedEventArgs>(new TextSurface.TextChangedAdder(textBox2), new TextSurface.TextChangedDetacher(textBox2), new TextSurface.TextChangedHandlerFactory()));
 		CommonExtensions.AddToObservable<DependencyPropertyChangedEventArgs>(RuntimeHelpers.CreateEvent<DependencyPropertyChangedEventHandler, DependencyPropertyChangedEventArgs>(new TextSurface.FocusableChangedSubscribe(textBox2), new TextSurface.FocusableChangedUnsubscribe(textBox2), new TextSurface.PropertyChangedHandlerFactory()), new TextSurface.FocusTraceLogger(textBox2));
 		// Pen-size changes also push into subject, which stops the caret animation.
 		disposable = ObservableModule.subscribe<ViewModel.ViewModel.PenSize>(new TextSurface.PenSizeChangedHandler(subject, textBox2, measuringTB, textMoveCircle), penSize);
@@ -169,7 +169,7 @@ public static partial class TextSurface
 		num = canvas.Children.Add(grid);
 		// Added after the grid so the pen preview draws above the text.
 		num = canvas.Children.Add(oldCursor);
-		canvas.Cursor = Cursors.IBeam;
+		canvas.Cursor = System.Windows.Input.Cursors.IBeam;
 		CommonExtensions.AddToObservable<MouseEventArgs>(RuntimeHelpers.CreateEvent<MouseEventHandler, MouseEventArgs>(new TextSurface.PreviewCanvasMouseMoveSubscribe(canvas), new TextSurface.PreviewCanvasMouseMoveUnsubscribe(canvas), new TextSurface.MouseEventCallbackFactoryC()), new TextSurface.CursorFollowsMouse(canvas, oldCursor));
 		// measuringTB now names a new hidden "T" block on canvas2. Handlers built above were given
 		// the earlier TextBlock, so they keep using it.
@@ -204,8 +204,8 @@ public static partial class TextSurface
 		// Only false values pass, so losing window focus triggers this. If the window is already
 		// unfocused, the BehaviorSubject replays false and it runs at once.
 		disposable = ObservableModule.subscribe<bool>(new TextSurface.OnTextModeToggled(penColor, addNewUndoState, canvas2, textBox2, grid, measuringTB), ObservableModule.filter<bool>(new TextSurface.NegateBool(), windowHasFocus));
-		// Preview (tunnelling) handler, so it runs before any handler on the elements inside
-		// canvas.
+		// Bubbling MouseLeftButtonDown handler: presses that the text box or the move handle mark
+		// handled do not reach it.
 		CommonExtensions.AddToObservable<MouseButtonEventArgs>(RuntimeHelpers.CreateEvent<MouseButtonEventHandler, MouseButtonEventArgs>(new TextSurface.PreviewMouseDownAdder(canvas), new TextSurface.PreviewMouseDownRemover(canvas), new TextSurface.MouseButtonHandlerFactoryAlt()), new TextSurface.TextModeMouseDownHandler(brushMode, penSize, penColor, addNewUndoState, canvas, canvas2, enterPresseds, textBox2, grid, measuringTB));
 		// A transparent, non-null background makes empty areas of canvas hit-testable.
 		canvas.Background = new SolidColorBrush(Colors.Transparent);

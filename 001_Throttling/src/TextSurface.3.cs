@@ -474,7 +474,7 @@ public static partial class TextSurface {
     public override Unit Invoke(ViewModel.ViewModel.Color col) {
       // The brush is frozen before it is assigned, so it cannot be changed afterwards. A new pen
       // colour needs a new brush.
-      this.rect.Fill = aiy(col).GetAsFrozen() as Brush;
+      this.rect.Fill = ColorToBrush(col).GetAsFrozen() as Brush;
       return null;
     }
   }
@@ -603,8 +603,8 @@ public static partial class TextSurface {
     public override Unit Invoke(ViewModel.ViewModel.Color col) {
       // Frozen brushes cannot be modified later, so a colour change must always assign a new brush
       // rather than edit the existing one.
-      this.textBefore.Foreground = aiy(col).GetAsFrozen() as Brush;
-      this.textAfter.Foreground = aiy(col).GetAsFrozen() as Brush;
+      this.textBefore.Foreground = ColorToBrush(col).GetAsFrozen() as Brush;
+      this.textAfter.Foreground = ColorToBrush(col).GetAsFrozen() as Brush;
       Run run = this.selTxt;
       // Only exact pure white (255, 255, 255) gives a black selected run. Every other colour,
       // including near-white, gives white selected text.

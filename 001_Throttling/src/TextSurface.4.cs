@@ -14,7 +14,6 @@ using System.Windows.Media.Animation;
 
 using Microsoft.FSharp.Core;
 using FSharp.Control.Reactive;
-using MelriTraUI;
 using System.Diagnostics;
 
 using static ViewModel.ViewModel;

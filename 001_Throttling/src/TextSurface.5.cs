@@ -135,7 +135,7 @@ public static partial class TextSurface
             // the old one, so every field except the pen size is carried over from the current
             // tag.
             TextItem item = (TextItem)textBox.Tag;
-            textBox.Tag = new TextItem(item.text, size, item.islands, item.col);
+            textBox.Tag = new TextItem(item.Text, size, item.Position, item.Color);
 
             // This runs after the box, block, handle and tag have been updated. Subscribers to the
             // delayed stream therefore see the new sizes already applied.
@@ -180,10 +180,10 @@ public static partial class TextSurface
 
         public override Unit Invoke(ViewModel.ViewModel.Color col)
         {
-            // Each target gets a separate call to brushColor instead of sharing one result.
-            textBlock.Foreground = brushColor(col);
-            textBox.SelectionBrush = brushColor(col);
-            moveCircle.circleEllipse.Fill = brushColor(col);
+            // Each target gets a separate call to ColorToBrush instead of sharing one result.
+            textBlock.Foreground = ColorToBrush(col);
+            textBox.SelectionBrush = ColorToBrush(col);
+            moveCircle.circleEllipse.Fill = ColorToBrush(col);
 
             FillInverter toggleBlackWhite = new FillInverter(col);
             // Every child of Layer_1 must be a Shape; Cast throws on the first child that is not.
@@ -194,9 +194,9 @@ public static partial class TextSurface
             }
 
             // As with pen size, the tag is rebuilt rather than mutated, keeping text, pen size and
-            // islands and swapping only the colour.
+            // position and swapping only the colour.
             TextItem item = (TextItem)textBox.Tag;
-            textBox.Tag = new TextItem(item.text, item.penSize, item.islands, col);
+            textBox.Tag = new TextItem(item.Text, item.Size, item.Position, col);
             return null;
         }
     }
@@ -569,9 +569,9 @@ public static partial class TextSurface
 
         public override Unit Invoke(Point pos)
         {
-            // Every pointer-down point is handed to commitTextAt with a final argument of 0, along
+            // Every pointer-down point is handed to EraseElementsAt with a final argument of 0, along
             // with the brush-mode subject, the undo callback and both canvases.
-            commitTextAt(brushMode, addNewUndoState, commitCanvas, hackTextBlock, pos, 0);
+            EraseElementsAt(brushMode, addNewUndoState, commitCanvas, hackTextBlock, pos, 0);
             return null;
         }
     }

@@ -11,7 +11,7 @@ using System.Windows.Media;
 using Microsoft.FSharp.Core;
 using Microsoft.FSharp.Collections;
 
-using ViewModel.ViewModel;
+using static ViewModel.ViewModel;
 
 using Color = ViewModel.ViewModel.Color;
 using WindowsPoint = System.Windows.Point;
@@ -354,7 +354,7 @@ public static partial class TextSurface
         {
             // Each toggle commits the pending live text, whichever way the flag went; the bool
             // value itself is ignored.
-            TextSurface.ajb(this.penColor, this.addNewUndoState, this.commitCanvas, this.liveTextTextBox, this.liveTextGrid, this.hackTextBlock, null);
+            TextSurface.CommitLiveText(this.penColor, this.addNewUndoState, this.commitCanvas, this.liveTextTextBox, this.liveTextGrid, this.hackTextBlock, null);
             return null;
         }
     }
@@ -486,7 +486,7 @@ public static partial class TextSurface
             {
                 // Any text still being typed is committed first, so the earlier text stays at its
                 // old spot and is not dragged to the new click point.
-                TextSurface.ajb(this.penColor, this.addNewUndoState, this.commitCanvas, this.liveTextTextBox, this.liveTextGrid, this.hackTextBlock, null);
+                TextSurface.CommitLiveText(this.penColor, this.addNewUndoState, this.commitCanvas, this.liveTextTextBox, this.liveTextGrid, this.hackTextBlock, null);
                 WindowsPoint p = args.GetPosition(this.previewCanvas);
                 // The x offset is the pen size number minus 2, because 5.0 / 5.0 is 1; for example
                 // a click at x = 100 with a size number of 4 places the text at 102. The y
@@ -499,9 +499,9 @@ public static partial class TextSurface
                 // This unboxes the Tag, so the live text box must already hold a TextItem here; a
                 // missing Tag or one of another type makes the cast fail.
                 TextSurface.TextItem textItem = LanguagePrimitives.IntrinsicFunctions.UnboxGeneric<TextSurface.TextItem>(this.liveTextTextBox.Tag);
-                // A new TextItem is built with the old visibility, text and colour but the new
+                // A new TextItem is built with the old text, size and colour but the new
                 // position, so the commit step reads the position the user clicked.
-                textBox.Tag = new TextSurface.TextItem(textItem.visible, textItem.data, new WindowsPoint(num, y), textItem.colour);
+                textBox.Tag = new TextSurface.TextItem(textItem.Text, textItem.Size, new WindowsPoint(num, y), textItem.Color);
                 // Focus goes to the text box so typing goes there right after the click.
                 this.liveTextTextBox.Focus();
                 // This signals the click to whoever listens on the delayed subject, after the text

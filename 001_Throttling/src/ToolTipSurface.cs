@@ -10,6 +10,7 @@ using Microsoft.FSharp.Core.CompilerServices;
 using Microsoft.FSharp.Collections;
 using static ViewModel.ViewModel;
 using System.Windows.Media;
+using System.Windows.Media.Animation;
 using FSharp.Control.Reactive;
 
 
@@ -72,6 +73,19 @@ public static partial class ToolTipSurface {
     /// </summary>
     internal static void InvokeOnUiThread(ToolTop toolTip, FSharpFunc<Unit, Unit> func){
         var __ = toolTip.Dispatcher.InvokeAsync(new Action(() => { func.Invoke(null); }));
+    }
+
+    /// <summary>
+    /// Fades the hint in, keeps it a few seconds for reading, and fades it out again: nothing
+    /// else hides it, and its text follows the brush mode afterwards.
+    /// </summary>
+    internal static void ShowToolTip(ToolTop toolTip, Unit unitVar)
+    {
+        var fade = new DoubleAnimationUsingKeyFrames();
+        fade.KeyFrames.Add(new LinearDoubleKeyFrame(1.0, KeyTime.FromTimeSpan(TimeSpan.FromMilliseconds(300))));
+        fade.KeyFrames.Add(new LinearDoubleKeyFrame(1.0, KeyTime.FromTimeSpan(TimeSpan.FromSeconds(4.0))));
+        fade.KeyFrames.Add(new LinearDoubleKeyFrame(0.0, KeyTime.FromTimeSpan(TimeSpan.FromSeconds(4.5))));
+        toolTip.BeginAnimation(UIElement.OpacityProperty, fade);
     }
 
     public static Grid createToolTipSurface(BehaviorSubject<bool> lineToolWasShown,

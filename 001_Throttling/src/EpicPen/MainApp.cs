@@ -109,7 +109,7 @@ using System.Windows.Ink;
         {
             FSharpOption<Rect> region = args.Item1;
             bool flag = args.Item2;
-            FSharpAsync<Unit> work = ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<Unit>(new bc(viewModel, settingsVewModel, region, flag));
+            FSharpAsync<Unit> work = ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<Unit>(new CaptureScreenWorkflow(viewModel, settingsVewModel, region, flag));
             FSharpAsync.Start(work, null);
         }
 

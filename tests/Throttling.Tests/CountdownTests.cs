@@ -1,0 +1,23 @@
+using System.Collections.Concurrent;
+using Xunit;
+
+public class CountdownTests
+{
+    [Fact]
+    public void StartCountsDownToZeroThenResetsToTenAndStops()
+    {
+        var viewModel = new ViewModels.MainViewModel();
+        // The countdown starts from the current Count: from 2 the test sees the last steps and the reset.
+        viewModel.Count = 2;
+        var counts = new BlockingCollection<int>();
+        viewModel.PropertyChanged += (_, e) => { if (e.PropertyName == "Count") counts.Add(viewModel.Count); };
+
+        viewModel.StartAsyncCommand.Execute(null);
+
+        foreach (var expected in new[] { 1, 0, 10 }) {
+            Assert.True(counts.TryTake(out var count, 2000));
+            Assert.Equal(expected, count);
+        }
+        Assert.False(counts.TryTake(out _, 1500));
+    }
+}

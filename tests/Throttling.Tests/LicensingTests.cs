@@ -1,0 +1,50 @@
+using System;
+using LicenceServerStandIn;
+using Microsoft.FSharp.Control;
+using Xunit;
+using static ViewModel.ViewModel;
+
+public class LicensingTests
+{
+    static ActivationResult Run(FSharpAsync<ActivationResult> activation) =>
+        FSharpAsync.RunSynchronously(activation, null, null);
+
+    // The server's reply as attemptActivation turns it into a result: parsed, or the exception mapped.
+    static ActivationResult Reply(string body)
+    {
+        try { return Run(new Licensing.ParseActivationResponse().Invoke(body)); }
+        catch (Exception e) { return Run(Licensing.ToActivationFailure(e)); }
+    }
+
+    static ActivationFailure FailureOf(ActivationResult result) => ((ActivationResult.Failure)result).Item;
+
+    [Fact]
+    public void ACodeAskedOfTheStandInServerIsRefusedAsInvalid()
+    {
+        using (var server = new RefusingLicenceServer())
+        {
+            Environment.SetEnvironmentVariable("LICENCE_SERVER", server.Address);
+            Assert.Equal(ActivationFailure.InvalidActivationCode, FailureOf(Run(Licensing.attemptActivation(0x1a2b, 1, 2, 3, 4, 5))));
+        }
+    }
+
+    [Fact]
+    public void AMalformedReplyCouldNotBeParsed()
+    {
+        Assert.Equal(ActivationFailure.CouldNotParseResponse, FailureOf(Reply("<html>busy</html>")));
+    }
+
+    [Fact]
+    public void AnUnknownResultCountsAsANetworkError()
+    {
+        Assert.Equal(ActivationFailure.NetworkError, FailureOf(Reply("{\"result\":\"expired\",\"licenceInfo\":null}")));
+    }
+
+    [Fact]
+    public void AReplyWithLicenceDetailsIsASuccessWithThem()
+    {
+        var info = ((ActivationResult.Success)Reply("{\"result\":\"validActivationCode\",\"licenceInfo\":{\"licenceType\":\"b\",\"licenceeName\":\"Ann\"}}")).Item;
+        Assert.Equal("Business", Licensing.licenceTypeToStr(info.licenceType));
+        Assert.Equal("Ann", info.licenceeName);
+    }
+}
