@@ -28,33 +28,25 @@ public static class HotKeyManager
     [DllImport("kernel32.dll", SetLastError = true)]
     public static extern uint GetLastError();
 
-    private static readonly FSharpRef<int> currentIdCell = new FSharpRef<int>(0);
-
-    private static readonly FSharpRef<FSharpList<HotKeyEntry>> keyListCell =
-        new FSharpRef<FSharpList<HotKeyEntry>>(FSharpList<HotKeyEntry>.Empty);
-
-    private static readonly BackgroundWorker backgroundWorker = new BackgroundWorker();
-
-    private static readonly FSharpMailboxProcessor<HotKeyChangeData> keyProcessor = StartKeyProcessor();
-
+    // The module's values live in Throttling.HotKeyState, which starts the mailbox once.
     public static FSharpRef<int> currentId
     {
-        get { return currentIdCell; }
+        get { return Throttling.HotKeyState.NextHotKeyId; }
     }
 
     public static FSharpRef<FSharpList<HotKeyEntry>> keyList
     {
-        get { return keyListCell; }
+        get { return Throttling.HotKeyState.Handlers; }
     }
 
     public static BackgroundWorker worker
     {
-        get { return backgroundWorker; }
+        get { return Throttling.HotKeyState.Worker; }
     }
 
     public static FSharpMailboxProcessor<HotKeyChangeData> registerKeyProcessor
     {
-        get { return keyProcessor; }
+        get { return Throttling.HotKeyState.MessageProcessor; }
     }
 
     internal static bool AreChangeDataEqual(HotKeyChangeData changeData, object obj, IEqualityComparer comp)
@@ -75,7 +67,7 @@ public static class HotKeyManager
             && changeData.hotKeyId == other.hotKeyId;
     }
 
-    private static FSharpMailboxProcessor<HotKeyChangeData> StartKeyProcessor()
+    internal static FSharpMailboxProcessor<HotKeyChangeData> StartKeyProcessor()
     {
         FSharpAsyncBuilder builder = ExtraTopLevelOperators.DefaultAsyncBuilder;
         return FSharpMailboxProcessor<HotKeyChangeData>.Start(
@@ -114,7 +106,7 @@ public static class HotKeyManager
         {
             Trace.TraceInformation(
                 $"key: {cmdData.key}, enabled: {FormatBool(cmdData.enabled)}, suspended: {FormatBool(cmdData.suspended)}, didUnregister: {FormatBool(unregistered)} thread : {threadHash}");
-            RegisterHotKey(cmdData.window, cmdData.id, key, modifier);
+            RegisterHotKey(cmdData.window, cmdData.id, modifier, key);
         }
     }
 
@@ -143,7 +135,11 @@ public static class HotKeyManager
                 bool suspended = change.Item1;
                 bool enabled = change.Item2.Item1;
                 HotKeyChord chord = change.Item2.Item2;
-                ModifierKeys nativModifer = chord.Item1;
+                // ModifierKeys Alt, Control, Shift and Windows have the values of the MOD_ flags, so
+                // the chord's modifiers OR-ed together are RegisterHotKey's fsModifiers.
+                ModifierKeys nativModifer = chord.Item1
+                    | OptionModule.DefaultValue(ModifierKeys.None, chord.Item2)
+                    | OptionModule.DefaultValue(ModifierKeys.None, chord.Item3);
                 Key key = chord.Item4;
                 registerKeyProcessor.Post(new HotKeyChangeData(
                     dispacter,

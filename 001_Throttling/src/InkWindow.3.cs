@@ -482,7 +482,7 @@ public abstract class ScreenInfo : IEquatable<ScreenInfo>, IStructuralEquatable 
     /// Two-argument form that takes the handler and the source in one call.
     /// </summary>
     public override IDisposable Invoke(FSharpFunc<T, Unit> func, IObservable<T> obv) {
-      return SubscribeOnContext<T>(func).Invoke(obv);
+      return subscribeWith<T>(func).Invoke(obv);
     }
   }
 

@@ -95,19 +95,19 @@ public static partial class InkWindow
             // The base handler runs first and the scaling is applied afterwards, on every phase of
             // the stroke, so a stroke never mixes scaled and unscaled points.
             base.OnStylusDown(rawInput);
-            InkWindow.ScaleStylusInput(uiScale, rawInput);
+            InkWindow.scaleStylusInput(uiScale, rawInput);
         }
 
         protected override void OnStylusMove(RawStylusInput rawInput)
         {
             base.OnStylusMove(rawInput);
-            InkWindow.ScaleStylusInput(uiScale, rawInput);
+            InkWindow.scaleStylusInput(uiScale, rawInput);
         }
 
         protected override void OnStylusUp(RawStylusInput rawInput)
         {
             base.OnStylusUp(rawInput);
-            InkWindow.ScaleStylusInput(uiScale, rawInput);
+            InkWindow.scaleStylusInput(uiScale, rawInput);
         }
     }
 

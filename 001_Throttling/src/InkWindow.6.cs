@@ -418,8 +418,8 @@ public static partial class InkWindow
 
     public override Unit Invoke(MouseWheelEventArgs args)
     {
-      // A negative delta calls penSizeUp, and any other delta, including zero, calls penSizeDown.
-      if (args.Delta < 0)
+      // A wheel turned up (positive delta) calls penSizeUp, and any other delta calls penSizeDown.
+      if (args.Delta > 0)
       {
         return penSizeUp.Invoke(null);
       }
@@ -517,7 +517,7 @@ public static partial class InkWindow
           {
             // Each unit-circle point is mapped onto this ellipse. The radii are passed in the
             // order the helper takes them.
-            ellipsePoints[index] = InkWindow.MapCirclePoint(radiusB, radiusA, center, circlePoints[index]);
+            ellipsePoints[index] = InkWindow.scaleToEllipse(radiusB, radiusA, center, circlePoints[index]);
           }
 
           window.inkCanvas.Strokes.Add(new Stroke(new StylusPointCollection((IEnumerable<Point>)ellipsePoints), new DrawingAttributes

@@ -9,7 +9,7 @@ using Microsoft.FSharp.Core;
 
 public static partial class InkWindow
 {
-    internal sealed partial class StrokesReplacedInvoker
+    internal sealed partial class StrokesReplacedEventAdapter
     {
         /// <summary>
         /// Forwards both event arguments to the curried callback in one call.
@@ -34,17 +34,17 @@ public static partial class InkWindow
         {
             // A fresh invoker is built per call, so each returned delegate is a distinct instance;
             // detaching needs the same instance that was attached.
-            return new InkCanvasStrokesReplacedEventHandler(new StrokesReplacedInvoker(callback).Invoke);
+            return new InkCanvasStrokesReplacedEventHandler(new StrokesReplacedEventAdapter(callback).Invoke);
         }
     }
 
     internal sealed class StrokesReplacedUndoHandler : FSharpFunc<InkCanvasStrokesReplacedEventArgs, Unit>
     {
         public FSharpFunc<UndoState, Unit> addNewUndoState;
-        public InkWindowControls window;
+        public InkOverlayWindow window;
         public FSharpRef<bool> undoInProgress;
 
-        internal StrokesReplacedUndoHandler(FSharpFunc<UndoState, Unit> addNewUndoState, InkWindowControls window, FSharpRef<bool> undoInProgress)
+        internal StrokesReplacedUndoHandler(FSharpFunc<UndoState, Unit> addNewUndoState, InkOverlayWindow window, FSharpRef<bool> undoInProgress)
         {
             this.addNewUndoState = addNewUndoState;
             this.window = window;
@@ -54,8 +54,8 @@ public static partial class InkWindow
         public override Unit Invoke(InkCanvasStrokesReplacedEventArgs x)
         {
             // Every replacement of the stroke collection records a step; the shared undoInProgress
-            // flag lets RecordUndoState tell a user edit from a restore done by RestoreUndoState.
-            RecordUndoState(addNewUndoState, window, undoInProgress, null);
+            // flag lets AddStrokesUndoState tell a user edit from a restore done by RestoreUndoState.
+            AddStrokesUndoState(addNewUndoState, window, undoInProgress, null);
             // Unit is represented by null in compiled F# code.
             return null;
         }
@@ -67,11 +67,11 @@ public static partial class InkWindow
     /// </summary>
     internal sealed class RestoreUndoState : FSharpFunc<Tuple<Stroke[], UIElement[]>, Unit>
     {
-        public InkWindowControls window;
+        public InkOverlayWindow window;
         public FSharpRef<bool> undoInProgress;
         public Subject<UIElement[]> newTextUndoState;
 
-        internal RestoreUndoState(InkWindowControls window, FSharpRef<bool> undoInProgress, Subject<UIElement[]> newTextUndoState)
+        internal RestoreUndoState(InkOverlayWindow window, FSharpRef<bool> undoInProgress, Subject<UIElement[]> newTextUndoState)
         {
             this.window = window;
             this.undoInProgress = undoInProgress;
@@ -146,7 +146,7 @@ public static partial class InkWindow
     }
 
     /// <summary>
-    /// Wraps GetTouchInfo as an F# function value; the result is the device type, the device id and
+    /// Wraps getInputDeviceInfo as an F# function value; the result is the device type, the device id and
     /// a reader for the points.
     /// </summary>
     internal sealed class TouchInfoFromEvent<TElement> : FSharpFunc<EventArgs, Tuple<Type, int, FSharpFunc<TElement, StylusPointCollection>>> where TElement : IInputElement
@@ -157,7 +157,7 @@ public static partial class InkWindow
 
         public override Tuple<Type, int, FSharpFunc<TElement, StylusPointCollection>> Invoke(EventArgs e)
         {
-            return GetTouchInfo<TElement>(e);
+            return getInputDeviceInfo<TElement>(e);
         }
     }
 
@@ -192,11 +192,11 @@ public static partial class InkWindow
     /// </summary>
     internal sealed class PressHandler : FSharpFunc<EventArgs, Unit>
     {
-        public InkWindowControls window;
+        public InkOverlayWindow window;
         public Dictionary<Tuple<Type, int>, Stroke> touchStrokes;
         public Dictionary<Tuple<Type, int>, Point> touchDowns;
 
-        internal PressHandler(InkWindowControls window, Dictionary<Tuple<Type, int>, Stroke> touchStrokes, Dictionary<Tuple<Type, int>, Point> touchDowns)
+        internal PressHandler(InkOverlayWindow window, Dictionary<Tuple<Type, int>, Stroke> touchStrokes, Dictionary<Tuple<Type, int>, Point> touchDowns)
         {
             this.window = window;
             this.touchStrokes = touchStrokes;
@@ -206,8 +206,8 @@ public static partial class InkWindow
         public override Unit Invoke(EventArgs x)
         {
             // Points are read relative to the InkCanvas because the stroke is added to it.
-            Tuple<Type, int, FSharpFunc<InkCanvas, StylusPointCollection>> info = GetTouchInfo<InkCanvas>(x);
-            BeginTouchStroke(window, touchStrokes, touchDowns, info.Item1, info.Item2, info.Item3);
+            Tuple<Type, int, FSharpFunc<InkCanvas, StylusPointCollection>> info = getInputDeviceInfo<InkCanvas>(x);
+            startTouchStroke(window, touchStrokes, touchDowns, info.Item1, info.Item2, info.Item3);
             return null;
         }
     }
@@ -382,7 +382,7 @@ public static partial class InkWindow
 
         public override Unit Invoke(EventArgs x)
         {
-            Tuple<Type, int, FSharpFunc<IInputElement, StylusPointCollection>> info = GetTouchInfo<IInputElement>(x);
+            Tuple<Type, int, FSharpFunc<IInputElement, StylusPointCollection>> info = getInputDeviceInfo<IInputElement>(x);
             HandleToolTouch(viewModel, touchStrokes, info.Item1, info.Item2, info.Item3);
             return null;
         }
@@ -546,10 +546,10 @@ public static partial class InkWindow
     /// </summary>
     internal sealed class ReleaseHandler : FSharpFunc<EventArgs, Unit>
     {
-        public InkWindowControls window;
+        public InkOverlayWindow window;
         public Dictionary<Tuple<Type, int>, Stroke> touchStrokes;
 
-        internal ReleaseHandler(InkWindowControls window, Dictionary<Tuple<Type, int>, Stroke> touchStrokes)
+        internal ReleaseHandler(InkOverlayWindow window, Dictionary<Tuple<Type, int>, Stroke> touchStrokes)
         {
             this.window = window;
             this.touchStrokes = touchStrokes;
@@ -557,7 +557,7 @@ public static partial class InkWindow
 
         public override Unit Invoke(EventArgs x)
         {
-            Tuple<Type, int, FSharpFunc<InkCanvas, StylusPointCollection>> info = GetTouchInfo<InkCanvas>(x);
+            Tuple<Type, int, FSharpFunc<InkCanvas, StylusPointCollection>> info = getInputDeviceInfo<InkCanvas>(x);
             EndTouchStroke(window, touchStrokes, info.Item1, info.Item2, info.Item3);
             return null;
         }

@@ -14,6 +14,7 @@ using System.Windows.Input;
 using System.Windows.Input.StylusPlugIns;
 using System.Windows.Interop;
 using System.Windows.Media;
+using Microsoft.FSharp.Core.CompilerServices;
 
 public static partial class InkWindow
 {
@@ -28,7 +29,9 @@ public static partial class InkWindow
 
     internal static FSharpFunc<IObservable<T>, IDisposable> subscribeWith<T>(FSharpFunc<T, Unit> func)
     {
-        return FSharpFunc<IObservable<T>, IDisposable>.FromConverter(source => ObservableModule.subscribe(func, source));
+        // One helper under the names the closures use (SubscribeOnUiThread, SubscribeOnContext): the
+        // callbacks run on the synchronization context of the thread that subscribes.
+        return new ObservableSubscriber<T>(func);
     }
 
     internal static void scaleStylusInput(BehaviorSubject<double> uiScale, RawStylusInput rawInput)
@@ -101,7 +104,7 @@ public static partial class InkWindow
         return new Tuple<Type, int, FSharpFunc<TElement, StylusPointCollection>>(type, device.Item1, device.Item2);
     }
 
-    internal static void startTouchStroke(InkWindowView window,
+    internal static void startTouchStroke(InkOverlayWindow window,
                                           Dictionary<Tuple<Type, int>, Stroke> touchStrokes,
                                           Dictionary<Tuple<Type, int>, Point> touchDowns,
                                           Type inputType,
@@ -131,19 +134,66 @@ public static partial class InkWindow
         }
     }
 
-    internal static FSharpFunc<T, Unit> createClearWindow<T>(InkWindowView window, FSharpRef<bool> undoInProgress, FSharpFunc<Unit, Unit> clearText)
+    /// <summary>
+    /// A touch or stylus move: the points of the event are added to the stroke that its device
+    /// started; a device with no live stroke (the pen was not in Ink mode at the press) adds none.
+    /// </summary>
+    internal static void EndTouchStroke(InkOverlayWindow window,
+                                        Dictionary<Tuple<Type, int>, Stroke> touchStrokes,
+                                        Type inputType,
+                                        int deviceId,
+                                        FSharpFunc<InkCanvas, StylusPointCollection> getStylusPoints)
     {
-        return FSharpFunc<T, Unit>.FromConverter(_ =>
+        Stroke stroke;
+        if (touchStrokes.TryGetValue(new Tuple<Type, int>(inputType, deviceId), out stroke))
         {
-            // The flag is raised for the duration of the clear, so undo tracking can tell these
-            // removals apart from user edits; it is lowered only after the text has been cleared
-            // too.
-            undoInProgress.Value = true;
-            window.inkCanvas.Strokes.Clear();
-            clearText.Invoke(null);
-            undoInProgress.Value = false;
-            return null;
-        });
+            stroke.StylusPoints.Add(getStylusPoints.Invoke(window.inkCanvas));
+        }
+    }
+
+    /// <summary>
+    /// A touch or stylus release: the device's stroke is finished, so it leaves tracking, and the
+    /// view model hears that a pen stroke was completed, as it does for a mouse stroke.
+    /// </summary>
+    internal static void HandleToolTouch(ViewModel.ViewModel.ToolsViewModel viewModel,
+                                         Dictionary<Tuple<Type, int>, Stroke> touchStrokes,
+                                         Type inputType,
+                                         int deviceId,
+                                         FSharpFunc<IInputElement, StylusPointCollection> getStylusPoints)
+    {
+        if (touchStrokes.Remove(new Tuple<Type, int>(inputType, deviceId)))
+        {
+            viewModel.PenStrokeCompleted.OnNext(null);
+        }
+    }
+
+    /// <summary>
+    /// Records the canvas strokes as an undo step after a user edit (collected, erased, replaced);
+    /// while an undo or clear is replacing the strokes, nothing is recorded.
+    /// </summary>
+    internal static void AddStrokesUndoState(FSharpFunc<UndoState, Unit> addNewUndoState, InkOverlayWindow window, FSharpRef<bool> undoInProgress, Unit unitVar)
+    {
+        if (!undoInProgress.contents)
+        {
+            addNewUndoState.Invoke(UndoState.NewStroke(window.inkCanvas.Strokes.ToArray()));
+        }
+    }
+
+    /// <summary>
+    /// The pen width and height for new ink; strokes already drawn keep their own attributes.
+    /// </summary>
+    internal static void updatePenSize(InkOverlayWindow window, double size)
+    {
+        window.inkCanvas.DefaultDrawingAttributes.Width = size;
+        window.inkCanvas.DefaultDrawingAttributes.Height = size;
+    }
+
+    /// <summary>
+    /// Whether the key is a Shift key, the modifier that snaps the shape tools.
+    /// </summary>
+    internal static bool ahy(Key key)
+    {
+        return key == Key.LeftShift || key == Key.RightShift;
     }
 
     /// <summary>
@@ -210,7 +260,7 @@ public static partial class InkWindow
     {
         var uiScale = new BehaviorSubject<double>(1.0);
 
-        var window = new InkWindowView();
+        var window = new InkOverlayWindow();
 
         // Reflects on WPF internals by name; if the first field is absent the code falls back to
         // the other set of members, and that path assumes every member it looks up exists, so a
@@ -230,33 +280,13 @@ public static partial class InkWindow
             var UpdateWorldTransform = typeof(HwndTarget).GetMethod("UpdateWorldTransform", BindingFlags.NonPublic | BindingFlags.Instance);
             var UpdateWindowSettings = typeof(HwndTarget).GetMethod("UpdateWindowSettings", BindingFlags.NonPublic | BindingFlags.Instance, null, new Type[] { }, new ParameterModifier[] { });
 
-            window.SourceInitialized += (sender, eventArgs) =>
-            {
-                var hwndSource = PresentationSource.FromVisual(window) as HwndSource;
-                if (hwndSource == null)
-                {
-                    return;
-                }
-
-                var hwndTarget = hwndSource.CompositionTarget;
-                var matrix = hwndTarget.TransformToDevice;
-                double scaleX = matrix.M11;
-                double scaleY = matrix.M22;
-
-                // The cached scale is forced to match the device transform so rendering uses the
-                // same scale that input and layout use; the renderer, window settings and world
-                // transform are refreshed only when the two differ.
-                var dpiScale = (DpiScale)_currentDpiScale.GetValue(hwndTarget);
-
-                if ((dpiScale.DpiScaleX != scaleX) || (dpiScale.DpiScaleY != scaleY))
-                {
-                    var newDpiScale = new DpiScale(scaleX, scaleY);
-                    _currentDpiScale.SetValue(hwndTarget, newDpiScale);
-                    NotifyRendererOfDpiChange.Invoke(hwndTarget, new object[] { });
-                    UpdateWindowSettings.Invoke(hwndTarget, new object[] { });
-                    UpdateWorldTransform.Invoke(hwndTarget, new object[] { 0 });
-                }
-            };
+            // On SourceInitialized the composition target's DPI scale is reset to 1.0, so the window is
+            // placed and drawn in device pixels (InkTransformUpdater) and the ink is scaled instead.
+            Microsoft.FSharp.Control.CommonExtensions.AddToObservable<EventArgs>(
+                RuntimeHelpers.CreateEvent<EventHandler, EventArgs>(new SourceInitializedSubscriber(window),
+                                                                     new SourceInitializedUnsubscriber(window),
+                                                                     new EventHandlerFactory()),
+                new CompositionDpiResetter(window, _currentDpiScale, NotifyRendererOfDpiChange, UpdateWorldTransform, UpdateWindowSettings));
 
             var inkPlugIn = new ScalingStylusPlugIn(uiScale);
 
@@ -291,30 +321,25 @@ public static partial class InkWindow
         FSharpRef<bool> undoInProgress = new FSharpRef<bool>(false);
         // This seeds the undo history with the starting strokes, so the first undo returns to
         // them.
-        addNewUndoState.Invoke(UndoState.NewStroke(initialInkStrokes));
+        if (createSeedUndo)
+        {
+            addNewUndoState.Invoke(UndoState.NewStroke(initialInkStrokes));
+        }
 
-        var addNewText = new Subject<UIElement[]>();
+        var addNewText = new System.Reactive.Subjects.Subject<UIElement[]>();
 
         var canvasTransform = new ScaleTransform();
         window.inkCanvas.LayoutTransform = canvasTransform;
         window.captureButtonsGrid.LayoutTransform = canvasTransform;
 
+        // On Loaded the canvas gets its strokes, cursor, undo recording, touch and stylus strokes,
+        // pen size, colour, brush mode, ink visibility and background, and the window its place
+        // on the screen, its DPI hook and UI scale.
         window.Loaded += (source, routedEventArgs) =>
         {
-            screenInfo.Subscribe(x =>
-            {
-                // The bounds are in physical pixels, so they are divided by the scale fraction to
-                // get WPF units; for example, x = 2880 at 150% gives Left = 1920.
-                window.Left = x.Bounds.x / (x.Scale.Percent / 100.0);
-                window.Top = x.Bounds.y / (x.Scale.Percent / 100.0);
-                // The ScaleX and ScaleY ratios fit the canvas to the cutout rectangle; a zero-size
-                // cutout gives infinity or NaN.
-                canvasTransform.ScaleX = window.contentGrid.ActualWidth / window.captureCutoutRectangle.Rect.Width;
-                canvasTransform.ScaleY = window.contentGrid.ActualHeight / window.captureCutoutRectangle.Rect.Height;
-                uiScale.OnNext(x.Scale.Percent / 100.0);
-            });
-
-            clearWindow(window, initialInkStrokes, newUndoState, undoInProgress, addNewUndoState, addNewText);
+            new InitializeInkCanvasHandler(screenInfo, viewModel, initialInkStrokes, newUndoState, addNewUndoState,
+                                           new SubscribeFactory(), uiScale, window, undoInProgress, addNewText,
+                                           canvasTransform).Invoke(routedEventArgs);
             window.rootGrid.Opacity = 1;
         };
 
@@ -362,86 +387,19 @@ public static partial class InkWindow
         // back at angle 0.
         var points = Enumerable.Range(1, 360).Select(i => pointOnUnitCircle(i * (Math.PI / 180.0))).ToArray();
 
-        var addNewShape = FSharpFunc<Tuple<ShapesSurface.DrawnShape, Color, double>, Unit>.FromConverter(tupledArg =>
-        {
-            var drawingShape = tupledArg.Item1;
-            var lineColor_ = tupledArg.Item2;
-            var penSize_ = tupledArg.Item3;
-
-            var drawingAttributes = window.inkCanvas.DefaultDrawingAttributes.Clone();
-            drawingAttributes.Color = lineColor_;
-            drawingAttributes.Width = penSize_;
-            drawingAttributes.Height = penSize_;
-
-            Stroke stroke = null;
-            switch (drawingShape.Tag)
-            {
-                case ShapesSurface.DrawnShape.Tags.Ellipse:
-                    {
-                        var ellipse = (ShapesSurface.DrawnShape.Ellipse)drawingShape;
-                        // The unit-circle points are reused for every ellipse; only scaling and
-                        // offset are applied to them.
-                        var ellipsePoints = points.Select(point => scaleToEllipse(ellipse.Item4, ellipse.Item3, ellipse.Item2, point));
-                        stroke = new Stroke(new StylusPointCollection(ellipsePoints), drawingAttributes);
-                        break;
-                    }
-                case ShapesSurface.DrawnShape.Tags.Rectangle:
-                    {
-                        var rect = (ShapesSurface.DrawnShape.Rectangle)drawingShape;
-                        stroke = new Stroke(rect.Item2, drawingAttributes);
-                        break;
-                    }
-                case ShapesSurface.DrawnShape.Tags.Arrow:
-                    {
-                        var arrow_ = (ShapesSurface.DrawnShape.Arrow)drawingShape;
-                        var tip = arrow_.Item3;
-                        var direction = (Vector)arrow_.Item2;
-
-                        // A zero-length direction cannot be normalized, so such an arrow adds no
-                        // stroke and no undo state.
-                        if (direction.Length > 0.0)
-                        {
-                            direction.Normalize();
-                            // The head arms are three pen widths long and turned ±150° from the
-                            // shaft direction, so they sweep back 30° on each side of the reversed
-                            // shaft.
-                            var headLength = penSize_ * 3.0;
-
-                            var leftRotation = Matrix.Identity;
-                            leftRotation.Rotate(150.0);
-                            var rightRotation = Matrix.Identity;
-                            rightRotation.Rotate(-150.0);
-
-                            var left = tip + leftRotation.Transform(direction) * headLength;
-                            var right = tip + rightRotation.Transform(direction) * headLength;
-
-                            stroke = new Stroke(new StylusPointCollection(new[] { left, tip, right }), drawingAttributes);
-                        }
-                        break;
-                    }
-            }
-
-            if (stroke != null)
-            {
-                window.inkCanvas.Strokes.Add(stroke);
-                // The undo state records a snapshot of every stroke, not just the new one.
-                addNewUndoState.Invoke(UndoState.NewStroke(window.inkCanvas.Strokes.ToArray()));
-            }
-
-            return null;
-        });
+        var addNewShape = new ShapeStrokeRenderer(addNewUndoState, window, points);
 
         var shiftKeyDownObservable = new BehaviorSubject<bool>(false);
         window.PreviewKeyDown += (sender, eArgs) =>
         {
-            if (eArgs.Key == Key.LeftShift || eArgs.Key == Key.RightShift)
+            if (ahy(eArgs.Key))
             {
                 shiftKeyDownObservable.OnNext(true);
             }
         };
         window.PreviewKeyUp += (sender, eArgs) =>
         {
-            if (eArgs.Key == Key.LeftShift || eArgs.Key == Key.RightShift)
+            if (ahy(eArgs.Key))
             {
                 shiftKeyDownObservable.OnNext(false);
             }
@@ -466,32 +424,18 @@ public static partial class InkWindow
 
         // The mode in use before the latest change is kept, so the capture callbacks can return to
         // it afterwards.
-        var brushMode = viewModel.BrushMode.Value;
-        var currentBrushMode = viewModel.BrushMode.Value;
+        var brushMode = new FSharpRef<ViewModel.ViewModel.BrushMode>(viewModel.BrushMode.Value);
+        var currentBrushMode = new FSharpRef<ViewModel.ViewModel.BrushMode>(viewModel.BrushMode.Value);
 
-        viewModel.BrushMode.DistinctUntilChanged().Subscribe(mode =>
-        {
-            // The previous current mode becomes the mode to restore; DistinctUntilChanged stops
-            // repeated values from overwriting it with the same mode.
-            brushMode = currentBrushMode;
-            currentBrushMode = mode;
-        });
+        // DistinctUntilChanged stops repeated values from overwriting the previous mode with the
+        // same mode.
+        ObservableModule.subscribe(new BrushModeTracker(brushMode, currentBrushMode), viewModel.BrushMode.DistinctUntilChanged());
 
-        var func = FSharpFunc<Tuple<FSharpOption<Rect>, bool>, Unit>.FromConverter(tuple_ =>
-        {
-            takeScreenshot.Invoke(tuple_);
+        // After the screenshot is taken, the brush mode goes back to what it was before capture
+        // mode; the region is moved by the window's place on the desktop.
+        var func = new ScreenshotRequestHandler(viewModel, takeScreenshot, window, brushMode);
 
-            // After the screenshot is taken, the brush mode goes back to what it was before
-            // capture mode.
-            viewModel.BrushMode.OnNext(brushMode);
-            return null;
-        });
-
-        var func1 = FSharpFunc<Unit, Unit>.FromConverter(_ =>
-        {
-            viewModel.BrushMode.OnNext(brushMode);
-            return null;
-        });
+        var func1 = new BrushModeRestorer(viewModel, brushMode);
 
         CaptureSurface.initialiseCaptureSurface(viewModel.BrushMode,
                                                  screenshotOfRegion,
@@ -513,7 +457,7 @@ public static partial class InkWindow
         // Only changes in whether a drag-move is in progress are forwarded, so subscribers see a
         // transition and not every mouse event.
         MouseUtils.getDragObservable(window.rootGrid, new BehaviorSubject<bool>(false), new BehaviorSubject<bool>(false))
-                  .Select(t => t.Item3 == MouseUtils.DragState.DragMove)
+                  .Select(t => t.Item3 == MouseUtils.DragState.Dragging)
                   .DistinctUntilChanged()
                   .Subscribe(x => test2.OnNext(x));
 
@@ -521,10 +465,17 @@ public static partial class InkWindow
 
         // Returns the window, a getter for a snapshot of the strokes, the text getter, the clear
         // action, and the drag-move state.
-        return new Tuple<Window, FSharpFunc<Unit, IEnumerable<Stroke>>, FSharpFunc<Unit, IEnumerable<TextSurface.TextItem>>, FSharpFunc<T, Unit>, IObservable<bool>>(window, func3, getText, createClearWindow<T>(window, undoInProgress, clearText), dragObservable2);
+        return new Tuple<Window, FSharpFunc<Unit, IEnumerable<Stroke>>, FSharpFunc<Unit, IEnumerable<TextSurface.TextItem>>, FSharpFunc<T, Unit>, IObservable<bool>>(window, func3, getText, new ClearStrokesHandler<T>(window, undoInProgress, clearText), dragObservable2);
     }
 
-    public static BehaviorSubject<Unit> loadAndResChange { get; } = new BehaviorSubject<Unit>(null);
+    /// <summary>
+    /// The display-change signal: the throttled DisplaySettingsChanged notices of
+    /// Throttling.DisplayChangeMonitor (its UnitSubject, also its SharedSignal). It holds unit from
+    /// the start, so a subscriber hears it at once, and again after each display change.
+    /// </summary>
+    internal static BehaviorSubject<Unit> amo => Throttling.DisplayChangeMonitor.UnitSubject;
 
-    internal static BehaviorSubject<Unit> resolutionChanged { get; } = new BehaviorSubject<Unit>(null);
+    public static BehaviorSubject<Unit> loadAndResChange => amo;
+
+    internal static BehaviorSubject<Unit> resolutionChanged => amo;
 }

@@ -15,7 +15,7 @@ using System.Reactive.Linq;
 using System.Runtime.InteropServices;
 
 using ViewModel;
-using ViewModel.ViewModel;
+using static ViewModel.ViewModel;
 
 public static partial class MainApp
 {
@@ -295,7 +295,7 @@ public static partial class MainApp
       FSharpFunc<BrushMode, Unit> callback = (FSharpFunc<BrushMode, Unit>) new MainApp.ClickThroughStyleSetter(hwnd);
       // The BehaviorSubject replays its current value when subscribed, so the window gets the
       // right click-through state straight away.
-      IDisposable subscription = MainApp.acu<BrushMode>(callback).Invoke((IObservable<BrushMode>) brushMode);
+      IDisposable subscription = MainApp.SubscribeWith<BrushMode>(callback).Invoke((IObservable<BrushMode>) brushMode);
       // The subscription is consed onto the shared list so DisposeAllSubscriptions can end it. The
       // list head is always the newest entry.
       this.disList.contents = FSharpList<IDisposable>.Cons(subscription, this.disList.contents);
@@ -458,6 +458,37 @@ public static partial class MainApp
       this.CurrentIndex = currentIndex;
       this.screenInfo = screenInfo;
       this.tempInkWindowInfo = tempInkWindowInfo;
+    }
+
+    /// <summary>
+    /// Builds the overlay for one screen on the parent window's dispatcher, with the content kept
+    /// from the last run on the first build, and hands its tuple back through tempInkWindowInfo.
+    /// </summary>
+    internal void Invoke()
+    {
+      InkWindow.ScreenInfo screen = new PrimaryScreenPredicate().Invoke(this.CurrentIndex, null)
+        ? InkWindow.ScreenInfo.NewPrimary(this.screenInfo)
+        : InkWindow.ScreenInfo.NewSecondary(this.CurrentIndex, this.screenInfo);
+      Tuple<Stroke[], IEnumerable<TextItem>> saved = this.first && this.settingsVewModel.RememberContentWhenClosed.Value
+        ? MainApp.LoadScreenContent(this.CurrentIndex) : null;
+      var inkWindow = InkWindow.loadInkWindow<bool>(
+        Observable.Return(screen),
+        this.viewModel,
+        this.settingsVewModel.ScreenshotOfRegion,
+        saved != null ? saved.Item1 : this.inkStrokes.Value,
+        Microsoft.FSharp.Collections.SeqModule.Map(new TextItemConverter(), saved != null ? saved.Item2 : this.initialTextItems),
+        FSharp.Control.Reactive.ObservableModule.map(this.getUndoStateFromMap.Invoke(this.CurrentIndex), this.newUndoStateObv),
+        true,
+        MainApp.CreateUndoStateHandler(this.strokeHistory, this.strokeHistoryPlusHead, this.CurrentIndex),
+        new SubjectNextForwarder(this.viewModel.PenSizeDown),
+        new SubjectNextPublisher(this.viewModel.PenSizeUp),
+        this.whiteScreen,
+        this.takeScreenshot);
+      MainApp.AttachInkWindowEvents(this.subscribeOnThread, this.viewModel, inkWindow.Item1);
+      inkWindow.Item1.Show();
+      this.tempInkWindowInfo.contents = FSharpOption<Tuple<Window, int, FSharpFunc<Unit, IEnumerable<Stroke>>, FSharpFunc<Unit, IEnumerable<TextItem>>, FSharpFunc<bool, Unit>, IObservable<bool>>>.Some(
+        new Tuple<Window, int, FSharpFunc<Unit, IEnumerable<Stroke>>, FSharpFunc<Unit, IEnumerable<TextItem>>, FSharpFunc<bool, Unit>, IObservable<bool>>(
+          inkWindow.Item1, this.CurrentIndex, inkWindow.Item2, inkWindow.Item3, inkWindow.Item4, inkWindow.Item5));
     }
   }
 }

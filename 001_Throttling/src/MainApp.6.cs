@@ -11,6 +11,7 @@ using FSharp.Control.Reactive;
 using Microsoft.FSharp.Collections;
 using Microsoft.FSharp.Control;
 using Microsoft.FSharp.Core;
+using ObservableModule = FSharp.Control.Reactive.ObservableModule;
 using SecondaryScreen = System.Tuple<System.Windows.Window, int,
     Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, System.Collections.Generic.IEnumerable<System.Windows.Ink.Stroke>>,
     Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, System.Collections.Generic.IEnumerable<TextSurface.TextItem>>,
@@ -114,9 +115,9 @@ public static partial class MainApp
         public override Unit Invoke(RoutedEventArgs args)
         {
             var aboutViewModel = new ViewModel.ViewModel.AboutViewModel();
-            // adh is expected to yield at least three parts; indices 0 to 2 are read, so a shorter
+            // ParseVersion is expected to yield at least three parts; indices 0 to 2 are read, so a shorter
             // result throws IndexOutOfRangeException.
-            int[] version = adh(Core.AssemblyVersion);
+            int[] version = ParseVersion(Core.AssemblyVersion);
             aboutViewModel.CurrentVersion.OnNext(new Tuple<int, int, int>(version[0], version[1], version[2]));
             // The About window is always marked as not beta, whatever the feed says.
             aboutViewModel.IsBeta.OnNext(false);
@@ -134,9 +135,9 @@ public static partial class MainApp
 
             FSharpFunc<Unit, Unit> onQuit =
                 new ToolsViewSubscription(viewModel, systemLang, settingsVewModel, lastSecondaryScreens, currentLicence);
-            // The quit handler is bound to viewModel.QuitClicked through acu after the window is
+            // The quit handler is bound to viewModel.QuitClicked through SubscribeWith after the window is
             // shown.
-            acu<Unit>(onQuit).Invoke(viewModel.QuitClicked);
+            SubscribeWith<Unit>(onQuit).Invoke(viewModel.QuitClicked);
             return null;
         }
     }
@@ -231,9 +232,9 @@ public static partial class MainApp
             }
 
             // Runs after the beta check even when that check has already pushed QuitClicked, so a
-            // stale beta can still raise the update screen. adl and adh are called as shown; the
+            // stale beta can still raise the update screen. adl and ParseVersion are called as shown; the
             // third argument 0 is passed through unchanged.
-            if (adl(adh(latestVersion.contents), adh(Core.AssemblyVersion), 0))
+            if (adl(ParseVersion(latestVersion.contents), ParseVersion(Core.AssemblyVersion), 0))
             {
                 // The update screen is raised through the parent window's dispatcher because this
                 // continuation can run off the UI thread once the download task completes.

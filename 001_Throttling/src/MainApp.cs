@@ -17,7 +17,7 @@ public static partial class MainApp
         public System.Windows.Window parentWindow;
 
         /// <summary>
-        /// Captured so that adf can receive it along with the other values; this class itself never
+        /// Captured so that CreateHotkeyRegistration can receive it along with the other values; this class itself never
         /// posts anything to the context.
         /// </summary>
         public System.Threading.SynchronizationContext context;
@@ -32,15 +32,15 @@ public static partial class MainApp
         }
 
         /// <summary>
-        /// Partial application: the bool is handed to adf together with the captured view model,
-        /// settings, window and context, and the result still waits for an action and a key stream.
-        /// The ed wrapper lets that result accept a BehaviorSubject where adf expects an
-        /// IObservable.
+        /// Partial application: the bool is handed to CreateHotkeyRegistration together with the
+        /// captured view model, settings, window and context, and the result still waits for an
+        /// action and a key stream. The BinderFactoryAdapter wrapper lets that result accept a
+        /// BehaviorSubject where CreateHotkeyRegistration expects an IObservable.
         /// </summary>
         public override Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, Microsoft.FSharp.Core.Unit>, Microsoft.FSharp.Core.FSharpFunc<System.Reactive.Subjects.BehaviorSubject<System.Tuple<System.Windows.Input.ModifierKeys, Microsoft.FSharp.Core.FSharpOption<System.Windows.Input.ModifierKeys>, Microsoft.FSharp.Core.FSharpOption<System.Windows.Input.ModifierKeys>, System.Windows.Input.Key>>, Microsoft.FSharp.Core.Unit>> Invoke(bool arg00)
         {
-            Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, Microsoft.FSharp.Core.Unit>, Microsoft.FSharp.Core.FSharpFunc<System.IObservable<System.Tuple<System.Windows.Input.ModifierKeys, Microsoft.FSharp.Core.FSharpOption<System.Windows.Input.ModifierKeys>, Microsoft.FSharp.Core.FSharpOption<System.Windows.Input.ModifierKeys>, System.Windows.Input.Key>>, Microsoft.FSharp.Core.Unit>> a = MainApp.adf(viewModel, settingsVewModel, parentWindow, context, arg00);
-            return new MainApp.ed(a);
+            Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, Microsoft.FSharp.Core.Unit>, Microsoft.FSharp.Core.FSharpFunc<System.IObservable<System.Tuple<System.Windows.Input.ModifierKeys, Microsoft.FSharp.Core.FSharpOption<System.Windows.Input.ModifierKeys>, Microsoft.FSharp.Core.FSharpOption<System.Windows.Input.ModifierKeys>, System.Windows.Input.Key>>, Microsoft.FSharp.Core.Unit>> a = MainApp.CreateHotkeyRegistration(viewModel, settingsVewModel, parentWindow, context, arg00);
+            return new MainApp.BinderFactoryAdapter(a);
         }
     }
 
@@ -62,12 +62,10 @@ public static partial class MainApp
             // the property's subject between them would test one subject and push to another.
             System.Reactive.Subjects.BehaviorSubject<ViewModel.ViewModel.WhiteboardMode> a = viewModel.WhiteboardMode;
             ViewModel.ViewModel.WhiteboardMode b;
-            // Tag 2 is whichever WhiteboardMode case the union declares third; when the mode
-            // currently has that tag the shortcut switches it to Black, and every other tag, Black
-            // included, switches it to Off. So pressing the shortcut while Black turns the board
-            // Off, but pressing it from Off also yields Off. A toggle that alternates needs this
-            // condition to test a different tag. Reordering the cases of WhiteboardMode changes
-            // which one is tag 2 and silently changes this branch.
+            // Tag 2 is Off, the third case of WhiteboardMode (White, Black, Off): from Off the
+            // shortcut switches the board to Black, and from Black or White it switches it Off.
+            // Reordering the cases of WhiteboardMode changes which one is tag 2 and silently
+            // changes this branch.
             if (viewModel.WhiteboardMode.Value.Tag == 2)
             {
                 b = ViewModel.ViewModel.WhiteboardMode.Black;
@@ -135,9 +133,9 @@ public static partial class MainApp
     }
 
     /// <summary>
-    /// Same shape as BlackboardHotkeyHandler and built from the same adf call; it differs only in
-    /// the wrapper classes it returns, so the three factories must stay in step if adf's signature
-    /// changes.
+    /// Same shape as BlackboardHotkeyHandler and built from the same CreateHotkeyRegistration
+    /// call; it differs only in the wrapper classes it returns, so the three factories must stay in
+    /// step if CreateHotkeyRegistration's signature changes.
     /// </summary>
     [System.Serializable]
     internal sealed class ShortcutBindingFactoryAlt  : Microsoft.FSharp.Core.FSharpFunc<bool, Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, Microsoft.FSharp.Core.Unit>, Microsoft.FSharp.Core.FSharpFunc<System.Reactive.Subjects.BehaviorSubject<System.Tuple<System.Windows.Input.ModifierKeys, Microsoft.FSharp.Core.FSharpOption<System.Windows.Input.ModifierKeys>, Microsoft.FSharp.Core.FSharpOption<System.Windows.Input.ModifierKeys>, System.Windows.Input.Key>>, Microsoft.FSharp.Core.Unit>>>
@@ -161,10 +159,10 @@ public static partial class MainApp
 
         public override Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, Microsoft.FSharp.Core.Unit>, Microsoft.FSharp.Core.FSharpFunc<System.Reactive.Subjects.BehaviorSubject<System.Tuple<System.Windows.Input.ModifierKeys, Microsoft.FSharp.Core.FSharpOption<System.Windows.Input.ModifierKeys>, Microsoft.FSharp.Core.FSharpOption<System.Windows.Input.ModifierKeys>, System.Windows.Input.Key>>, Microsoft.FSharp.Core.Unit>> Invoke(bool arg00)
         {
-            // The four captured values are passed to adf in the same order as in the other
+            // The four captured values are passed to CreateHotkeyRegistration in the same order as in the other
             // factories; swapping any of them here would bind the shortcut to the wrong window or
             // context.
-            Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, Microsoft.FSharp.Core.Unit>, Microsoft.FSharp.Core.FSharpFunc<System.IObservable<System.Tuple<System.Windows.Input.ModifierKeys, Microsoft.FSharp.Core.FSharpOption<System.Windows.Input.ModifierKeys>, Microsoft.FSharp.Core.FSharpOption<System.Windows.Input.ModifierKeys>, System.Windows.Input.Key>>, Microsoft.FSharp.Core.Unit>> a = MainApp.adf(viewModel, settingsVewModel, parentWindow, context, arg00);
+            Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, Microsoft.FSharp.Core.Unit>, Microsoft.FSharp.Core.FSharpFunc<System.IObservable<System.Tuple<System.Windows.Input.ModifierKeys, Microsoft.FSharp.Core.FSharpOption<System.Windows.Input.ModifierKeys>, Microsoft.FSharp.Core.FSharpOption<System.Windows.Input.ModifierKeys>, System.Windows.Input.Key>>, Microsoft.FSharp.Core.Unit>> a = MainApp.CreateHotkeyRegistration(viewModel, settingsVewModel, parentWindow, context, arg00);
             return new MainApp.BinderFactoryAdapter(a);
         }
     }
@@ -257,7 +255,7 @@ public static partial class MainApp
 
         public override Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, Microsoft.FSharp.Core.Unit>, Microsoft.FSharp.Core.FSharpFunc<System.Reactive.Subjects.BehaviorSubject<System.Tuple<System.Windows.Input.ModifierKeys, Microsoft.FSharp.Core.FSharpOption<System.Windows.Input.ModifierKeys>, Microsoft.FSharp.Core.FSharpOption<System.Windows.Input.ModifierKeys>, System.Windows.Input.Key>>, Microsoft.FSharp.Core.Unit>> Invoke(bool arg00)
         {
-            Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, Microsoft.FSharp.Core.Unit>, Microsoft.FSharp.Core.FSharpFunc<System.IObservable<System.Tuple<System.Windows.Input.ModifierKeys, Microsoft.FSharp.Core.FSharpOption<System.Windows.Input.ModifierKeys>, Microsoft.FSharp.Core.FSharpOption<System.Windows.Input.ModifierKeys>, System.Windows.Input.Key>>, Microsoft.FSharp.Core.Unit>> a = MainApp.adf(viewModel, settingsVewModel, parentWindow, context, arg00);
+            Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, Microsoft.FSharp.Core.Unit>, Microsoft.FSharp.Core.FSharpFunc<System.IObservable<System.Tuple<System.Windows.Input.ModifierKeys, Microsoft.FSharp.Core.FSharpOption<System.Windows.Input.ModifierKeys>, Microsoft.FSharp.Core.FSharpOption<System.Windows.Input.ModifierKeys>, System.Windows.Input.Key>>, Microsoft.FSharp.Core.Unit>> a = MainApp.CreateHotkeyRegistration(viewModel, settingsVewModel, parentWindow, context, arg00);
             return new MainApp.BinderFactoryForwarder(a);
         }
     }

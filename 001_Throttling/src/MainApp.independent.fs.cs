@@ -12,6 +12,7 @@ using FSharp.Control.Reactive;
 using Microsoft.FSharp.Control;
 using Microsoft.FSharp.Core;
 using static ViewModel.ViewModel;
+using ObservableModule = FSharp.Control.Reactive.ObservableModule;
 
 public static partial class MainApp
 {

@@ -125,6 +125,14 @@ public static class MouseUtils
   }
 
   /// <summary>
+  /// The mouse position now, relative to the given element (the overlay window for the eraser).
+  /// </summary>
+  public static Point getMouseLocation(IInputElement relativeTo)
+  {
+    return Mouse.GetPosition(relativeTo);
+  }
+
+  /// <summary>
   /// Three-case union (Start = 0, Dragging = 1, End = 2). The cases are shared singletons, and
   /// equality, hashing and ordering all use only the tag.
   /// </summary>

@@ -8,23 +8,34 @@ using static ViewModel.ViewModel;
 using Tp = System.Tuple<System.Windows.Input.ModifierKeys, Microsoft.FSharp.Core.FSharpOption<System.Windows.Input.ModifierKeys>,
     Microsoft.FSharp.Core.FSharpOption<System.Windows.Input.ModifierKeys>, System.Windows.Input.Key>;
 
-/// <summary>settings.json in a temporary application-data folder (Mono reads it from XDG_CONFIG_HOME).</summary>
-public class SettingsTests : IDisposable
+/// <summary>
+/// A temporary application-data folder for the test (Mono reads it from XDG_CONFIG_HOME); the
+/// classes that use it share one collection, so they never run at the same time.
+/// </summary>
+public sealed class TempUserFolder : IDisposable
 {
     readonly string oldConfig = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
     readonly string config = Path.Combine(Path.GetTempPath(), "settings-tests-" + Guid.NewGuid());
 
-    public SettingsTests() => Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", config);
+    public TempUserFolder() => Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", config);
 
     public void Dispose()
     {
         Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", oldConfig);
         if (Directory.Exists(config)) Directory.Delete(config, true);
     }
+}
+
+[Collection("UserFolder")]
+public class SettingsTests : IDisposable
+{
+    readonly TempUserFolder folder = new TempUserFolder();
+
+    public void Dispose() => folder.Dispose();
 
     static Tp Chord(Key key, FSharpOption<ModifierKeys> extra) => Tuple.Create(ModifierKeys.Control, extra, (FSharpOption<ModifierKeys>)null, key);
 
-    static MainApp.EPSettings Settings(PenSize size, FSharpOption<MainApp.LicenceSettings> licence, FSharpOption<MainApp.LangugaeMode> lang)
+    internal static MainApp.EPSettings Settings(PenSize size, FSharpOption<MainApp.LicenceSettings> licence, FSharpOption<MainApp.LangugaeMode> lang)
     {
         var shift = FSharpOption<ModifierKeys>.Some(ModifierKeys.Shift);
         var some = FSharpOption<Tp>.Some(Chord(Key.L, shift));
@@ -38,7 +49,7 @@ public class SettingsTests : IDisposable
             FSharpOption<bool>.Some(false), lang);
     }
 
-    static readonly MainApp.EPSettings Defaults = Settings(PenSize.Medium, null, FSharpOption<MainApp.LangugaeMode>.Some(MainApp.LangugaeMode.System));
+    internal static readonly MainApp.EPSettings Defaults = Settings(PenSize.Medium, null, FSharpOption<MainApp.LangugaeMode>.Some(MainApp.LangugaeMode.System));
 
     [Fact]
     public void SavedSettingsAreReadBackEqual()

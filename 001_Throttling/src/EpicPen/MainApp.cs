@@ -16,43 +16,43 @@ using System.Windows.Ink;
 
     public static partial class MainApp
     {
-        internal static FSharpOption<ModifierKeys> ModifierOption1 => c.hf.agh;
+        internal static FSharpOption<ModifierKeys> ModifierOption1 => Throttling.StartupValues.ExtraSecondaryModifier1;
 
-        internal static FSharpOption<ModifierKeys> ModifierOption2 => c.hf.agi;
+        internal static FSharpOption<ModifierKeys> ModifierOption2 => Throttling.StartupValues.ShortcutSlot1PrimaryModifier;
 
-        internal static FSharpOption<ModifierKeys> ModifierOption3 => c.hf.agj;
+        internal static FSharpOption<ModifierKeys> ModifierOption3 => Throttling.StartupValues.ShortcutSlot1SecondaryModifier;
 
-        internal static FSharpOption<ModifierKeys> ModifierOption4 => c.hf.agk;
+        internal static FSharpOption<ModifierKeys> ModifierOption4 => Throttling.StartupValues.ShortcutSlot2PrimaryModifier;
 
-        internal static FSharpOption<ModifierKeys> ModifierOption5 => c.hf.agl;
+        internal static FSharpOption<ModifierKeys> ModifierOption5 => Throttling.StartupValues.ShortcutSlot2SecondaryModifier;
 
-        internal static FSharpOption<ModifierKeys> ModifierOption6 => c.hf.agm;
+        internal static FSharpOption<ModifierKeys> ModifierOption6 => Throttling.StartupValues.ShortcutSlot3PrimaryModifier;
 
-        internal static FSharpOption<ModifierKeys> ModifierOption7 => c.hf.agn;
+        internal static FSharpOption<ModifierKeys> ModifierOption7 => Throttling.StartupValues.ShortcutSlot3SecondaryModifier;
 
-        internal static FSharpOption<ModifierKeys> ModifierOption8 => c.hf.ago;
+        internal static FSharpOption<ModifierKeys> ModifierOption8 => Throttling.StartupValues.ShortcutSlot4PrimaryModifier;
 
-        internal static FSharpOption<ModifierKeys> ModifierOption9 => c.hf.agp;
+        internal static FSharpOption<ModifierKeys> ModifierOption9 => Throttling.StartupValues.ShortcutSlot4SecondaryModifier;
 
-        internal static FSharpOption<ModifierKeys> ModifierOption10 => c.hf.agq;
+        internal static FSharpOption<ModifierKeys> ModifierOption10 => Throttling.StartupValues.ShortcutSlot5PrimaryModifier;
 
-        internal static FSharpOption<ModifierKeys> ModifierOption11 => c.hf.agr;
+        internal static FSharpOption<ModifierKeys> ModifierOption11 => Throttling.StartupValues.ShortcutSlot5SecondaryModifier;
 
-        internal static FSharpOption<ModifierKeys> ModifierOption12 => c.hf.ags;
+        internal static FSharpOption<ModifierKeys> ModifierOption12 => Throttling.StartupValues.ShortcutSlot6PrimaryModifier;
 
-        internal static FSharpOption<ModifierKeys> ModifierOption13 => c.hf.agt;
+        internal static FSharpOption<ModifierKeys> ModifierOption13 => Throttling.StartupValues.ShortcutSlot6SecondaryModifier;
 
-        internal static FSharpOption<ModifierKeys> ModifierOption14 => c.hf.agu;
+        internal static FSharpOption<ModifierKeys> ModifierOption14 => Throttling.StartupValues.ShortcutSlot7PrimaryModifier;
 
-        internal static FSharpOption<ModifierKeys> ModifierOption15 => c.hf.agv;
+        internal static FSharpOption<ModifierKeys> ModifierOption15 => Throttling.StartupValues.ShortcutSlot7SecondaryModifier;
 
-        internal static FSharpOption<ModifierKeys> ModifierOption16 => c.hf.agw;
+        internal static FSharpOption<ModifierKeys> ModifierOption16 => Throttling.StartupValues.ShortcutSlot8PrimaryModifier;
 
-        internal static FSharpOption<ModifierKeys> ModifierOption17 => c.hf.agx;
+        internal static FSharpOption<ModifierKeys> ModifierOption17 => Throttling.StartupValues.ShortcutSlot8SecondaryModifier;
 
         internal static FSharpFunc<IObservable<T>, IDisposable> SubscribeWith<T>(FSharpFunc<T, Unit> func)
         {
-            return new aa<T>(func);
+            return new InkWindow.ObservableSubscriber<T>(func);
         }
 
         internal static void PushCopyOfLatest(FSharpRef<FSharpList<FSharpMap<int, Tuple<Stroke[], global::System.Windows.UIElement[]>>>> strokeHistory, FSharpRef<FSharpList<FSharpMap<int, Tuple<Stroke[], global::System.Windows.UIElement[]>>>> strokeHistoryPlusHead, Unit unit)
@@ -115,15 +115,15 @@ using System.Windows.Ink;
 
         internal static FSharpFunc<FSharpFunc<Unit, Unit>, FSharpFunc<IObservable<Tuple<ModifierKeys, FSharpOption<ModifierKeys>, FSharpOption<ModifierKeys>, Key>>, Unit>> CreateHotkeyRegistration(ViewModel.ViewModel.ToolsViewModel viewModel, ViewModel.ViewModel.SettingsViewModel settingsVewModel, global::System.Windows.Window parentWindow, SynchronizationContext context, bool proTool)
         {
-            return new bl(viewModel, settingsVewModel, parentWindow, context, proTool);
+            return new HotKeyBinder(viewModel, settingsVewModel, parentWindow, context, proTool);
         }
 
         internal static FSharpFunc<Unit, Unit> AttachInkWindowEvents(FSharpTypeFunc subscribeOnThread, ViewModel.ViewModel.ToolsViewModel viewModel, global::System.Windows.Window inkWindow)
         {
             FSharpRef<FSharpList<IDisposable>> subscriptions = new FSharpRef<FSharpList<IDisposable>>(FSharpList<IDisposable>.Empty);
-            FSharpFunc<Unit, Unit> disposeAll = new eq(subscriptions);
-            CommonExtensions.AddToObservable<EventArgs>(RuntimeHelpers.CreateEvent<EventHandler, EventArgs>(new er(inkWindow), new es(inkWindow), new eu()), new ex(inkWindow));
-            CommonExtensions.AddToObservable<RoutedEventArgs>(RuntimeHelpers.CreateEvent<RoutedEventHandler, RoutedEventArgs>(new ey(inkWindow), new ez(inkWindow), new fb()), new fd(subscribeOnThread, viewModel, inkWindow, subscriptions));
+            FSharpFunc<Unit, Unit> disposeAll = new DisposeAllSubscriptions(subscriptions);
+            CommonExtensions.AddToObservable<EventArgs>(RuntimeHelpers.CreateEvent<EventHandler, EventArgs>(new AddSourceInitializedHandler(inkWindow), new RemoveSourceInitializedHandler(inkWindow), new EventHandlerFactory()), new ExtendedStyleInitializer(inkWindow));
+            CommonExtensions.AddToObservable<RoutedEventArgs>(RuntimeHelpers.CreateEvent<RoutedEventHandler, RoutedEventArgs>(new AddLoadedHandler2(inkWindow), new RemoveLoadedHandler2(inkWindow), new RoutedEventHandlerFactory2()), new BrushModeSubscriber(subscribeOnThread, viewModel, inkWindow, subscriptions));
             return disposeAll;
         }
 

@@ -1,4 +1,4 @@
-using HotKeyManager;
+using static HotKeyManager;
 using Microsoft.FSharp.Collections;
 using Microsoft.FSharp.Control;
 using Microsoft.FSharp.Core;
@@ -29,7 +29,7 @@ namespace Throttling
       Worker = new BackgroundWorker();
       // The mailbox starts as soon as this type is first touched, and null passes no cancellation
       // token, so nothing here stops it.
-      MessageProcessor = FSharpMailboxProcessor<HotKeyChangeData>.Start(new ReceiveLoopFactory(), null);
+      MessageProcessor = HotKeyManager.StartKeyProcessor();
     }
   }
 }

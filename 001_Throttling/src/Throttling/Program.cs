@@ -1,5 +1,4 @@
 using System.Windows.Input;
-using EpicPenUI;
 namespace Throttling
 {
     static class ToolCursors

@@ -306,12 +306,12 @@ namespace Throttling
             var hotkeySeven = MainApp.DefaultHotkeySeven;
             var hotkeyEight = MainApp.DefaultHotkeyEight;
             var hotkeyNine = MainApp.DefaultHotkeyNine;
-            // The second optional modifier comes from MainApp.alw, while the first comes from the
+            // The second optional modifier comes from MainApp.ModifierOption1, while the first comes from the
             // numbered defaults. Both go into the tuple as they stand.
             var extraHotkey = new Tuple<ModifierKeys, FSharpOption<ModifierKeys>, FSharpOption<ModifierKeys>, Key>(
                 ModifierKeys.Control,
                 MainApp.DefaultModifierNineteen,
-                MainApp.alw,
+                MainApp.ModifierOption1,
                 Key.OemCloseBrackets
             );
             // Each shortcut slot sets its Shift and None modifier fields before its binding tuple
@@ -323,8 +323,8 @@ namespace Throttling
             var shortcutOne = FSharpOption<Tuple<ModifierKeys, FSharpOption<ModifierKeys>, FSharpOption<ModifierKeys>, Key>>.Some(
                 new Tuple<ModifierKeys, FSharpOption<ModifierKeys>, FSharpOption<ModifierKeys>, Key>(
                     ModifierKeys.Control,
-                    MainApp.alx,
-                    MainApp.aly,
+                    MainApp.ModifierOption2,
+                    MainApp.ModifierOption3,
                     Key.L
                 )
             );
@@ -333,8 +333,8 @@ namespace Throttling
             var shortcutTwo = FSharpOption<Tuple<ModifierKeys, FSharpOption<ModifierKeys>, FSharpOption<ModifierKeys>, Key>>.Some(
                 new Tuple<ModifierKeys, FSharpOption<ModifierKeys>, FSharpOption<ModifierKeys>, Key>(
                     ModifierKeys.Control,
-                    MainApp.alz,
-                    MainApp.ama,
+                    MainApp.ModifierOption4,
+                    MainApp.ModifierOption5,
                     Key.E
                 )
             );
@@ -343,8 +343,8 @@ namespace Throttling
             var shortcutThree = FSharpOption<Tuple<ModifierKeys, FSharpOption<ModifierKeys>, FSharpOption<ModifierKeys>, Key>>.Some(
                 new Tuple<ModifierKeys, FSharpOption<ModifierKeys>, FSharpOption<ModifierKeys>, Key>(
                     ModifierKeys.Control,
-                    MainApp.amb,
-                    MainApp.amc,
+                    MainApp.ModifierOption6,
+                    MainApp.ModifierOption7,
                     Key.R
                 )
             );
@@ -353,8 +353,8 @@ namespace Throttling
             var shortcutFour = FSharpOption<Tuple<ModifierKeys, FSharpOption<ModifierKeys>, FSharpOption<ModifierKeys>, Key>>.Some(
                 new Tuple<ModifierKeys, FSharpOption<ModifierKeys>, FSharpOption<ModifierKeys>, Key>(
                     ModifierKeys.Control,
-                    MainApp.amd,
-                    MainApp.ame,
+                    MainApp.ModifierOption8,
+                    MainApp.ModifierOption9,
                     Key.A
                 )
             );
@@ -363,8 +363,8 @@ namespace Throttling
             var shortcutFive = FSharpOption<Tuple<ModifierKeys, FSharpOption<ModifierKeys>, FSharpOption<ModifierKeys>, Key>>.Some(
                 new Tuple<ModifierKeys, FSharpOption<ModifierKeys>, FSharpOption<ModifierKeys>, Key>(
                     ModifierKeys.Control,
-                    MainApp.amf,
-                    MainApp.amg,
+                    MainApp.ModifierOption10,
+                    MainApp.ModifierOption11,
                     Key.T
                 )
             );
@@ -373,8 +373,8 @@ namespace Throttling
             var shortcutSix = FSharpOption<Tuple<ModifierKeys, FSharpOption<ModifierKeys>, FSharpOption<ModifierKeys>, Key>>.Some(
                 new Tuple<ModifierKeys, FSharpOption<ModifierKeys>, FSharpOption<ModifierKeys>, Key>(
                     ModifierKeys.Control,
-                    MainApp.amh,
-                    MainApp.ami,
+                    MainApp.ModifierOption12,
+                    MainApp.ModifierOption13,
                     Key.W
                 )
             );
@@ -383,8 +383,8 @@ namespace Throttling
             var shortcutSeven = FSharpOption<Tuple<ModifierKeys, FSharpOption<ModifierKeys>, FSharpOption<ModifierKeys>, Key>>.Some(
                 new Tuple<ModifierKeys, FSharpOption<ModifierKeys>, FSharpOption<ModifierKeys>, Key>(
                     ModifierKeys.Control,
-                    MainApp.amj,
-                    MainApp.amk,
+                    MainApp.ModifierOption14,
+                    MainApp.ModifierOption15,
                     Key.B
                 )
             );
@@ -417,8 +417,8 @@ namespace Throttling
                 FSharpOption<Tuple<ModifierKeys, FSharpOption<ModifierKeys>, FSharpOption<ModifierKeys>, Key>>.Some(
                     new Tuple<ModifierKeys, FSharpOption<ModifierKeys>, FSharpOption<ModifierKeys>, Key>(
                         ModifierKeys.Control,
-                        MainApp.aml,
-                        MainApp.amm,
+                        MainApp.ModifierOption16,
+                        MainApp.ModifierOption17,
                         Key.D9
                     )
                 ),
