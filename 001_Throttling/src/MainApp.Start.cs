@@ -53,10 +53,10 @@ public static partial class MainApp
             OrDefault(settings.SaveScreenshotFolder, defaults.SaveScreenshotFolder, ""),
             OrDefault(settings.ScreenshotOfRegion, defaults.ScreenshotOfRegion, true));
 
-        // The licence stored in settings.json is not trusted by itself: only a Success from the
-        // licence server makes the status Licenced.
+        // The licence stored in settings.json is kept, but not trusted by itself: only a Success
+        // from the licence server, for its code asked again here, makes the status Licenced.
         var licencingStatus = new BehaviorSubject<LicencingStatus>(LicencingStatus.NotLicenced);
-        var currentLicence = new FSharpRef<FSharpOption<LicenceSettings>>(null);
+        var currentLicence = new FSharpRef<FSharpOption<LicenceSettings>>(settings.Licence);
         ObservableModule.subscribe(new BoolSubjectForwarder(viewModel.isPro), ObservableModule.map(new LicencedFilter(), licencingStatus));
         var activate = new ActivationCodeHandler(viewModel, systemLang, settingsVewModel, licencingStatus, currentLicence);
         var upgradeViewModel = new UpgradeViewModel(activate);

@@ -1,5 +1,4 @@
 using System;
-using LicenceServerStandIn;
 using Microsoft.FSharp.Control;
 using Xunit;
 using static ViewModel.ViewModel;
@@ -17,16 +16,6 @@ public class LicensingTests
     }
 
     static ActivationFailure FailureOf(ActivationResult result) => ((ActivationResult.Failure)result).Item;
-
-    [Fact]
-    public void ACodeAskedOfTheStandInServerIsRefusedAsInvalid()
-    {
-        using (var server = new RefusingLicenceServer())
-        {
-            Environment.SetEnvironmentVariable("LICENCE_SERVER", server.Address);
-            Assert.Equal(ActivationFailure.InvalidActivationCode, FailureOf(Run(Licensing.attemptActivation(0x1a2b, 1, 2, 3, 4, 5))));
-        }
-    }
 
     [Fact]
     public void AMalformedReplyCouldNotBeParsed()

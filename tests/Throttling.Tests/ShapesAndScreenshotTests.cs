@@ -66,9 +66,6 @@ public class ShapesAndScreenshotTests
         File.Delete(path);
     }
 
-// GetScreenshotFileName lives in EpicPen/MainApp.cs, which joins the build with the rest of
-// MainApp: drop this #if/#endif pair then.
-#if SCREENSHOT_FILE_NAME
     [Fact]
     public void ATakenScreenshotNameGetsANumber()
     {
@@ -91,5 +88,4 @@ public class ShapesAndScreenshotTests
             Directory.Delete(folder, true);
         }
     }
-#endif
 }
