@@ -105,7 +105,7 @@ public static partial class MainApp
             new LoadedEventSubscriber(parentWindow), new LoadedEventUnsubscriber(parentWindow), new RoutedEventHandlerFactory3()),
             new ScreensLoader(refreshScreens, strokeHistory, strokeHistoryPlusHead));
         // A display change rebuilds the overlays (DisplayChangeMonitor throttles the system event).
-        ObservableModule.subscribe(new ScreensRebuilder(refreshScreens), Throttling.DisplayChangeMonitor.SharedSignal);
+        ObservableModule.subscribe(new ScreensRebuilder(refreshScreens), System.Reactive.Linq.Observable.Skip(Throttling.DisplayChangeMonitor.SharedSignal, 1));
 
         FSharpAsync.Start(new DelayedUpdateCheck(viewModel, new FSharpRef<string>(""), new FSharpRef<string>(""),
             new FSharpRef<string>(""), parentWindow).Invoke(null), null);
