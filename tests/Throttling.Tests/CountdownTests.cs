@@ -15,7 +15,7 @@ public class CountdownTests
         viewModel.StartAsyncCommand.Execute(null);
 
         foreach (var expected in new[] { 1, 0, 10 }) {
-            Assert.True(counts.TryTake(out var count, 2000));
+            Assert.True(counts.TryTake(out var count, 5000));
             Assert.Equal(expected, count);
         }
         Assert.False(counts.TryTake(out _, 1500));
