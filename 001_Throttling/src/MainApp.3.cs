@@ -478,7 +478,7 @@ public static partial class MainApp
         saved != null ? saved.Item1 : this.inkStrokes.Value,
         Microsoft.FSharp.Collections.SeqModule.Map(new TextItemConverter(), saved != null ? saved.Item2 : this.initialTextItems),
         FSharp.Control.Reactive.ObservableModule.map(this.getUndoStateFromMap.Invoke(this.CurrentIndex), this.newUndoStateObv),
-        true,
+        this.first,
         MainApp.CreateUndoStateHandler(this.strokeHistory, this.strokeHistoryPlusHead, this.CurrentIndex),
         new SubjectNextForwarder(this.viewModel.PenSizeDown),
         new SubjectNextPublisher(this.viewModel.PenSizeUp),

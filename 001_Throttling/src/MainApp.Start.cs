@@ -105,7 +105,7 @@ public static partial class MainApp
             new LoadedEventSubscriber(parentWindow), new LoadedEventUnsubscriber(parentWindow), new RoutedEventHandlerFactory3()),
             new ScreensLoader(refreshScreens, strokeHistory, strokeHistoryPlusHead));
         // A display change rebuilds the overlays (DisplayChangeMonitor throttles the system event).
-        ObservableModule.subscribe(new ScreensRebuilder(refreshScreens), System.Reactive.Linq.Observable.Skip(Throttling.DisplayChangeMonitor.SharedSignal, 1));
+        ObservableModule.subscribe(new ScreensRebuilder(refreshScreens, strokeHistory, strokeHistoryPlusHead), System.Reactive.Linq.Observable.Skip(Throttling.DisplayChangeMonitor.SharedSignal, 1));
 
         FSharpAsync.Start(new DelayedUpdateCheck(viewModel, new FSharpRef<string>(""), new FSharpRef<string>(""),
             new FSharpRef<string>(""), parentWindow).Invoke(null), null);
@@ -134,10 +134,11 @@ public static partial class MainApp
         strokeHistoryPlusHead.contents = FSharpList<FSharpMap<int, Layer>>.Cons(state, strokeHistoryPlusHead.contents);
     }
 
+    /// <summary>After a clear: the blank overlays are the state undo goes back to, and no further.</summary>
     internal static void ResetStrokeHistory(FSharpRef<FSharpList<FSharpMap<int, Layer>>> strokeHistory, FSharpRef<FSharpList<FSharpMap<int, Layer>>> strokeHistoryPlusHead, Unit unit)
     {
         strokeHistory.contents = FSharpList<FSharpMap<int, Layer>>.Empty;
-        strokeHistoryPlusHead.contents = FSharpList<FSharpMap<int, Layer>>.Empty;
+        strokeHistoryPlusHead.contents = FSharpList<FSharpMap<int, Layer>>.Cons(MapModule.Empty<int, Layer>(), FSharpList<FSharpMap<int, Layer>>.Empty);
     }
 
     /// <summary>Copies a layer, so the state pushed by PushCopyOfLatest shares no array with the one before.</summary>
@@ -182,7 +183,10 @@ public static partial class MainApp
         public override Layer Invoke(int index, FSharpMap<int, Layer> map) => GetLayerAt(index, map);
     }
 
-    /// <summary>UndoClicked: drops the head state and puts the one before back on every overlay.</summary>
+    /// <summary>
+    /// UndoClicked: drops the head state and puts the one before back on every overlay; the last
+    /// state of the history is the base, which undo does not go past.
+    /// </summary>
     [Serializable]
     internal sealed class UndoHandler : FSharpFunc<Unit, Unit>
     {
@@ -199,14 +203,14 @@ public static partial class MainApp
 
         public override Unit Invoke(Unit unitVar)
         {
-            if (strokeHistoryPlusHead.contents.IsEmpty)
+            FSharpList<FSharpMap<int, Layer>> rest = strokeHistory.contents;
+            if (rest.IsEmpty)
             {
                 return null;
             }
-            FSharpList<FSharpMap<int, Layer>> rest = strokeHistory.contents;
             strokeHistoryPlusHead.contents = rest;
-            strokeHistory.contents = rest.IsEmpty ? rest : rest.Tail;
-            newUndoStateObv.OnNext(rest.IsEmpty ? MapModule.Empty<int, Layer>() : rest.Head);
+            strokeHistory.contents = rest.Tail;
+            newUndoStateObv.OnNext(rest.Head);
             return null;
         }
     }
@@ -283,23 +287,37 @@ public static partial class MainApp
         public override Unit Invoke(RoutedEventArgs args)
         {
             refreshScreens.Invoke(true);
-            // The content the overlays start with is the state that undo goes back to last.
-            PushCopyOfLatest(strokeHistory, strokeHistoryPlusHead, null);
+            // The content the overlays start with (each seeded its layer) is the base state.
+            strokeHistoryPlusHead.contents = FSharpList<FSharpMap<int, Layer>>.Cons(strokeHistoryPlusHead.contents.Head, FSharpList<FSharpMap<int, Layer>>.Empty);
+            strokeHistory.contents = FSharpList<FSharpMap<int, Layer>>.Empty;
             return null;
         }
     }
 
+    /// <summary>
+    /// A display change: the overlays are built anew, blank; a copy of the latest state is pushed,
+    /// so undo puts their content back.
+    /// </summary>
     [Serializable]
     internal sealed class ScreensRebuilder : FSharpFunc<Unit, Unit>
     {
         public FSharpFunc<bool, Unit> refreshScreens;
+        public FSharpRef<FSharpList<FSharpMap<int, Layer>>> strokeHistory;
+        public FSharpRef<FSharpList<FSharpMap<int, Layer>>> strokeHistoryPlusHead;
 
-        internal ScreensRebuilder(FSharpFunc<bool, Unit> refreshScreens)
+        internal ScreensRebuilder(FSharpFunc<bool, Unit> refreshScreens, FSharpRef<FSharpList<FSharpMap<int, Layer>>> strokeHistory, FSharpRef<FSharpList<FSharpMap<int, Layer>>> strokeHistoryPlusHead)
         {
             this.refreshScreens = refreshScreens;
+            this.strokeHistory = strokeHistory;
+            this.strokeHistoryPlusHead = strokeHistoryPlusHead;
         }
 
-        public override Unit Invoke(Unit unitVar) => refreshScreens.Invoke(false);
+        public override Unit Invoke(Unit unitVar)
+        {
+            refreshScreens.Invoke(false);
+            PushCopyOfLatest(strokeHistory, strokeHistoryPlusHead, null);
+            return null;
+        }
     }
 
     /// <summary>
