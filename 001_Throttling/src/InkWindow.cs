@@ -351,7 +351,9 @@ public static partial class InkWindow
                                                                     handler => window.inkCanvas.MouseMove -= handler)
                                                .Select(pattern => pattern.EventArgs)
                                                .Where(mouseArgs => mouseArgs.StylusDevice == null)
-                                               .Select(t => MouseUtils.getMouseLocation(window));
+                                               // In the ink canvas's coordinates, which the text surface shares (same
+                                               // transform and origin): its commit canvas is hit-tested at this point.
+                                               .Select(t => MouseUtils.getMouseLocation(window.inkCanvas));
 
         var tuple = TextSurface.createTextSurface(initialText,
                                                    viewModel.BrushMode,

@@ -94,6 +94,10 @@ public static partial class MainApp
         CommonExtensions.AddToObservable(RuntimeHelpers.CreateEvent<UnhandledExceptionEventHandler, UnhandledExceptionEventArgs>(
             new AddUnhandledExceptionHandler(AppDomain.CurrentDomain), new RemoveUnhandledExceptionHandler(AppDomain.CurrentDomain),
             new UnhandledExceptionHandlerFactory()), new UnhandledExceptionLogger());
+        // On Loaded, in this order: the overlays, then the tools window above them, then the hotkeys.
+        CommonExtensions.AddToObservable(RuntimeHelpers.CreateEvent<RoutedEventHandler, RoutedEventArgs>(
+            new LoadedEventSubscriber(parentWindow), new LoadedEventUnsubscriber(parentWindow), new RoutedEventHandlerFactory3()),
+            new ScreensLoader(refreshScreens, strokeHistory, strokeHistoryPlusHead));
         CommonExtensions.AddToObservable(RuntimeHelpers.CreateEvent<RoutedEventHandler, RoutedEventArgs>(
             new LoadedEventSubscriber(parentWindow), new LoadedEventUnsubscriber(parentWindow), new RoutedEventHandlerFactory3()),
             new AboutClickHandler(subscribeOnThread, viewModel, systemLang, settingsVewModel, upgradeViewModel, parentWindow,
@@ -101,9 +105,6 @@ public static partial class MainApp
         CommonExtensions.AddToObservable(RuntimeHelpers.CreateEvent<RoutedEventHandler, RoutedEventArgs>(
             new AddLoadedHandler(parentWindow), new RemoveLoadedHandler(parentWindow), new RoutedEventHandlerFactory()),
             new HotkeyBindingHandler(viewModel, settingsVewModel, toggleLastColor, parentWindow));
-        CommonExtensions.AddToObservable(RuntimeHelpers.CreateEvent<RoutedEventHandler, RoutedEventArgs>(
-            new LoadedEventSubscriber(parentWindow), new LoadedEventUnsubscriber(parentWindow), new RoutedEventHandlerFactory3()),
-            new ScreensLoader(refreshScreens, strokeHistory, strokeHistoryPlusHead));
         // A display change rebuilds the overlays (DisplayChangeMonitor throttles the system event).
         ObservableModule.subscribe(new ScreensRebuilder(refreshScreens, strokeHistory, strokeHistoryPlusHead), System.Reactive.Linq.Observable.Skip(Throttling.DisplayChangeMonitor.SharedSignal, 1));
 

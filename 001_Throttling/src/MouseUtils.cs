@@ -125,7 +125,7 @@ public static class MouseUtils
   }
 
   /// <summary>
-  /// The mouse position now, relative to the given element (the overlay window for the eraser).
+  /// The mouse position now, relative to the given element (the ink canvas for the eraser).
   /// </summary>
   public static Point getMouseLocation(IInputElement relativeTo)
   {

@@ -209,6 +209,16 @@ public static class ToolsUI
         window.Get<Button>("undoButton").Click += (s, e) => viewModel.UndoClicked.OnNext(null);
         window.Get<Button>("clearButton").Click += (s, e) => viewModel.ClearClicked.OnNext(null);
         window.Get<Button>("quitButton").Click += (s, e) => viewModel.QuitClicked.OnNext(null);
+        // Closing the window quits as the quit button does (saving the settings), unless the quit
+        // already runs: its shutdown closes the window too.
+        var quitting = false;
+        viewModel.QuitClicked.Subscribe(_ => quitting = true);
+        window.Closing += (s, e) => {
+            if (!quitting) {
+                e.Cancel = true;
+                viewModel.QuitClicked.OnNext(null);
+            }
+        };
         var whiteboardButton = window.Get<ToggleButton>("whiteboardButton");
         var blackboardButton = window.Get<ToggleButton>("blackboardButton");
         // A board button turns its board on, or off when it is already on.
@@ -233,6 +243,12 @@ public static class ToolsUI
                 button.Visibility = state.Item2 ? Visibility.Collapsed : Visibility.Visible;
             }
         });
+
+        // A click on an overlay activates it and raises it over the toolbar: the toolbar goes back on
+        // top, without taking the focus, when it loses the focus and after each pen stroke.
+        Action raise = () => { window.Topmost = false; window.Topmost = true; };
+        window.Deactivated += (s, e) => window.Dispatcher.BeginInvoke(raise);
+        show(window, viewModel.PenStrokeCompleted, _ => raise());
 
         // While the user draws on an overlay the toolbar fades and lets the pointer through.
         show(window, viewModel.InkWindowPressed, pressed => {
