@@ -63,14 +63,15 @@ public static class ToolsUI
 
     /// <summary>
     /// The chord of a key pressed with the modifiers held: the first modifier (Control, Alt, Shift,
-    /// Windows in that order; None when none is held), the second if any, then the others.
+    /// Windows in that order), the second if any, then the others; null (no chord) when none is held.
     /// </summary>
     internal static Hotkey chordOf(ModifierKeys held, Key key)
     {
         var mods = new[] { ModifierKeys.Control, ModifierKeys.Alt, ModifierKeys.Shift, ModifierKeys.Windows }
             .Where(m => (held & m) != 0).ToArray();
+        if (mods.Length == 0) return null;
         return new Hotkey(
-            mods.Length > 0 ? mods[0] : ModifierKeys.None,
+            mods[0],
             mods.Length > 1 ? FSharpOption<ModifierKeys>.Some(mods[1]) : null,
             mods.Length > 2 ? FSharpOption<ModifierKeys>.Some(mods.Skip(2).Aggregate((a, b) => a | b)) : null,
             key);
@@ -87,7 +88,7 @@ public static class ToolsUI
     /// <summary>
     /// A read-only box showing the chord; while it has the keyboard focus the global hotkeys are
     /// suspended (so the chord reaches the box), and the first non-modifier key pressed, with the
-    /// modifiers held, becomes the chord.
+    /// modifiers held, becomes the chord; a key pressed with no modifier is left alone (Tab moves on).
     /// </summary>
     static void addHotkeyEditor(Window window, Grid grid, string label, BehaviorSubject<Hotkey> hotkey,
                                 BehaviorSubject<bool> suspended)
@@ -105,14 +106,16 @@ public static class ToolsUI
         box.GotKeyboardFocus += (s, e) => suspended.OnNext(true);
         box.LostKeyboardFocus += (s, e) => suspended.OnNext(false);
         box.PreviewKeyDown += (s, e) => {
-            e.Handled = true;
             var key = e.Key == Key.System ? e.SystemKey : e.Key;
+            var chord = chordOf(Keyboard.Modifiers, key);
+            if (chord == null) return;
+            e.Handled = true;
             switch (key) {
                 case Key.LeftCtrl: case Key.RightCtrl: case Key.LeftAlt: case Key.RightAlt:
                 case Key.LeftShift: case Key.RightShift: case Key.LWin: case Key.RWin:
                     return;
             }
-            hotkey.OnNext(chordOf(Keyboard.Modifiers, key));
+            hotkey.OnNext(chord);
             // Leaving the box ends the capture (and the suspension).
             Keyboard.ClearFocus();
         };

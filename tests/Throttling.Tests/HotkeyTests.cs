@@ -1,4 +1,6 @@
 using System;
+using System.Windows.Input;
+using Microsoft.FSharp.Core;
 using Xunit;
 using static ViewModel.ViewModel;
 
@@ -28,5 +30,14 @@ public class HotkeyTests
         vm.WhiteboardMode.OnNext(WhiteboardMode.White);
         toggle.Invoke(null);
         Assert.Equal(WhiteboardMode.Off, vm.WhiteboardMode.Value);
+    }
+
+    [Fact]
+    public void AKeyPressedWithNoModifierIsNoChord()
+    {
+        // The chord box leaves such a key alone (Tab moves on); with modifiers the first held leads.
+        Assert.Null(ToolsUI.chordOf(ModifierKeys.None, Key.Tab));
+        Assert.Equal(Tuple.Create(ModifierKeys.Control, FSharpOption<ModifierKeys>.Some(ModifierKeys.Shift), (FSharpOption<ModifierKeys>)null, Key.K),
+                     ToolsUI.chordOf(ModifierKeys.Shift | ModifierKeys.Control, Key.K));
     }
 }

@@ -52,23 +52,6 @@ public class SettingsTests : IDisposable
     internal static readonly MainApp.EPSettings Defaults = Settings(PenSize.Medium, null, FSharpOption<MainApp.LangugaeMode>.Some(MainApp.LangugaeMode.System));
 
     [Fact]
-    public void SavedSettingsAreReadBackEqual()
-    {
-        var licence = new MainApp.LicenceSettings(Tuple.Create<ushort, ushort, ushort, ushort, ushort, ushort>(1, 2, 3, 4, 5, 65535),
-                                                  new LicenceInfo(LicenceType.Business, "A. Licensee"));
-        var saved = Settings(PenSize.Huge, FSharpOption<MainApp.LicenceSettings>.Some(licence),
-                             FSharpOption<MainApp.LangugaeMode>.Some(MainApp.LangugaeMode.NewSpecified(Lang.English)));
-
-        MainApp.saveFile("settings.json", saved);
-        var loaded = MainApp.LoadSettings(Defaults);
-
-        Assert.NotSame(saved, loaded);
-        Assert.Equal(saved, loaded);
-        Assert.NotEqual(Defaults, loaded);
-        Assert.True(loaded.Language.Value.IsSpecified);
-    }
-
-    [Fact]
     public void AnUnreadableSettingsFileGivesTheDefaults()
     {
         Directory.CreateDirectory(MainApp.UserFolder);

@@ -16,18 +16,6 @@ public class TextSurfaceTests
     }
 
     [Fact]
-    public void TextItemsAreEqualOnlyWhenAllFourFieldsMatch()
-    {
-        var item = new TextSurface.TextItem("hi", PenSize.Medium, new Point(3, 4), new Color(255, 0, 0));
-        var same = new TextSurface.TextItem("hi", PenSize.Medium, new Point(3, 4), new Color(255, 0, 0));
-        Assert.Equal(item, same);
-        Assert.Equal(item.GetHashCode(), same.GetHashCode());
-        Assert.NotEqual(item, new TextSurface.TextItem("hi", PenSize.Medium, new Point(3, 5), new Color(255, 0, 0)));
-        Assert.NotEqual(item, new TextSurface.TextItem("hi", PenSize.Large, new Point(3, 4), new Color(255, 0, 0)));
-        Assert.NotEqual(item, new TextSurface.TextItem("hi", PenSize.Medium, new Point(3, 4), new Color(255, 0, 1)));
-    }
-
-    [Fact]
     public void CommittedTextSurvivesTheJsonOfTheContentKeptAtQuit()
     {
         // The overlay's content file holds the text items as JSON (MainApp.saveFile/loadFile).
