@@ -332,12 +332,14 @@ public static partial class InkWindow
         window.inkCanvas.LayoutTransform = canvasTransform;
         window.captureButtonsGrid.LayoutTransform = canvasTransform;
 
+        // A closed overlay (a display change builds new ones) no longer follows the undo states.
+        var windowClosed = Observable.FromEventPattern(handler => window.Closed += handler, handler => window.Closed -= handler);
         // On Loaded the canvas gets its strokes, cursor, undo recording, touch and stylus strokes,
         // pen size, colour, brush mode, ink visibility and background, and the window its place
         // on the screen, its DPI hook and UI scale.
         window.Loaded += (source, routedEventArgs) =>
         {
-            new InitializeInkCanvasHandler(screenInfo, viewModel, initialInkStrokes, newUndoState, addNewUndoState,
+            new InitializeInkCanvasHandler(screenInfo, viewModel, initialInkStrokes, newUndoState.TakeUntil(windowClosed), addNewUndoState,
                                            new SubscribeFactory(), uiScale, window, undoInProgress, addNewText,
                                            canvasTransform).Invoke(routedEventArgs);
             window.rootGrid.Opacity = 1;
@@ -366,6 +368,9 @@ public static partial class InkWindow
         var textSurface = tuple.Item1;
         var getText = tuple.Item3;
         var clearText = tuple.Item2;
+        // A closed overlay gives its text elements up: the undo states hold them for the overlay
+        // built in its place.
+        window.Closed += (sender, eArgs) => clearText.Invoke(null);
 
         textSurface.LayoutTransform = canvasTransform;
         window.rootGrid.Children.Add(textSurface);

@@ -462,7 +462,8 @@ public static partial class MainApp
 
     /// <summary>
     /// Builds the overlay for one screen on the parent window's dispatcher, with the content kept
-    /// from the last run on the first build, and hands its tuple back through tempInkWindowInfo.
+    /// from the last run on the first build and the latest state's content on a later build, and
+    /// hands its tuple back through tempInkWindowInfo.
     /// </summary>
     internal void Invoke()
     {
@@ -471,12 +472,15 @@ public static partial class MainApp
         : InkWindow.ScreenInfo.NewSecondary(this.CurrentIndex, this.screenInfo);
       Tuple<Stroke[], IEnumerable<TextItem>> saved = this.first && this.settingsVewModel.RememberContentWhenClosed.Value
         ? MainApp.LoadScreenContent(this.CurrentIndex) : null;
+      // An overlay built anew after a display change starts with its screen's layer of the latest state.
+      Tuple<Stroke[], UIElement[]> kept = this.first || this.strokeHistoryPlusHead.contents.IsEmpty
+        ? null : MainApp.GetLayerAt(this.CurrentIndex, this.strokeHistoryPlusHead.contents.Head);
       var inkWindow = InkWindow.loadInkWindow<bool>(
         Observable.Return(screen),
         this.viewModel,
         this.settingsVewModel.ScreenshotOfRegion,
-        saved != null ? saved.Item1 : this.inkStrokes.Value,
-        Microsoft.FSharp.Collections.SeqModule.Map(new TextItemConverter(), saved != null ? saved.Item2 : this.initialTextItems),
+        saved != null ? saved.Item1 : kept != null ? kept.Item1 : this.inkStrokes.Value,
+        kept != null ? kept.Item2 : Microsoft.FSharp.Collections.SeqModule.Map(new TextItemConverter(), saved != null ? saved.Item2 : this.initialTextItems),
         FSharp.Control.Reactive.ObservableModule.map(this.getUndoStateFromMap.Invoke(this.CurrentIndex), this.newUndoStateObv),
         this.first,
         MainApp.CreateUndoStateHandler(this.strokeHistory, this.strokeHistoryPlusHead, this.CurrentIndex),

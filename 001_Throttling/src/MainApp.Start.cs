@@ -296,8 +296,9 @@ public static partial class MainApp
     }
 
     /// <summary>
-    /// A display change: the overlays are built anew, blank; a copy of the latest state is pushed,
-    /// so undo puts their content back.
+    /// A display change: the overlays are built anew, each with its screen's content in the latest
+    /// state; the states they record as they are built hold that same content and are dropped, so
+    /// undo goes back to the state before it.
     /// </summary>
     [Serializable]
     internal sealed class ScreensRebuilder : FSharpFunc<Unit, Unit>
@@ -315,8 +316,11 @@ public static partial class MainApp
 
         public override Unit Invoke(Unit unitVar)
         {
+            FSharpList<FSharpMap<int, Layer>> history = strokeHistory.contents;
+            FSharpList<FSharpMap<int, Layer>> historyPlusHead = strokeHistoryPlusHead.contents;
             refreshScreens.Invoke(false);
-            PushCopyOfLatest(strokeHistory, strokeHistoryPlusHead, null);
+            strokeHistory.contents = history;
+            strokeHistoryPlusHead.contents = historyPlusHead;
             return null;
         }
     }
