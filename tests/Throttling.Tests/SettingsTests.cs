@@ -35,21 +35,21 @@ public class SettingsTests : IDisposable
 
     static Tp Chord(Key key, FSharpOption<ModifierKeys> extra) => Tuple.Create(ModifierKeys.Control, extra, (FSharpOption<ModifierKeys>)null, key);
 
-    internal static MainApp.EPSettings Settings(PenSize size, FSharpOption<MainApp.LicenceSettings> licence, FSharpOption<MainApp.LangugaeMode> lang)
+    internal static readonly MainApp.EPSettings Defaults = DefaultSettings();
+
+    static MainApp.EPSettings DefaultSettings()
     {
         var shift = FSharpOption<ModifierKeys>.Some(ModifierKeys.Shift);
         var some = FSharpOption<Tp>.Some(Chord(Key.L, shift));
-        return new MainApp.EPSettings(size, true, FSharpOption<bool>.Some(false), false, true, FSharpOption<Color>.Some(new Color(1, 2, 3)),
+        return new MainApp.EPSettings(PenSize.Medium, true, FSharpOption<bool>.Some(false), false, true, FSharpOption<Color>.Some(new Color(1, 2, 3)),
             Chord(Key.D1, shift), Chord(Key.D2, null), Chord(Key.D3, shift), Chord(Key.D4, shift), Chord(Key.D5, shift),
             Chord(Key.D6, shift), Chord(Key.D7, shift), Chord(Key.D8, shift), Chord(Key.OemOpenBrackets, shift),
             Chord(Key.OemCloseBrackets, shift), some, some, null, some, some, some, some, some,
-            FSharpOption<Tuple<int, int>>.Some(Tuple.Create(1920, 1080)), null, licence,
+            FSharpOption<Tuple<int, int>>.Some(Tuple.Create(1920, 1080)), null, null,
             FSharpOption<SaveScreenShotMode>.Some(SaveScreenShotMode.PresetFolder), FSharpOption<string>.Some("/tmp"),
             FSharpOption<bool>.Some(true), null, FSharpOption<bool>.Some(false), FSharpOption<bool>.Some(true),
-            FSharpOption<bool>.Some(false), lang);
+            FSharpOption<bool>.Some(false), FSharpOption<MainApp.LangugaeMode>.Some(MainApp.LangugaeMode.System));
     }
-
-    internal static readonly MainApp.EPSettings Defaults = Settings(PenSize.Medium, null, FSharpOption<MainApp.LangugaeMode>.Some(MainApp.LangugaeMode.System));
 
     [Fact]
     public void AnUnreadableSettingsFileGivesTheDefaults()
