@@ -108,7 +108,8 @@ namespace FSharp.ViewModule
 
     /// <summary>
     /// Starts the workflow on the calling thread, giving it the caller's synchronization context (the
-    /// UI's when a button runs it); the view model's OperationExecuting is true until it ends.
+    /// UI's when a button runs it); the view model's OperationExecuting is true until it ends, and the
+    /// command can't run again meanwhile.
     /// </summary>
     internal sealed class AsyncCommand : IAsyncNotifyCommand
     {
@@ -127,30 +128,37 @@ namespace FSharp.ViewModule
             this.onCancel = onCancel;
         }
 
-        public event EventHandler CanExecuteChanged { add { } remove { } }
+        public event EventHandler CanExecuteChanged;
 
-        public bool CanExecute(object parameter) => true;
+        public bool CanExecute(object parameter) => !owner.OperationExecuting;
+
+        // The change is told on the caller's context, where a button asks CanExecute again.
+        private void SetExecuting(bool executing, SynchronizationContext context)
+        {
+            owner.OperationExecuting = executing;
+            context.Post(_ => CanExecuteChanged?.Invoke(this, EventArgs.Empty), null);
+        }
 
         public void Execute(object parameter)
         {
             var context = SynchronizationContext.Current ?? new SynchronizationContext();
-            owner.OperationExecuting = true;
+            SetExecuting(true, context);
             FSharpAsync.StartWithContinuations(
                 asyncWorkflow.Invoke(context),
                 FSharpFunc<Unit, Unit>.FromConverter(_ =>
                 {
-                    owner.OperationExecuting = false;
+                    SetExecuting(false, context);
                     return null;
                 }),
                 FSharpFunc<Exception, Unit>.FromConverter(e =>
                 {
-                    owner.OperationExecuting = false;
+                    SetExecuting(false, context);
                     ExceptionDispatchInfo.Capture(e).Throw();
                     return null;
                 }),
                 FSharpFunc<OperationCanceledException, Unit>.FromConverter(e =>
                 {
-                    owner.OperationExecuting = false;
+                    SetExecuting(false, context);
                     if (onCancel != null) onCancel.Value.Invoke(e);
                     return null;
                 }),

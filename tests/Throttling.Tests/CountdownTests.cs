@@ -12,12 +12,16 @@ public class CountdownTests
         var counts = new BlockingCollection<int>();
         viewModel.PropertyChanged += (_, e) => { if (e.PropertyName == "Count") counts.Add(viewModel.Count); };
 
-        viewModel.StartAsyncCommand.Execute(null);
+        var start = viewModel.StartAsyncCommand;
+        start.Execute(null);
+        // Start can't be pressed again while the countdown runs, and can once it is over.
+        Assert.False(start.CanExecute(null));
 
         foreach (var expected in new[] { 1, 0, 10 }) {
             Assert.True(counts.TryTake(out var count, 5000));
             Assert.Equal(expected, count);
         }
         Assert.False(counts.TryTake(out _, 1500));
+        Assert.True(start.CanExecute(null));
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Threading.Tasks;
 using System.Timers;
 using System.Windows;
 using FSharp.ViewModule;
@@ -55,6 +56,8 @@ namespace ViewModels
         {
             var timer = new Timer(step);
             int countTo = count.Value;
+            // The run ends when the countdown does, so the command stays busy until then.
+            var finished = new TaskCompletionSource<Unit>();
             IEvent<ElapsedEventHandler, ElapsedEventArgs> timerElapsed =
                 RuntimeHelpers.CreateEvent<ElapsedEventHandler, ElapsedEventArgs>(
                     FSharpFunc<ElapsedEventHandler, Unit>.FromConverter(handler =>
@@ -70,7 +73,8 @@ namespace ViewModels
                     FSharpFunc<FSharpFunc<object, FSharpFunc<ElapsedEventArgs, Unit>>, ElapsedEventHandler>.FromConverter(
                         callback => new ElapsedEventHandler((sender, e) => callback.Invoke(sender).Invoke(e))));
 
-            IDisposable subscribe = ObservableModule.Subscribe<int>(
+            IDisposable subscribe = null;
+            subscribe = ObservableModule.Subscribe<int>(
                 FSharpFunc<int, Unit>.FromConverter(x =>
                 {
                     if (x >= 0)
@@ -81,6 +85,9 @@ namespace ViewModels
                     {
                         count.Value = startInt;
                         timer.Stop();
+                        subscribe.Dispose();
+                        timer.Dispose();
+                        finished.TrySetResult(null);
                     }
 
                     RaisePropertyChanged(FSharpExpr.PropertyGet(
@@ -99,7 +106,7 @@ namespace ViewModels
             return builder.Delay(FSharpFunc<Unit, FSharpAsync<Unit>>.FromConverter(_ =>
             {
                 timer.Start();
-                return builder.Zero();
+                return FSharpAsync.AwaitTask(finished.Task);
             }));
         }
     }
