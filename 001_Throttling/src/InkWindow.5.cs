@@ -414,8 +414,10 @@ public static partial class InkWindow {
 
         internal IntPtr Invoke(IntPtr hwnd, int msg, IntPtr wParam, IntPtr lParam, ref bool handled) {
             // Answering WM_MOUSEACTIVATE with MA_NOACTIVATE asks Windows not to activate the
-            // overlay when it is clicked, so focus stays with the application underneath.
+            // overlay when it is clicked, so focus stays with the application underneath. The
+            // answer counts only when the message is marked handled.
             if (msg == WM_MOUSEACTIVATE) {
+                handled = true;
                 return new IntPtr(MA_NOACTIVATE);
             }
             if (msg == WM_DPICHANGED) {

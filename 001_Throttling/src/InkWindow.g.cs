@@ -99,6 +99,8 @@ public static partial class InkWindow
 				hdc = graphics.GetHdc();
 				logPixelsX = InkWindow.GetDeviceCaps(hdc, 88);
 				logPixelsY = InkWindow.GetDeviceCaps(hdc, 90);
+				graphics.ReleaseHdc(hdc);
+				graphics.Dispose();
 				dpiX = (uint) logPixelsX;
 				dpiY = (uint) logPixelsY;
 			}

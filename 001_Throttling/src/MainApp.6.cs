@@ -287,8 +287,10 @@ public static partial class MainApp
             var client = new WebClient();
             // Sends the running assembly version with the request so the feed server receives it.
             client.Headers.Add("x-epicpen-version", Core.AssemblyVersion);
-            FSharpAsync<string> download =
-                FSharpAsync.AwaitTask(client.DownloadStringTaskAsync("https://updates.product-site.example/updates.xml"));
+            var downloadTask = client.DownloadStringTaskAsync("https://updates.product-site.example/updates.xml");
+            // The client is released once the download completes or fails.
+            downloadTask.ContinueWith(done => client.Dispose());
+            FSharpAsync<string> download = FSharpAsync.AwaitTask(downloadTask);
             FSharpFunc<string, FSharpAsync<Unit>> parseFeed =
                 new UpdateFeedParser(viewModel, mainWebsite, latestVersion, latestVersionDownload, parentWindow);
             // Binds the downloaded string into UpdateFeedParser. The parser runs only after the

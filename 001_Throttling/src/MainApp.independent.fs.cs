@@ -416,10 +416,12 @@ public static partial class MainApp
 
         internal IntPtr Invoke(IntPtr a, int msg, IntPtr wParam, IntPtr d, ref bool handled)
         {
-            // Message 33 always gets 3 back without setting handled. Message 736 is marked handled
-            // so no default processing runs for it. Everything else returns zero unhandled.
+            // Message 33 is marked handled and gets 3 back, so a click does not activate the
+            // window. Message 736 is marked handled so no default processing runs for it.
+            // Everything else returns zero unhandled.
             if ((msg == 33))
             {
+                handled = true;
                 return new IntPtr(3);
             }
             else

@@ -108,10 +108,11 @@ public static class MouseUtils
     // so hovering produces nothing.
     IObservable<Point> mouseDragged = FSharpObservable.Choose<MouseEventArgs, Point>(new MouseUtils.MouseMovePressedPosition(canvas), FSharpRuntimeHelpers.CreateEvent<MouseEventHandler, MouseEventArgs>(new MouseUtils.AddMouseMove(canvas), new MouseUtils.RemoveMouseMove(canvas), new MouseUtils.MouseMoveHandler()));
     MouseUtils.SnapDrag snap = new MouseUtils.SnapDrag();
-    // combineLatest pairs each move with the most recent start, so no Dragging event can appear
-    // before the first start. After that, every move is measured from the latest start. ToDragging
-    // swaps the pair into (start, point).
-    IObservable<Tuple<Point, Point, MouseUtils.DragState>> dragging = ObservableModule.map<Tuple<Point, Point>, Tuple<Point, Point, MouseUtils.DragState>>(new MouseUtils.ToDragging(), ObservableModule.combineLatest<Point, Point>(mouseDragged, starts));
+    // WithLatestFrom pairs each move with the most recent start, so no Dragging event can appear
+    // before the first start, and a new start alone gives none (it would pair with the previous
+    // stroke's last move). Every move is measured from the latest start. ToDragging swaps the pair
+    // into (start, point).
+    IObservable<Tuple<Point, Point, MouseUtils.DragState>> dragging = ObservableModule.map<Tuple<Point, Point>, Tuple<Point, Point, MouseUtils.DragState>>(new MouseUtils.ToDragging(), Rx.WithLatestFrom<Point, Point, Tuple<Point, Point>>(mouseDragged, starts, Tuple.Create));
     IObservable<Tuple<Point, Point, MouseUtils.DragState>> started = ObservableModule.map<Point, Tuple<Point, Point, MouseUtils.DragState>>(new MouseUtils.ToStart(), starts);
     // combineLatest(starts, ends) also fires when a new start arrives, which would replay the
     // previous end point as a fresh End. Filtering on the end point suppresses that replay. The

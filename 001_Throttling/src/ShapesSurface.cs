@@ -286,15 +286,19 @@ public static partial class ShapesSurface
             default:
                 // Reached when the brush mode is anything but tags 5 to 8. CanvasHitTestUpdater
                 // turns hit testing off for those other modes, so a drag should not normally
-                // finish here in them. A mode change in the middle of a drag could still get here,
-                // though.
-                throw new MatchFailureException(@"C:\Users\devuser\Dropbox\Projects\Epic Pen Projects\EpicPen\Epic Pen\Epic Pen\ShapesSurface.fs", 178, 22);
+                // finish here in them. A mode change in the middle of a drag still gets here: the
+                // drag ends with no shape, and its preview is hidden below.
+                shape = null;
+                break;
         }
 
         // The shape is handed on before the previews are hidden. The consumer receives a WPF
         // colour built from the view-model RGB, with alpha always 255, and the thickness as a
         // double.
-        newLine.Invoke(new Tuple<DrawnShape, Color, double>(shape, System.Windows.Media.Color.FromRgb(color.Value.Red, color.Value.Green, color.Value.Blue), Core.penSizeToFloat(penSize.Value)));
+        if (shape != null)
+        {
+            newLine.Invoke(new Tuple<DrawnShape, Color, double>(shape, System.Windows.Media.Color.FromRgb(color.Value.Red, color.Value.Green, color.Value.Blue), Core.penSizeToFloat(penSize.Value)));
+        }
         // All five preview elements are hidden regardless of mode. This is because the arrow mode
         // also uses the plain line, and the elements are shared between modes.
         line.Visibility = System.Windows.Visibility.Hidden;

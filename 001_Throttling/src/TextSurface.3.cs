@@ -619,6 +619,7 @@ public static partial class TextSurface {
     public BehaviorSubject<ViewModel.ViewModel.Color> penColor;
     public TextBox textBox;
     public TextBlock textBlock;
+    public IDisposable runsColouring;
 
     [DebuggerNonUserCode]
     internal FocusColorUpdater(BehaviorSubject<ViewModel.ViewModel.Color> penColor, TextBox textBox, TextBlock textBlock) {
@@ -640,9 +641,10 @@ public static partial class TextSurface {
       // selection reaches the end, the length is 0 and the run is empty.
       runArr1[2] = new Run(this.textBox.Text.Substring(selectionStart + this.textBox.SelectionLength, this.textBox.Text.Length - (selectionStart + this.textBox.SelectionLength)));
       // A BehaviorSubject pushes its current value to a new subscriber straight away. The three
-      // runs are therefore coloured before they are added to the block. Each call to this handler
-      // adds another subscription.
-      IDisposable disposable = ObservableModule.subscribe<ViewModel.ViewModel.Color>((FSharpFunc<ViewModel.ViewModel.Color, Unit>)new ColorRunUpdater(runArr[0], runArr[1], runArr[2]), (IObservable<ViewModel.ViewModel.Color>)this.penColor);
+      // runs are therefore coloured before they are added to the block. The runs this call
+      // replaces are no longer coloured.
+      this.runsColouring?.Dispose();
+      this.runsColouring = ObservableModule.subscribe<ViewModel.ViewModel.Color>((FSharpFunc<ViewModel.ViewModel.Color, Unit>)new ColorRunUpdater(runArr[0], runArr[1], runArr[2]), (IObservable<ViewModel.ViewModel.Color>)this.penColor);
       // The block is cleared first so that it holds exactly these three runs afterwards. Otherwise
       // runs from earlier focus events would pile up after them.
       this.textBlock.Inlines.Clear();

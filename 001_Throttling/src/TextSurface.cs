@@ -149,8 +149,8 @@ public static partial class TextSurface
 
     internal static void EraseElementsAt(BehaviorSubject<ViewModel.ViewModel.BrushMode> brushMode, FSharpFunc<UIElement[], Unit> addNewUndoState, Canvas commitCanvas, TextBlock hackTextBlock, Point pos, int count)
     {
-        // Each pass hit-tests the topmost element at pos again. The loop ends only when nothing is
-        // left under the point.
+        // Each pass hit-tests the topmost element at pos again. The loop ends when nothing is left
+        // under the point, or at once in any mode but Eraser, which removes nothing.
         while (true)
         {
             var i = commitCanvas.InputHitTest(pos);
@@ -164,11 +164,15 @@ public static partial class TextSurface
                 {
                     commitCanvas.Children.Remove((UIElement)i);
                 }
+                else
+                {
+                    break;
+                }
                 count = count + 1;
             }
         }
 
-        // An undo step is recorded only if something was hit, counting any count passed in.
+        // An undo step is recorded only if something was erased, counting any count passed in.
         if (count > 0)
         {
             FSharpFunc<UIElement, bool> isHackTextBlock;

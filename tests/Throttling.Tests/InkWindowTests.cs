@@ -50,4 +50,18 @@ public class InkWindowTests
         Assert.Equal(2, heard);
         Assert.Same(InkWindow.amo, Throttling.DisplayChangeMonitor.SharedSignal);
     }
+
+    [Fact]
+    public void AClickActivatesNeitherAnOverlayNorTheHotkeyWindow()
+    {
+        // WM_MOUSEACTIVATE: the MA_NOACTIVATE answer counts only when the hook marks it handled.
+        var overlayHandled = false;
+        var overlayAnswer = new InkWindow.DpiChangeWndProc(null).Invoke(IntPtr.Zero, 0x21, IntPtr.Zero, IntPtr.Zero, ref overlayHandled);
+        var hotkeyWindowHandled = false;
+        var hotkeyWindowAnswer = new MainApp.HotKeyWindowHook().Invoke(IntPtr.Zero, 0x21, IntPtr.Zero, IntPtr.Zero, ref hotkeyWindowHandled);
+        Assert.True(overlayHandled);
+        Assert.Equal(new IntPtr(3), overlayAnswer);
+        Assert.True(hotkeyWindowHandled);
+        Assert.Equal(new IntPtr(3), hotkeyWindowAnswer);
+    }
 }
