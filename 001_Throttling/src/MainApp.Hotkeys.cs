@@ -5,7 +5,7 @@ using Microsoft.FSharp.Core;
 using static ViewModel.ViewModel;
 
 /// <summary>
-/// The hotkey actions that HotkeyBindingHandler (MainApp.2.cs) binds beside the ones in
+/// The hotkey actions that HotkeyBindingHandler (MainApp.HotkeyBinding.cs) binds beside the ones in
 /// MainApp.cs: each does to the view model what its tool button does.
 /// </summary>
 public static partial class MainApp

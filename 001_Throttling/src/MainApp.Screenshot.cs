@@ -7,7 +7,7 @@ using System.Runtime.InteropServices;
 
 /// <summary>
 /// The screenshot pieces that CaptureScreenWorkflow and ScreenShotSaveWorkflow
-/// (MainApp.independent.fs.cs) call: the PNG writer, the clipboard copy and the GDI calls.
+/// (MainApp.Capture.cs) call: the PNG writer, the clipboard copy and the GDI calls.
 /// </summary>
 public static partial class MainApp
 {

@@ -4,7 +4,7 @@ using Microsoft.FSharp.Core;
 
 /// <summary>
 /// The window-style calls of cursor mode (ExtendedStyleInitializer and ClickThroughStyleSetter,
-/// MainApp.3.cs): the user32 window-long functions and the two cells shared by every overlay.
+/// MainApp.OverlayWindows.cs): the user32 window-long functions and the two cells shared by every overlay.
 /// </summary>
 public static partial class MainApp
 {
