@@ -1,5 +1,5 @@
 // Stand-in for the FSharp.ViewModule library (not served by any registry here): a view-model base
-// with value holders and commands, only the members that 002_ViewModels uses.
+// with value holders and commands, only the members that ViewModels uses.
 using System;
 using System.ComponentModel;
 using System.Runtime.ExceptionServices;
