@@ -31,7 +31,7 @@ public static partial class InkWindow
     }
 
     /// <summary>
-    /// Pushes true only for keys accepted by ahy; all other keys leave the subject untouched.
+    /// Pushes true only for keys accepted by isShiftKey; all other keys leave the subject untouched.
     /// </summary>
     internal sealed class KeyPressedSignal : FSharpFunc<KeyEventArgs, Unit>
     {
@@ -44,7 +44,7 @@ public static partial class InkWindow
 
         public override Unit Invoke(KeyEventArgs args)
         {
-            if (InkWindow.ahy(args.Key))
+            if (InkWindow.isShiftKey(args.Key))
             {
                 BoolSubject.OnNext(true);
             }
@@ -118,7 +118,7 @@ public static partial class InkWindow
     }
 
     /// <summary>
-    /// Counterpart of KeyPressedSignal: the same ahy filter, but pushes false, so the subject holds
+    /// Counterpart of KeyPressedSignal: the same isShiftKey filter, but pushes false, so the subject holds
     /// whether a matching key is currently down.
     /// </summary>
     internal sealed class KeyReleasedSignal : FSharpFunc<KeyEventArgs, Unit>
@@ -132,7 +132,7 @@ public static partial class InkWindow
 
         public override Unit Invoke(KeyEventArgs args)
         {
-            if (InkWindow.ahy(args.Key))
+            if (InkWindow.isShiftKey(args.Key))
             {
                 BoolSubject.OnNext(false);
             }
@@ -331,11 +331,11 @@ public static partial class InkWindow
 
         /// <summary>
         /// The event payload is dropped; only the fact that the display changed is passed on to
-        /// amo.
+        /// resolutionChanged.
         /// </summary>
         public override Unit Invoke(object x)
         {
-            InkWindow.amo.OnNext(null);
+            InkWindow.resolutionChanged.OnNext(null);
             return null;
         }
     }
@@ -425,7 +425,7 @@ namespace Throttling
 
             // SharedSignal is the same subject the throttled trigger pushes to, so subscribers to
             // it receive the throttled notices.
-            SharedSignal = InkWindow.amo;
+            SharedSignal = InkWindow.resolutionChanged;
         }
     }
 }

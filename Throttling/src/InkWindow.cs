@@ -191,7 +191,7 @@ public static partial class InkWindow
     /// <summary>
     /// Whether the key is a Shift key, the modifier that snaps the shape tools.
     /// </summary>
-    internal static bool ahy(Key key)
+    internal static bool isShiftKey(Key key)
     {
         return key == Key.LeftShift || key == Key.RightShift;
     }
@@ -399,14 +399,14 @@ public static partial class InkWindow
         var shiftKeyDownObservable = new BehaviorSubject<bool>(false);
         window.PreviewKeyDown += (sender, eArgs) =>
         {
-            if (ahy(eArgs.Key))
+            if (isShiftKey(eArgs.Key))
             {
                 shiftKeyDownObservable.OnNext(true);
             }
         };
         window.PreviewKeyUp += (sender, eArgs) =>
         {
-            if (ahy(eArgs.Key))
+            if (isShiftKey(eArgs.Key))
             {
                 shiftKeyDownObservable.OnNext(false);
             }
@@ -480,9 +480,7 @@ public static partial class InkWindow
     /// Throttling.DisplayChangeMonitor (its UnitSubject, also its SharedSignal). It holds unit from
     /// the start, so a subscriber hears it at once, and again after each display change.
     /// </summary>
-    internal static BehaviorSubject<Unit> amo => Throttling.DisplayChangeMonitor.UnitSubject;
+    internal static BehaviorSubject<Unit> resolutionChanged => Throttling.DisplayChangeMonitor.UnitSubject;
 
-    public static BehaviorSubject<Unit> loadAndResChange => amo;
-
-    internal static BehaviorSubject<Unit> resolutionChanged => amo;
+    public static BehaviorSubject<Unit> loadAndResChange => resolutionChanged;
 }

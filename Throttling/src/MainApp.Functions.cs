@@ -16,39 +16,39 @@ using System.Windows.Ink;
 
     public static partial class MainApp
     {
-        internal static FSharpOption<ModifierKeys> ModifierOption1 => Throttling.StartupValues.ExtraSecondaryModifier1;
+        internal static FSharpOption<ModifierKeys> StrokeSizeDownSecondaryModifier => Throttling.StartupValues.StrokeSizeDownSecondaryModifier;
 
-        internal static FSharpOption<ModifierKeys> ModifierOption2 => Throttling.StartupValues.ShortcutSlot1PrimaryModifier;
+        internal static FSharpOption<ModifierKeys> LinePrimaryModifier => Throttling.StartupValues.LinePrimaryModifier;
 
-        internal static FSharpOption<ModifierKeys> ModifierOption3 => Throttling.StartupValues.ShortcutSlot1SecondaryModifier;
+        internal static FSharpOption<ModifierKeys> LineSecondaryModifier => Throttling.StartupValues.LineSecondaryModifier;
 
-        internal static FSharpOption<ModifierKeys> ModifierOption4 => Throttling.StartupValues.ShortcutSlot2PrimaryModifier;
+        internal static FSharpOption<ModifierKeys> EllipsePrimaryModifier => Throttling.StartupValues.EllipsePrimaryModifier;
 
-        internal static FSharpOption<ModifierKeys> ModifierOption5 => Throttling.StartupValues.ShortcutSlot2SecondaryModifier;
+        internal static FSharpOption<ModifierKeys> EllipseSecondaryModifier => Throttling.StartupValues.EllipseSecondaryModifier;
 
-        internal static FSharpOption<ModifierKeys> ModifierOption6 => Throttling.StartupValues.ShortcutSlot3PrimaryModifier;
+        internal static FSharpOption<ModifierKeys> RectanglePrimaryModifier => Throttling.StartupValues.RectanglePrimaryModifier;
 
-        internal static FSharpOption<ModifierKeys> ModifierOption7 => Throttling.StartupValues.ShortcutSlot3SecondaryModifier;
+        internal static FSharpOption<ModifierKeys> RectangleSecondaryModifier => Throttling.StartupValues.RectangleSecondaryModifier;
 
-        internal static FSharpOption<ModifierKeys> ModifierOption8 => Throttling.StartupValues.ShortcutSlot4PrimaryModifier;
+        internal static FSharpOption<ModifierKeys> ArrowPrimaryModifier => Throttling.StartupValues.ArrowPrimaryModifier;
 
-        internal static FSharpOption<ModifierKeys> ModifierOption9 => Throttling.StartupValues.ShortcutSlot4SecondaryModifier;
+        internal static FSharpOption<ModifierKeys> ArrowSecondaryModifier => Throttling.StartupValues.ArrowSecondaryModifier;
 
-        internal static FSharpOption<ModifierKeys> ModifierOption10 => Throttling.StartupValues.ShortcutSlot5PrimaryModifier;
+        internal static FSharpOption<ModifierKeys> TextPrimaryModifier => Throttling.StartupValues.TextPrimaryModifier;
 
-        internal static FSharpOption<ModifierKeys> ModifierOption11 => Throttling.StartupValues.ShortcutSlot5SecondaryModifier;
+        internal static FSharpOption<ModifierKeys> TextSecondaryModifier => Throttling.StartupValues.TextSecondaryModifier;
 
-        internal static FSharpOption<ModifierKeys> ModifierOption12 => Throttling.StartupValues.ShortcutSlot6PrimaryModifier;
+        internal static FSharpOption<ModifierKeys> WhiteboardPrimaryModifier => Throttling.StartupValues.WhiteboardPrimaryModifier;
 
-        internal static FSharpOption<ModifierKeys> ModifierOption13 => Throttling.StartupValues.ShortcutSlot6SecondaryModifier;
+        internal static FSharpOption<ModifierKeys> WhiteboardSecondaryModifier => Throttling.StartupValues.WhiteboardSecondaryModifier;
 
-        internal static FSharpOption<ModifierKeys> ModifierOption14 => Throttling.StartupValues.ShortcutSlot7PrimaryModifier;
+        internal static FSharpOption<ModifierKeys> BlackboardPrimaryModifier => Throttling.StartupValues.BlackboardPrimaryModifier;
 
-        internal static FSharpOption<ModifierKeys> ModifierOption15 => Throttling.StartupValues.ShortcutSlot7SecondaryModifier;
+        internal static FSharpOption<ModifierKeys> BlackboardSecondaryModifier => Throttling.StartupValues.BlackboardSecondaryModifier;
 
-        internal static FSharpOption<ModifierKeys> ModifierOption16 => Throttling.StartupValues.ShortcutSlot8PrimaryModifier;
+        internal static FSharpOption<ModifierKeys> LastColorPrimaryModifier => Throttling.StartupValues.LastColorPrimaryModifier;
 
-        internal static FSharpOption<ModifierKeys> ModifierOption17 => Throttling.StartupValues.ShortcutSlot8SecondaryModifier;
+        internal static FSharpOption<ModifierKeys> LastColorSecondaryModifier => Throttling.StartupValues.LastColorSecondaryModifier;
 
         internal static FSharpFunc<IObservable<T>, IDisposable> SubscribeWith<T>(FSharpFunc<T, Unit> func)
         {
@@ -67,12 +67,12 @@ using System.Windows.Ink;
             {
                 latest = history.Head;
             }
-            acx(strokeHistory, strokeHistoryPlusHead, MapModule.Map<int, Tuple<Stroke[], global::System.Windows.UIElement[]>, Tuple<Stroke[], global::System.Windows.UIElement[]>>(new ap(), latest));
+            PushHistoryState(strokeHistory, strokeHistoryPlusHead, MapModule.Map<int, Tuple<Stroke[], global::System.Windows.UIElement[]>, Tuple<Stroke[], global::System.Windows.UIElement[]>>(new LayerCopier(), latest));
         }
 
         internal static FSharpFunc<InkWindow.UndoState, Unit> CreateUndoStateHandler(FSharpRef<FSharpList<FSharpMap<int, Tuple<Stroke[], global::System.Windows.UIElement[]>>>> strokeHistory, FSharpRef<FSharpList<FSharpMap<int, Tuple<Stroke[], global::System.Windows.UIElement[]>>>> strokeHistoryPlusHead, int index)
         {
-            return new aq(strokeHistory, strokeHistoryPlusHead, index);
+            return new UndoStateRecorder(strokeHistory, strokeHistoryPlusHead, index);
         }
 
         internal static Tuple<Stroke[], global::System.Windows.UIElement[]> GetLayerAt(int index, FSharpMap<int, Tuple<Stroke[], global::System.Windows.UIElement[]>> map)

@@ -6,23 +6,6 @@ using Microsoft.FSharp.Core;
 using ViewModel;
 using static ViewModel.ViewModel;
 using HotkeyChord = System.Tuple<System.Windows.Input.ModifierKeys, Microsoft.FSharp.Core.FSharpOption<System.Windows.Input.ModifierKeys>, Microsoft.FSharp.Core.FSharpOption<System.Windows.Input.ModifierKeys>, System.Windows.Input.Key>;
-// Every binder is the same curried CreateHotkeyRegistration call; the chord and the action are
-// what tell the bindings apart.
-using InkVisibleHotkeyHandler = MainApp.ShortcutBindingFactoryAlt;
-using CursorHotkeyHandler = MainApp.ShortcutBindingFactoryAlt;
-using PencilHotkeyHandler = MainApp.ShortcutBindingFactoryAlt;
-using LineHotkeyHandler = MainApp.ShortcutBindingFactoryAlt;
-using EllipseHotkeyHandler = MainApp.ShortcutBindingFactoryAlt;
-using RectangleHotkeyHandler = MainApp.ShortcutBindingFactoryAlt;
-using ArrowHotkeyHandler = MainApp.ShortcutBindingFactoryAlt;
-using TextHotkeyHandler = MainApp.ShortcutBindingFactoryAlt;
-using HighlighterHotkeyHandler = MainApp.ShortcutBindingFactoryAlt;
-using EraserHotkeyHandler = MainApp.ShortcutBindingFactoryAlt;
-using StrokeSizeUpHotkeyHandler = MainApp.ShortcutBindingFactoryAlt;
-using StrokeSizeDownHotkeyHandler = MainApp.ShortcutBindingFactoryAlt;
-using LastColorHotkeyHandler = MainApp.ShortcutBindingFactoryAlt;
-using ClearScreenHotkeyHandler = MainApp.ShortcutBindingFactoryAlt;
-using WhiteboardHotkeyHandler = MainApp.ShortcutBindingFactoryAlt;
 
 public static partial class MainApp
 {
@@ -40,25 +23,24 @@ public static partial class MainApp
             // window would not reach the hook.
             source.AddHook(new HwndSourceHook(new HotKeyWindowHook().Invoke));
 
-            BindHotkey(new InkVisibleHotkeyHandler(viewModel, settingsVewModel, parentWindow, context), false, new InkVisibleHotkeyAction(viewModel), settingsVewModel.InkVisibleHotkey);
-            BindHotkey(new CursorHotkeyHandler(viewModel, settingsVewModel, parentWindow, context), false, new BrushModeHotkeyAction(viewModel, BrushMode.Cursor), settingsVewModel.CursorHotkey);
-            BindHotkey(new PencilHotkeyHandler(viewModel, settingsVewModel, parentWindow, context), false, new BrushModeHotkeyAction(viewModel, BrushMode.Pen), settingsVewModel.PencilHotkey);
-            BindHotkey(new LineHotkeyHandler(viewModel, settingsVewModel, parentWindow, context), true, new BrushModeHotkeyAction(viewModel, BrushMode.Line), settingsVewModel.LineHotKey);
-            BindHotkey(new EllipseHotkeyHandler(viewModel, settingsVewModel, parentWindow, context), true, new BrushModeHotkeyAction(viewModel, BrushMode.Ellipse), settingsVewModel.EllipseHotKey);
-            BindHotkey(new RectangleHotkeyHandler(viewModel, settingsVewModel, parentWindow, context), true, new BrushModeHotkeyAction(viewModel, BrushMode.Rectangle), settingsVewModel.RectangleHotKey);
-            BindHotkey(new ArrowHotkeyHandler(viewModel, settingsVewModel, parentWindow, context), true, new BrushModeHotkeyAction(viewModel, BrushMode.Arrow), settingsVewModel.ArrowHotKey);
-            BindHotkey(new TextHotkeyHandler(viewModel, settingsVewModel, parentWindow, context), true, new BrushModeHotkeyAction(viewModel, BrushMode.Text), settingsVewModel.TextHotKey);
-            BindHotkey(new HighlighterHotkeyHandler(viewModel, settingsVewModel, parentWindow, context), false, new BrushModeHotkeyAction(viewModel, BrushMode.Highlighter), settingsVewModel.HighlighterHotkey);
-            BindHotkey(new EraserHotkeyHandler(viewModel, settingsVewModel, parentWindow, context), false, new BrushModeHotkeyAction(viewModel, BrushMode.Eraser), settingsVewModel.EraserHotkey);
-            BindHotkey(new StrokeSizeUpHotkeyHandler(viewModel, settingsVewModel, parentWindow, context), false, new SubjectNextForwarder(viewModel.PenSizeUp), settingsVewModel.StrokeSizeUpHotkey);
-            BindHotkey(new StrokeSizeDownHotkeyHandler(viewModel, settingsVewModel, parentWindow, context), false, new SubjectNextForwarder(viewModel.PenSizeDown), settingsVewModel.StrokeSizeDownHotkey);
+            BindHotkey(new ShortcutBindingFactoryAlt(viewModel, settingsVewModel, parentWindow, context), false, new InkVisibleHotkeyAction(viewModel), settingsVewModel.InkVisibleHotkey);
+            BindHotkey(new ShortcutBindingFactoryAlt(viewModel, settingsVewModel, parentWindow, context), false, new BrushModeHotkeyAction(viewModel, BrushMode.Cursor), settingsVewModel.CursorHotkey);
+            BindHotkey(new ShortcutBindingFactoryAlt(viewModel, settingsVewModel, parentWindow, context), false, new BrushModeHotkeyAction(viewModel, BrushMode.Pen), settingsVewModel.PencilHotkey);
+            BindHotkey(new ShortcutBindingFactoryAlt(viewModel, settingsVewModel, parentWindow, context), true, new BrushModeHotkeyAction(viewModel, BrushMode.Line), settingsVewModel.LineHotKey);
+            BindHotkey(new ShortcutBindingFactoryAlt(viewModel, settingsVewModel, parentWindow, context), true, new BrushModeHotkeyAction(viewModel, BrushMode.Ellipse), settingsVewModel.EllipseHotKey);
+            BindHotkey(new ShortcutBindingFactoryAlt(viewModel, settingsVewModel, parentWindow, context), true, new BrushModeHotkeyAction(viewModel, BrushMode.Rectangle), settingsVewModel.RectangleHotKey);
+            BindHotkey(new ShortcutBindingFactoryAlt(viewModel, settingsVewModel, parentWindow, context), true, new BrushModeHotkeyAction(viewModel, BrushMode.Arrow), settingsVewModel.ArrowHotKey);
+            BindHotkey(new ShortcutBindingFactoryAlt(viewModel, settingsVewModel, parentWindow, context), true, new BrushModeHotkeyAction(viewModel, BrushMode.Text), settingsVewModel.TextHotKey);
+            BindHotkey(new ShortcutBindingFactoryAlt(viewModel, settingsVewModel, parentWindow, context), false, new BrushModeHotkeyAction(viewModel, BrushMode.Highlighter), settingsVewModel.HighlighterHotkey);
+            BindHotkey(new ShortcutBindingFactoryAlt(viewModel, settingsVewModel, parentWindow, context), false, new BrushModeHotkeyAction(viewModel, BrushMode.Eraser), settingsVewModel.EraserHotkey);
+            BindHotkey(new ShortcutBindingFactoryAlt(viewModel, settingsVewModel, parentWindow, context), false, new SubjectNextForwarder(viewModel.PenSizeUp), settingsVewModel.StrokeSizeUpHotkey);
+            BindHotkey(new ShortcutBindingFactoryAlt(viewModel, settingsVewModel, parentWindow, context), false, new SubjectNextForwarder(viewModel.PenSizeDown), settingsVewModel.StrokeSizeDownHotkey);
             // Unlike the other bindings, this one reuses the existing toggleLastColor action
             // instead of creating a new action object.
-            BindHotkey(new LastColorHotkeyHandler(viewModel, settingsVewModel, parentWindow, context), false, toggleLastColor, settingsVewModel.LastColorHotkey);
-            BindHotkey(new ClearScreenHotkeyHandler(viewModel, settingsVewModel, parentWindow, context), false, new SubjectNextForwarder(viewModel.ClearClicked), settingsVewModel.ClearScreenHotkey);
-            BindHotkey(new WhiteboardHotkeyHandler(viewModel, settingsVewModel, parentWindow, context), true, new WhiteboardHotkeyAction(viewModel), settingsVewModel.WhiteboardHotKey);
+            BindHotkey(new ShortcutBindingFactoryAlt(viewModel, settingsVewModel, parentWindow, context), false, toggleLastColor, settingsVewModel.LastColorHotkey);
+            BindHotkey(new ShortcutBindingFactoryAlt(viewModel, settingsVewModel, parentWindow, context), false, new SubjectNextForwarder(viewModel.ClearClicked), settingsVewModel.ClearScreenHotkey);
+            BindHotkey(new ShortcutBindingFactoryAlt(viewModel, settingsVewModel, parentWindow, context), true, new WhiteboardHotkeyAction(viewModel), settingsVewModel.WhiteboardHotKey);
             BindHotkey(new BlackboardHotkeyHandler(viewModel, settingsVewModel, parentWindow, context), true, new BlackboardHotkeyAction(viewModel), settingsVewModel.BlackboardHotKey);
-            // The one binding of the undo chord.
             BindHotkey(new ShortcutBindingFactoryAlt(viewModel, settingsVewModel, parentWindow, context), false, new TriggerUndoHandler(viewModel), settingsVewModel.UndoHotkey);
             BindHotkey(new ShortcutBindingFactoryThird(viewModel, settingsVewModel, parentWindow, context), false, new TakeScreenshotHotkeyAction(viewModel), settingsVewModel.TakeScreenshotHotkey);
 

@@ -117,7 +117,7 @@ public static partial class MainApp
         value != null ? value.Value : fallback != null ? fallback.Value : last;
 
     /// <summary>Is the first version newer than the second, from part index on (a missing part is 0).</summary>
-    internal static bool adl(int[] latest, int[] current, int index)
+    internal static bool isNewerVersion(int[] latest, int[] current, int index)
     {
         if (index >= latest.Length && index >= current.Length)
         {
@@ -125,11 +125,11 @@ public static partial class MainApp
         }
         int l = index < latest.Length ? latest[index] : 0;
         int c = index < current.Length ? current[index] : 0;
-        return l != c ? l > c : adl(latest, current, index + 1);
+        return l != c ? l > c : isNewerVersion(latest, current, index + 1);
     }
 
     /// <summary>Pushes a new head state: the old head becomes the state undo goes back to.</summary>
-    internal static void acx(FSharpRef<FSharpList<FSharpMap<int, Layer>>> strokeHistory, FSharpRef<FSharpList<FSharpMap<int, Layer>>> strokeHistoryPlusHead, FSharpMap<int, Layer> state)
+    internal static void PushHistoryState(FSharpRef<FSharpList<FSharpMap<int, Layer>>> strokeHistory, FSharpRef<FSharpList<FSharpMap<int, Layer>>> strokeHistoryPlusHead, FSharpMap<int, Layer> state)
     {
         strokeHistory.contents = strokeHistoryPlusHead.contents;
         strokeHistoryPlusHead.contents = FSharpList<FSharpMap<int, Layer>>.Cons(state, strokeHistoryPlusHead.contents);
@@ -144,20 +144,20 @@ public static partial class MainApp
 
     /// <summary>Copies a layer, so the state pushed by PushCopyOfLatest shares no array with the one before.</summary>
     [Serializable]
-    internal sealed class ap : OptimizedClosures.FSharpFunc<int, Layer, Layer>
+    internal sealed class LayerCopier : OptimizedClosures.FSharpFunc<int, Layer, Layer>
     {
         public override Layer Invoke(int index, Layer layer) => new Layer(layer.Item1.ToArray(), layer.Item2.ToArray());
     }
 
     /// <summary>Records a new state of the overlay at index: its layer in a copy of the latest map.</summary>
     [Serializable]
-    internal sealed class aq : FSharpFunc<InkWindow.UndoState, Unit>
+    internal sealed class UndoStateRecorder : FSharpFunc<InkWindow.UndoState, Unit>
     {
         public FSharpRef<FSharpList<FSharpMap<int, Layer>>> strokeHistory;
         public FSharpRef<FSharpList<FSharpMap<int, Layer>>> strokeHistoryPlusHead;
         public int index;
 
-        internal aq(FSharpRef<FSharpList<FSharpMap<int, Layer>>> strokeHistory, FSharpRef<FSharpList<FSharpMap<int, Layer>>> strokeHistoryPlusHead, int index)
+        internal UndoStateRecorder(FSharpRef<FSharpList<FSharpMap<int, Layer>>> strokeHistory, FSharpRef<FSharpList<FSharpMap<int, Layer>>> strokeHistoryPlusHead, int index)
         {
             this.strokeHistory = strokeHistory;
             this.strokeHistoryPlusHead = strokeHistoryPlusHead;
@@ -172,7 +172,7 @@ public static partial class MainApp
             Layer next = state is InkWindow.UndoState.Stroke strokes ? new Layer(strokes.Item, layer.Item2)
                 : state is InkWindow.UndoState.Text text ? new Layer(layer.Item1, text.Item)
                 : new Layer(((InkWindow.UndoState.Composit)state).Item1, ((InkWindow.UndoState.Composit)state).Item2);
-            acx(strokeHistory, strokeHistoryPlusHead, latest.Add(index, next));
+            PushHistoryState(strokeHistory, strokeHistoryPlusHead, latest.Add(index, next));
             return null;
         }
     }

@@ -232,9 +232,9 @@ public static partial class MainApp
             }
 
             // Runs after the beta check even when that check has already pushed QuitClicked, so a
-            // stale beta can still raise the update screen. adl and ParseVersion are called as shown; the
+            // stale beta can still raise the update screen. isNewerVersion and ParseVersion are called as shown; the
             // third argument 0 is passed through unchanged.
-            if (adl(ParseVersion(latestVersion.contents), ParseVersion(Core.AssemblyVersion), 0))
+            if (isNewerVersion(ParseVersion(latestVersion.contents), ParseVersion(Core.AssemblyVersion), 0))
             {
                 // The update screen is raised through the parent window's dispatcher because this
                 // continuation can run off the UI thread once the download task completes.

@@ -10,15 +10,15 @@ public static partial class MainApp
 {
     /// <summary>
     /// The window-long setter chosen for the process (SetWindowLong or SetWindowLongPtr); the
-    /// startup cell Throttling.StartupValues.HookProcRef.
+    /// startup cell Throttling.StartupValues.WindowLongSetter.
     /// </summary>
-    internal static FSharpRef<FSharpOption<FSharpFunc<Tuple<IntPtr, int, int>, int>>> setWindowLong => Throttling.StartupValues.HookProcRef;
+    internal static FSharpRef<FSharpOption<FSharpFunc<Tuple<IntPtr, int, int>, int>>> setWindowLong => Throttling.StartupValues.WindowLongSetter;
 
     /// <summary>
     /// An overlay's extended style (GWL_EXSTYLE) before cursor mode; the startup cell
-    /// Throttling.StartupValues.HookIdRef.
+    /// Throttling.StartupValues.ExtendedStyle.
     /// </summary>
-    internal static FSharpRef<FSharpOption<int>> extendedStyle => Throttling.StartupValues.HookIdRef;
+    internal static FSharpRef<FSharpOption<int>> extendedStyle => Throttling.StartupValues.ExtendedStyle;
 
     [DllImport("user32.dll", EntryPoint = "SetWindowLongW")]
     internal static extern int SetWindowLong(IntPtr hWnd, int nIndex, int dwNewLong);

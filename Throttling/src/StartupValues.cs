@@ -24,10 +24,10 @@ namespace Throttling
         /// To see their values, read them through a watch expression or from code.
         /// </summary>
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-        internal static FSharpRef<FSharpOption<FSharpFunc<Tuple<IntPtr, int, int>, int>>> HookProcRef;
+        internal static FSharpRef<FSharpOption<FSharpFunc<Tuple<IntPtr, int, int>, int>>> WindowLongSetter;
 
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-        internal static FSharpRef<FSharpOption<int>> HookIdRef;
+        internal static FSharpRef<FSharpOption<int>> ExtendedStyle;
 
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
         internal static MainApp.EPSettings Settings;
@@ -36,149 +36,149 @@ namespace Throttling
         internal static ViewModel.ViewModel.PenSize DefaultPenSize;
 
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-        internal static FSharpOption<bool> InitialFlag;
+        internal static FSharpOption<bool> DefaultHideProTools;
 
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-        internal static FSharpOption<ViewModel.ViewModel.Color> OptionalColor;
+        internal static FSharpOption<ViewModel.ViewModel.Color> DefaultBrushColor;
 
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-        internal static FSharpOption<ModifierKeys> PrimaryModifier;
+        internal static FSharpOption<ModifierKeys> InkVisiblePrimaryModifier;
 
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-        internal static FSharpOption<ModifierKeys> SecondaryModifier;
+        internal static FSharpOption<ModifierKeys> InkVisibleSecondaryModifier;
 
         /// <summary>
         /// Every binding tuple has the same layout: the required modifier first, then two optional
         /// extra modifiers, then the key.
         /// </summary>
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-        internal static Tuple<ModifierKeys, FSharpOption<ModifierKeys>, FSharpOption<ModifierKeys>, Key> EndKeyBinding;
+        internal static Tuple<ModifierKeys, FSharpOption<ModifierKeys>, FSharpOption<ModifierKeys>, Key> DefaultInkVisibleHotkey;
 
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-        internal static FSharpOption<ModifierKeys> EndPrimaryModifier;
+        internal static FSharpOption<ModifierKeys> CursorPrimaryModifier;
 
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-        internal static FSharpOption<ModifierKeys> EndSecondaryModifier;
+        internal static FSharpOption<ModifierKeys> CursorSecondaryModifier;
 
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-        internal static Tuple<ModifierKeys, FSharpOption<ModifierKeys>, FSharpOption<ModifierKeys>, Key> HomeKeyBinding;
+        internal static Tuple<ModifierKeys, FSharpOption<ModifierKeys>, FSharpOption<ModifierKeys>, Key> DefaultCursorHotkey;
 
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-        internal static FSharpOption<ModifierKeys> HomePrimaryModifier;
+        internal static FSharpOption<ModifierKeys> PencilPrimaryModifier;
 
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-        internal static FSharpOption<ModifierKeys> HomeSecondaryModifier;
+        internal static FSharpOption<ModifierKeys> PencilSecondaryModifier;
 
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-        internal static Tuple<ModifierKeys, FSharpOption<ModifierKeys>, FSharpOption<ModifierKeys>, Key> LeftKeyBinding;
+        internal static Tuple<ModifierKeys, FSharpOption<ModifierKeys>, FSharpOption<ModifierKeys>, Key> DefaultPencilHotkey;
 
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-        internal static FSharpOption<ModifierKeys> LeftPrimaryModifier;
+        internal static FSharpOption<ModifierKeys> HighlighterPrimaryModifier;
 
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-        internal static FSharpOption<ModifierKeys> LeftSecondaryModifier;
+        internal static FSharpOption<ModifierKeys> HighlighterSecondaryModifier;
 
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-        internal static Tuple<ModifierKeys, FSharpOption<ModifierKeys>, FSharpOption<ModifierKeys>, Key> UpKeyBinding;
+        internal static Tuple<ModifierKeys, FSharpOption<ModifierKeys>, FSharpOption<ModifierKeys>, Key> DefaultHighlighterHotkey;
 
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-        internal static FSharpOption<ModifierKeys> UpPrimaryModifier;
+        internal static FSharpOption<ModifierKeys> EraserPrimaryModifier;
 
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-        internal static FSharpOption<ModifierKeys> UpSecondaryModifier;
+        internal static FSharpOption<ModifierKeys> EraserSecondaryModifier;
 
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-        internal static Tuple<ModifierKeys, FSharpOption<ModifierKeys>, FSharpOption<ModifierKeys>, Key> RightKeyBinding;
+        internal static Tuple<ModifierKeys, FSharpOption<ModifierKeys>, FSharpOption<ModifierKeys>, Key> DefaultEraserHotkey;
 
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-        internal static FSharpOption<ModifierKeys> RightPrimaryModifier;
+        internal static FSharpOption<ModifierKeys> UndoPrimaryModifier;
 
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-        internal static FSharpOption<ModifierKeys> RightSecondaryModifier;
+        internal static FSharpOption<ModifierKeys> UndoSecondaryModifier;
 
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-        internal static Tuple<ModifierKeys, FSharpOption<ModifierKeys>, FSharpOption<ModifierKeys>, Key> DownKeyBinding;
+        internal static Tuple<ModifierKeys, FSharpOption<ModifierKeys>, FSharpOption<ModifierKeys>, Key> DefaultUndoHotkey;
 
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-        internal static FSharpOption<ModifierKeys> DownPrimaryModifier;
+        internal static FSharpOption<ModifierKeys> ClearPrimaryModifier;
 
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-        internal static FSharpOption<ModifierKeys> DownSecondaryModifier;
+        internal static FSharpOption<ModifierKeys> ClearSecondaryModifier;
 
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-        internal static Tuple<ModifierKeys, FSharpOption<ModifierKeys>, FSharpOption<ModifierKeys>, Key> SelectKeyBinding;
+        internal static Tuple<ModifierKeys, FSharpOption<ModifierKeys>, FSharpOption<ModifierKeys>, Key> DefaultClearHotkey;
 
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-        internal static FSharpOption<ModifierKeys> SelectPrimaryModifier;
+        internal static FSharpOption<ModifierKeys> ScreenshotPrimaryModifier;
 
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-        internal static FSharpOption<ModifierKeys> SelectSecondaryModifier;
+        internal static FSharpOption<ModifierKeys> ScreenshotSecondaryModifier;
 
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-        internal static Tuple<ModifierKeys, FSharpOption<ModifierKeys>, FSharpOption<ModifierKeys>, Key> PrintKeyBinding;
+        internal static Tuple<ModifierKeys, FSharpOption<ModifierKeys>, FSharpOption<ModifierKeys>, Key> DefaultScreenshotHotkey;
 
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-        internal static FSharpOption<ModifierKeys> PrintPrimaryModifier;
+        internal static FSharpOption<ModifierKeys> StrokeSizeUpPrimaryModifier;
 
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-        internal static FSharpOption<ModifierKeys> PrintSecondaryModifier;
+        internal static FSharpOption<ModifierKeys> StrokeSizeUpSecondaryModifier;
 
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-        internal static Tuple<ModifierKeys, FSharpOption<ModifierKeys>, FSharpOption<ModifierKeys>, Key> ExtraKeyBinding1;
+        internal static Tuple<ModifierKeys, FSharpOption<ModifierKeys>, FSharpOption<ModifierKeys>, Key> DefaultStrokeSizeUpHotkey;
 
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-        internal static FSharpOption<ModifierKeys> ExtraPrimaryModifier1;
+        internal static FSharpOption<ModifierKeys> StrokeSizeDownPrimaryModifier;
 
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-        internal static FSharpOption<ModifierKeys> ExtraSecondaryModifier1;
+        internal static FSharpOption<ModifierKeys> StrokeSizeDownSecondaryModifier;
 
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-        internal static FSharpOption<ModifierKeys> ShortcutSlot1PrimaryModifier;
+        internal static FSharpOption<ModifierKeys> LinePrimaryModifier;
 
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-        internal static FSharpOption<ModifierKeys> ShortcutSlot1SecondaryModifier;
+        internal static FSharpOption<ModifierKeys> LineSecondaryModifier;
 
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-        internal static FSharpOption<ModifierKeys> ShortcutSlot2PrimaryModifier;
+        internal static FSharpOption<ModifierKeys> EllipsePrimaryModifier;
 
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-        internal static FSharpOption<ModifierKeys> ShortcutSlot2SecondaryModifier;
+        internal static FSharpOption<ModifierKeys> EllipseSecondaryModifier;
 
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-        internal static FSharpOption<ModifierKeys> ShortcutSlot3PrimaryModifier;
+        internal static FSharpOption<ModifierKeys> RectanglePrimaryModifier;
 
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-        internal static FSharpOption<ModifierKeys> ShortcutSlot3SecondaryModifier;
+        internal static FSharpOption<ModifierKeys> RectangleSecondaryModifier;
 
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-        internal static FSharpOption<ModifierKeys> ShortcutSlot4PrimaryModifier;
+        internal static FSharpOption<ModifierKeys> ArrowPrimaryModifier;
 
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-        internal static FSharpOption<ModifierKeys> ShortcutSlot4SecondaryModifier;
+        internal static FSharpOption<ModifierKeys> ArrowSecondaryModifier;
 
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-        internal static FSharpOption<ModifierKeys> ShortcutSlot5PrimaryModifier;
+        internal static FSharpOption<ModifierKeys> TextPrimaryModifier;
 
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-        internal static FSharpOption<ModifierKeys> ShortcutSlot5SecondaryModifier;
+        internal static FSharpOption<ModifierKeys> TextSecondaryModifier;
 
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-        internal static FSharpOption<ModifierKeys> ShortcutSlot6PrimaryModifier;
+        internal static FSharpOption<ModifierKeys> WhiteboardPrimaryModifier;
 
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-        internal static FSharpOption<ModifierKeys> ShortcutSlot6SecondaryModifier;
+        internal static FSharpOption<ModifierKeys> WhiteboardSecondaryModifier;
 
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-        internal static FSharpOption<ModifierKeys> ShortcutSlot7PrimaryModifier;
+        internal static FSharpOption<ModifierKeys> BlackboardPrimaryModifier;
 
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-        internal static FSharpOption<ModifierKeys> ShortcutSlot7SecondaryModifier;
+        internal static FSharpOption<ModifierKeys> BlackboardSecondaryModifier;
 
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-        internal static FSharpOption<ModifierKeys> ShortcutSlot8PrimaryModifier;
+        internal static FSharpOption<ModifierKeys> LastColorPrimaryModifier;
 
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-        internal static FSharpOption<ModifierKeys> ShortcutSlot8SecondaryModifier;
+        internal static FSharpOption<ModifierKeys> LastColorSecondaryModifier;
 
         /// <summary>
         /// Receives whatever Application.Run returned once the app shut down. Main itself returns
@@ -200,225 +200,203 @@ namespace Throttling
             // FSharpRef is a mutable cell. Its contents start as None, because null is how F#
             // represents None for an option. The field keeps the same cell, so whatever is later
             // stored in it is seen by every holder of that cell.
-            HookProcRef = new FSharpRef<FSharpOption<FSharpFunc<Tuple<IntPtr, int, int>, int>>>(null);
-            HookIdRef = new FSharpRef<FSharpOption<int>>(null);
+            WindowLongSetter = new FSharpRef<FSharpOption<FSharpFunc<Tuple<IntPtr, int, int>, int>>>(null);
+            ExtendedStyle = new FSharpRef<FSharpOption<int>>(null);
             DefaultPenSize = ViewModel.ViewModel.PenSize.Medium;
             // Some(false) counts as a set value, which is not the same as None. Code that matches
             // on the option takes the Some branch here.
-            InitialFlag = FSharpOption<bool>.Some(value: false);
+            DefaultHideProTools = FSharpOption<bool>.Some(value: false);
             // Null here is None, meaning no colour is chosen.
-            OptionalColor = null;
-            PrimaryModifier = FSharpOption<ModifierKeys>.Some(ModifierKeys.Shift);
-            SecondaryModifier = null;
-            // Control plus the digit keys D1 to D8 go, in order, to the eight bindings from End
-            // through Print. If a digit is reused, two bindings share one chord.
-            EndKeyBinding = new Tuple<ModifierKeys, FSharpOption<ModifierKeys>, FSharpOption<ModifierKeys>, Key>(
+            DefaultBrushColor = null;
+            InkVisiblePrimaryModifier = FSharpOption<ModifierKeys>.Some(ModifierKeys.Shift);
+            InkVisibleSecondaryModifier = null;
+            // Control plus the digit keys D1 to D8 go, in order, to the eight hotkeys from InkVisible
+            // through Screenshot. If a digit is reused, two hotkeys share one chord.
+            DefaultInkVisibleHotkey = new Tuple<ModifierKeys, FSharpOption<ModifierKeys>, FSharpOption<ModifierKeys>, Key>(
                 ModifierKeys.Control,
-                MainApp.DefaultModifierOne,
-                MainApp.DefaultModifierTwo,
+                MainApp.InkVisiblePrimaryModifier,
+                MainApp.InkVisibleSecondaryModifier,
                 Key.D1
             );
-            EndPrimaryModifier = FSharpOption<ModifierKeys>.Some(ModifierKeys.Shift);
-            EndSecondaryModifier = null;
-            HomeKeyBinding = new Tuple<ModifierKeys, FSharpOption<ModifierKeys>, FSharpOption<ModifierKeys>, Key>(
+            CursorPrimaryModifier = FSharpOption<ModifierKeys>.Some(ModifierKeys.Shift);
+            CursorSecondaryModifier = null;
+            DefaultCursorHotkey = new Tuple<ModifierKeys, FSharpOption<ModifierKeys>, FSharpOption<ModifierKeys>, Key>(
                 ModifierKeys.Control,
-                MainApp.DefaultModifierThree,
-                MainApp.DefaultModifierFour,
+                MainApp.CursorPrimaryModifier,
+                MainApp.CursorSecondaryModifier,
                 Key.D2
             );
-            HomePrimaryModifier = FSharpOption<ModifierKeys>.Some(ModifierKeys.Shift);
-            HomeSecondaryModifier = null;
-            LeftKeyBinding = new Tuple<ModifierKeys, FSharpOption<ModifierKeys>, FSharpOption<ModifierKeys>, Key>(
+            PencilPrimaryModifier = FSharpOption<ModifierKeys>.Some(ModifierKeys.Shift);
+            PencilSecondaryModifier = null;
+            DefaultPencilHotkey = new Tuple<ModifierKeys, FSharpOption<ModifierKeys>, FSharpOption<ModifierKeys>, Key>(
                 ModifierKeys.Control,
-                MainApp.DefaultModifierFive,
-                MainApp.DefaultModifierSix,
+                MainApp.PencilPrimaryModifier,
+                MainApp.PencilSecondaryModifier,
                 Key.D3
             );
-            LeftPrimaryModifier = FSharpOption<ModifierKeys>.Some(ModifierKeys.Shift);
-            LeftSecondaryModifier = null;
-            UpKeyBinding = new Tuple<ModifierKeys, FSharpOption<ModifierKeys>, FSharpOption<ModifierKeys>, Key>(
+            HighlighterPrimaryModifier = FSharpOption<ModifierKeys>.Some(ModifierKeys.Shift);
+            HighlighterSecondaryModifier = null;
+            DefaultHighlighterHotkey = new Tuple<ModifierKeys, FSharpOption<ModifierKeys>, FSharpOption<ModifierKeys>, Key>(
                 ModifierKeys.Control,
-                MainApp.DefaultModifierSeven,
-                MainApp.DefaultModifierEight,
+                MainApp.HighlighterPrimaryModifier,
+                MainApp.HighlighterSecondaryModifier,
                 Key.D4
             );
-            UpPrimaryModifier = FSharpOption<ModifierKeys>.Some(ModifierKeys.Shift);
-            UpSecondaryModifier = null;
-            RightKeyBinding = new Tuple<ModifierKeys, FSharpOption<ModifierKeys>, FSharpOption<ModifierKeys>, Key>(
+            EraserPrimaryModifier = FSharpOption<ModifierKeys>.Some(ModifierKeys.Shift);
+            EraserSecondaryModifier = null;
+            DefaultEraserHotkey = new Tuple<ModifierKeys, FSharpOption<ModifierKeys>, FSharpOption<ModifierKeys>, Key>(
                 ModifierKeys.Control,
-                MainApp.DefaultModifierNine,
-                MainApp.DefaultModifierTen,
+                MainApp.EraserPrimaryModifier,
+                MainApp.EraserSecondaryModifier,
                 Key.D5
             );
-            RightPrimaryModifier = FSharpOption<ModifierKeys>.Some(ModifierKeys.Shift);
-            RightSecondaryModifier = null;
-            DownKeyBinding = new Tuple<ModifierKeys, FSharpOption<ModifierKeys>, FSharpOption<ModifierKeys>, Key>(
+            UndoPrimaryModifier = FSharpOption<ModifierKeys>.Some(ModifierKeys.Shift);
+            UndoSecondaryModifier = null;
+            DefaultUndoHotkey = new Tuple<ModifierKeys, FSharpOption<ModifierKeys>, FSharpOption<ModifierKeys>, Key>(
                 ModifierKeys.Control,
-                MainApp.DefaultModifierEleven,
-                MainApp.DefaultModifierTwelve,
+                MainApp.UndoPrimaryModifier,
+                MainApp.UndoSecondaryModifier,
                 Key.D6
             );
-            DownPrimaryModifier = FSharpOption<ModifierKeys>.Some(ModifierKeys.Shift);
-            DownSecondaryModifier = null;
-            SelectKeyBinding = new Tuple<ModifierKeys, FSharpOption<ModifierKeys>, FSharpOption<ModifierKeys>, Key>(
+            ClearPrimaryModifier = FSharpOption<ModifierKeys>.Some(ModifierKeys.Shift);
+            ClearSecondaryModifier = null;
+            DefaultClearHotkey = new Tuple<ModifierKeys, FSharpOption<ModifierKeys>, FSharpOption<ModifierKeys>, Key>(
                 ModifierKeys.Control,
-                MainApp.DefaultModifierThirteen,
-                MainApp.DefaultModifierFourteen,
+                MainApp.ClearPrimaryModifier,
+                MainApp.ClearSecondaryModifier,
                 Key.D7
             );
-            SelectPrimaryModifier = FSharpOption<ModifierKeys>.Some(ModifierKeys.Shift);
-            SelectSecondaryModifier = null;
-            PrintKeyBinding = new Tuple<ModifierKeys, FSharpOption<ModifierKeys>, FSharpOption<ModifierKeys>, Key>(
+            ScreenshotPrimaryModifier = FSharpOption<ModifierKeys>.Some(ModifierKeys.Shift);
+            ScreenshotSecondaryModifier = null;
+            DefaultScreenshotHotkey = new Tuple<ModifierKeys, FSharpOption<ModifierKeys>, FSharpOption<ModifierKeys>, Key>(
                 ModifierKeys.Control,
-                MainApp.DefaultModifierFifteen,
-                MainApp.DefaultModifierSixteen,
+                MainApp.ScreenshotPrimaryModifier,
+                MainApp.ScreenshotSecondaryModifier,
                 Key.D8
             );
-            PrintPrimaryModifier = FSharpOption<ModifierKeys>.Some(ModifierKeys.Shift);
-            PrintSecondaryModifier = null;
-            // OemOpenBrackets here and OemCloseBrackets in extraHotkey form a pair of Control
-            // chords.
-            ExtraKeyBinding1 = new Tuple<ModifierKeys, FSharpOption<ModifierKeys>, FSharpOption<ModifierKeys>, Key>(
+            StrokeSizeUpPrimaryModifier = FSharpOption<ModifierKeys>.Some(ModifierKeys.Shift);
+            StrokeSizeUpSecondaryModifier = null;
+            // OemOpenBrackets here and OemCloseBrackets in strokeSizeDownHotkey form a pair of
+            // Control chords.
+            DefaultStrokeSizeUpHotkey = new Tuple<ModifierKeys, FSharpOption<ModifierKeys>, FSharpOption<ModifierKeys>, Key>(
                 ModifierKeys.Control,
-                MainApp.DefaultModifierSeventeen,
-                MainApp.DefaultModifierEighteen,
+                MainApp.StrokeSizeUpPrimaryModifier,
+                MainApp.StrokeSizeUpSecondaryModifier,
                 Key.OemOpenBrackets
             );
-            ExtraPrimaryModifier1 = FSharpOption<ModifierKeys>.Some(ModifierKeys.Shift);
-            ExtraSecondaryModifier1 = null;
-            // These locals feed the EPSettings constructor by position, not by name. Their order
-            // below must match the constructor's parameter order.
-            var penSize = MainApp.DefaultPenSize;
-            // firstFlag, secondFlag and thirdFlag are plain bools that sit next to one another in
-            // the constructor call. Swapping two of them still compiles.
-            var firstFlag = false;
-            // flagOption and colorOption come from MainApp and are passed through unchanged.
-            var flagOption = MainApp.DefaultFlagOption;
-            var secondFlag = false;
-            var thirdFlag = true;
-            var colorOption = MainApp.DefaultColorOption;
-            var hotkeyOne = MainApp.DefaultHotkeyOne;
-            var hotkeyTwo = MainApp.DefaultHotkeyTwo;
-            var hotkeyThree = MainApp.DefaultHotkeyThree;
-            var hotkeyFour = MainApp.DefaultHotkeyFour;
-            var hotkeyFive = MainApp.DefaultHotkeyFive;
-            var hotkeySix = MainApp.DefaultHotkeySix;
-            var hotkeySeven = MainApp.DefaultHotkeySeven;
-            var hotkeyEight = MainApp.DefaultHotkeyEight;
-            var hotkeyNine = MainApp.DefaultHotkeyNine;
-            // The second optional modifier comes from MainApp.ModifierOption1, while the first comes from the
-            // numbered defaults. Both go into the tuple as they stand.
-            var extraHotkey = new Tuple<ModifierKeys, FSharpOption<ModifierKeys>, FSharpOption<ModifierKeys>, Key>(
+            StrokeSizeDownPrimaryModifier = FSharpOption<ModifierKeys>.Some(ModifierKeys.Shift);
+            StrokeSizeDownSecondaryModifier = null;
+            var strokeSizeDownHotkey = new Tuple<ModifierKeys, FSharpOption<ModifierKeys>, FSharpOption<ModifierKeys>, Key>(
                 ModifierKeys.Control,
-                MainApp.DefaultModifierNineteen,
-                MainApp.ModifierOption1,
+                MainApp.StrokeSizeDownPrimaryModifier,
+                MainApp.StrokeSizeDownSecondaryModifier,
                 Key.OemCloseBrackets
             );
-            // Each shortcut slot sets its Shift and None modifier fields before its binding tuple
-            // is built. The tuple itself takes its optional modifiers from the MainApp fields.
-            ShortcutSlot1PrimaryModifier = FSharpOption<ModifierKeys>.Some(ModifierKeys.Shift);
-            ShortcutSlot1SecondaryModifier = null;
-            // The shortcut slots are wrapped in Some, so each of them carries a binding. The slots
+            // Each of the shape, text, board and colour hotkeys sets its Shift and None modifier fields
+            // before its tuple is built. The tuple itself takes its optional modifiers from MainApp.
+            LinePrimaryModifier = FSharpOption<ModifierKeys>.Some(ModifierKeys.Shift);
+            LineSecondaryModifier = null;
+            // These hotkeys are wrapped in Some, so each of them carries a binding. The options
             // that get null in the EPSettings call carry None instead.
-            var shortcutOne = FSharpOption<Tuple<ModifierKeys, FSharpOption<ModifierKeys>, FSharpOption<ModifierKeys>, Key>>.Some(
+            var lineHotkey = FSharpOption<Tuple<ModifierKeys, FSharpOption<ModifierKeys>, FSharpOption<ModifierKeys>, Key>>.Some(
                 new Tuple<ModifierKeys, FSharpOption<ModifierKeys>, FSharpOption<ModifierKeys>, Key>(
                     ModifierKeys.Control,
-                    MainApp.ModifierOption2,
-                    MainApp.ModifierOption3,
+                    MainApp.LinePrimaryModifier,
+                    MainApp.LineSecondaryModifier,
                     Key.L
                 )
             );
-            ShortcutSlot2PrimaryModifier = FSharpOption<ModifierKeys>.Some(ModifierKeys.Shift);
-            ShortcutSlot2SecondaryModifier = null;
-            var shortcutTwo = FSharpOption<Tuple<ModifierKeys, FSharpOption<ModifierKeys>, FSharpOption<ModifierKeys>, Key>>.Some(
+            EllipsePrimaryModifier = FSharpOption<ModifierKeys>.Some(ModifierKeys.Shift);
+            EllipseSecondaryModifier = null;
+            var ellipseHotkey = FSharpOption<Tuple<ModifierKeys, FSharpOption<ModifierKeys>, FSharpOption<ModifierKeys>, Key>>.Some(
                 new Tuple<ModifierKeys, FSharpOption<ModifierKeys>, FSharpOption<ModifierKeys>, Key>(
                     ModifierKeys.Control,
-                    MainApp.ModifierOption4,
-                    MainApp.ModifierOption5,
+                    MainApp.EllipsePrimaryModifier,
+                    MainApp.EllipseSecondaryModifier,
                     Key.E
                 )
             );
-            ShortcutSlot3PrimaryModifier = FSharpOption<ModifierKeys>.Some(ModifierKeys.Shift);
-            ShortcutSlot3SecondaryModifier = null;
-            var shortcutThree = FSharpOption<Tuple<ModifierKeys, FSharpOption<ModifierKeys>, FSharpOption<ModifierKeys>, Key>>.Some(
+            RectanglePrimaryModifier = FSharpOption<ModifierKeys>.Some(ModifierKeys.Shift);
+            RectangleSecondaryModifier = null;
+            var rectangleHotkey = FSharpOption<Tuple<ModifierKeys, FSharpOption<ModifierKeys>, FSharpOption<ModifierKeys>, Key>>.Some(
                 new Tuple<ModifierKeys, FSharpOption<ModifierKeys>, FSharpOption<ModifierKeys>, Key>(
                     ModifierKeys.Control,
-                    MainApp.ModifierOption6,
-                    MainApp.ModifierOption7,
+                    MainApp.RectanglePrimaryModifier,
+                    MainApp.RectangleSecondaryModifier,
                     Key.R
                 )
             );
-            ShortcutSlot4PrimaryModifier = FSharpOption<ModifierKeys>.Some(ModifierKeys.Shift);
-            ShortcutSlot4SecondaryModifier = null;
-            var shortcutFour = FSharpOption<Tuple<ModifierKeys, FSharpOption<ModifierKeys>, FSharpOption<ModifierKeys>, Key>>.Some(
+            ArrowPrimaryModifier = FSharpOption<ModifierKeys>.Some(ModifierKeys.Shift);
+            ArrowSecondaryModifier = null;
+            var arrowHotkey = FSharpOption<Tuple<ModifierKeys, FSharpOption<ModifierKeys>, FSharpOption<ModifierKeys>, Key>>.Some(
                 new Tuple<ModifierKeys, FSharpOption<ModifierKeys>, FSharpOption<ModifierKeys>, Key>(
                     ModifierKeys.Control,
-                    MainApp.ModifierOption8,
-                    MainApp.ModifierOption9,
+                    MainApp.ArrowPrimaryModifier,
+                    MainApp.ArrowSecondaryModifier,
                     Key.A
                 )
             );
-            ShortcutSlot5PrimaryModifier = FSharpOption<ModifierKeys>.Some(ModifierKeys.Shift);
-            ShortcutSlot5SecondaryModifier = null;
-            var shortcutFive = FSharpOption<Tuple<ModifierKeys, FSharpOption<ModifierKeys>, FSharpOption<ModifierKeys>, Key>>.Some(
+            TextPrimaryModifier = FSharpOption<ModifierKeys>.Some(ModifierKeys.Shift);
+            TextSecondaryModifier = null;
+            var textHotkey = FSharpOption<Tuple<ModifierKeys, FSharpOption<ModifierKeys>, FSharpOption<ModifierKeys>, Key>>.Some(
                 new Tuple<ModifierKeys, FSharpOption<ModifierKeys>, FSharpOption<ModifierKeys>, Key>(
                     ModifierKeys.Control,
-                    MainApp.ModifierOption10,
-                    MainApp.ModifierOption11,
+                    MainApp.TextPrimaryModifier,
+                    MainApp.TextSecondaryModifier,
                     Key.T
                 )
             );
-            ShortcutSlot6PrimaryModifier = FSharpOption<ModifierKeys>.Some(ModifierKeys.Shift);
-            ShortcutSlot6SecondaryModifier = null;
-            var shortcutSix = FSharpOption<Tuple<ModifierKeys, FSharpOption<ModifierKeys>, FSharpOption<ModifierKeys>, Key>>.Some(
+            WhiteboardPrimaryModifier = FSharpOption<ModifierKeys>.Some(ModifierKeys.Shift);
+            WhiteboardSecondaryModifier = null;
+            var whiteboardHotkey = FSharpOption<Tuple<ModifierKeys, FSharpOption<ModifierKeys>, FSharpOption<ModifierKeys>, Key>>.Some(
                 new Tuple<ModifierKeys, FSharpOption<ModifierKeys>, FSharpOption<ModifierKeys>, Key>(
                     ModifierKeys.Control,
-                    MainApp.ModifierOption12,
-                    MainApp.ModifierOption13,
+                    MainApp.WhiteboardPrimaryModifier,
+                    MainApp.WhiteboardSecondaryModifier,
                     Key.W
                 )
             );
-            ShortcutSlot7PrimaryModifier = FSharpOption<ModifierKeys>.Some(ModifierKeys.Shift);
-            ShortcutSlot7SecondaryModifier = null;
-            var shortcutSeven = FSharpOption<Tuple<ModifierKeys, FSharpOption<ModifierKeys>, FSharpOption<ModifierKeys>, Key>>.Some(
+            BlackboardPrimaryModifier = FSharpOption<ModifierKeys>.Some(ModifierKeys.Shift);
+            BlackboardSecondaryModifier = null;
+            var blackboardHotkey = FSharpOption<Tuple<ModifierKeys, FSharpOption<ModifierKeys>, FSharpOption<ModifierKeys>, Key>>.Some(
                 new Tuple<ModifierKeys, FSharpOption<ModifierKeys>, FSharpOption<ModifierKeys>, Key>(
                     ModifierKeys.Control,
-                    MainApp.ModifierOption14,
-                    MainApp.ModifierOption15,
+                    MainApp.BlackboardPrimaryModifier,
+                    MainApp.BlackboardSecondaryModifier,
                     Key.B
                 )
             );
-            ShortcutSlot8PrimaryModifier = FSharpOption<ModifierKeys>.Some(ModifierKeys.Shift);
-            ShortcutSlot8SecondaryModifier = null;
+            LastColorPrimaryModifier = FSharpOption<ModifierKeys>.Some(ModifierKeys.Shift);
+            LastColorSecondaryModifier = null;
             Settings = new MainApp.EPSettings(
-                penSize,
-                firstFlag,
-                flagOption,
-                secondFlag,
-                thirdFlag,
-                colorOption,
-                hotkeyOne,
-                hotkeyTwo,
-                hotkeyThree,
-                hotkeyFour,
-                hotkeyFive,
-                hotkeySix,
-                hotkeySeven,
-                hotkeyEight,
-                hotkeyNine,
-                extraHotkey,
-                shortcutOne,
-                shortcutTwo,
-                shortcutThree,
-                shortcutFour,
-                shortcutFive,
-                shortcutSix,
-                shortcutSeven,
+                MainApp.DefaultPenSize,
+                RememberContentWhenClosed: false,
+                MainApp.DefaultHideProTools,
+                SendStatistics: false,
+                EnableHotkeys: true,
+                MainApp.DefaultBrushColor,
+                MainApp.DefaultInkVisibleHotkey,
+                MainApp.DefaultCursorHotkey,
+                MainApp.DefaultPencilHotkey,
+                MainApp.DefaultHighlighterHotkey,
+                MainApp.DefaultEraserHotkey,
+                MainApp.DefaultUndoHotkey,
+                MainApp.DefaultClearHotkey,
+                MainApp.DefaultScreenshotHotkey,
+                MainApp.DefaultStrokeSizeUpHotkey,
+                strokeSizeDownHotkey,
+                lineHotkey,
+                ellipseHotkey,
+                rectangleHotkey,
+                arrowHotkey,
+                textHotkey,
+                whiteboardHotkey,
+                blackboardHotkey,
                 FSharpOption<Tuple<ModifierKeys, FSharpOption<ModifierKeys>, FSharpOption<ModifierKeys>, Key>>.Some(
                     new Tuple<ModifierKeys, FSharpOption<ModifierKeys>, FSharpOption<ModifierKeys>, Key>(
                         ModifierKeys.Control,
-                        MainApp.ModifierOption16,
-                        MainApp.ModifierOption17,
+                        MainApp.LastColorPrimaryModifier,
+                        MainApp.LastColorSecondaryModifier,
                         Key.D9
                     )
                 ),

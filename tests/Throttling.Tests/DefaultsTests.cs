@@ -27,23 +27,23 @@ public class DefaultsTests
         foreach (var f in typeof(SV).GetFields(System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static))
             if (f.FieldType == typeof(FSharpOption<ModifierKeys>)) f.SetValue(null, null);
 
-        Set((p, s) => { SV.PrimaryModifier = p; SV.SecondaryModifier = s; }, () => MainApp.DefaultModifierOne, () => MainApp.DefaultModifierTwo);
-        Set((p, s) => { SV.EndPrimaryModifier = p; SV.EndSecondaryModifier = s; }, () => MainApp.DefaultModifierThree, () => MainApp.DefaultModifierFour);
-        Set((p, s) => { SV.HomePrimaryModifier = p; SV.HomeSecondaryModifier = s; }, () => MainApp.DefaultModifierFive, () => MainApp.DefaultModifierSix);
-        Set((p, s) => { SV.LeftPrimaryModifier = p; SV.LeftSecondaryModifier = s; }, () => MainApp.DefaultModifierSeven, () => MainApp.DefaultModifierEight);
-        Set((p, s) => { SV.UpPrimaryModifier = p; SV.UpSecondaryModifier = s; }, () => MainApp.DefaultModifierNine, () => MainApp.DefaultModifierTen);
-        Set((p, s) => { SV.RightPrimaryModifier = p; SV.RightSecondaryModifier = s; }, () => MainApp.DefaultModifierEleven, () => MainApp.DefaultModifierTwelve);
-        Set((p, s) => { SV.DownPrimaryModifier = p; SV.DownSecondaryModifier = s; }, () => MainApp.DefaultModifierThirteen, () => MainApp.DefaultModifierFourteen);
-        Set((p, s) => { SV.SelectPrimaryModifier = p; SV.SelectSecondaryModifier = s; }, () => MainApp.DefaultModifierFifteen, () => MainApp.DefaultModifierSixteen);
-        Set((p, s) => { SV.PrintPrimaryModifier = p; SV.PrintSecondaryModifier = s; }, () => MainApp.DefaultModifierSeventeen, () => MainApp.DefaultModifierEighteen);
-        Set((p, s) => { SV.ExtraPrimaryModifier1 = p; SV.ExtraSecondaryModifier1 = s; }, () => MainApp.DefaultModifierNineteen, () => MainApp.ModifierOption1);
-        Set((p, s) => { SV.ShortcutSlot1PrimaryModifier = p; SV.ShortcutSlot1SecondaryModifier = s; }, () => MainApp.ModifierOption2, () => MainApp.ModifierOption3);
-        Set((p, s) => { SV.ShortcutSlot2PrimaryModifier = p; SV.ShortcutSlot2SecondaryModifier = s; }, () => MainApp.ModifierOption4, () => MainApp.ModifierOption5);
-        Set((p, s) => { SV.ShortcutSlot3PrimaryModifier = p; SV.ShortcutSlot3SecondaryModifier = s; }, () => MainApp.ModifierOption6, () => MainApp.ModifierOption7);
-        Set((p, s) => { SV.ShortcutSlot4PrimaryModifier = p; SV.ShortcutSlot4SecondaryModifier = s; }, () => MainApp.ModifierOption8, () => MainApp.ModifierOption9);
-        Set((p, s) => { SV.ShortcutSlot5PrimaryModifier = p; SV.ShortcutSlot5SecondaryModifier = s; }, () => MainApp.ModifierOption10, () => MainApp.ModifierOption11);
-        Set((p, s) => { SV.ShortcutSlot6PrimaryModifier = p; SV.ShortcutSlot6SecondaryModifier = s; }, () => MainApp.ModifierOption12, () => MainApp.ModifierOption13);
-        Set((p, s) => { SV.ShortcutSlot7PrimaryModifier = p; SV.ShortcutSlot7SecondaryModifier = s; }, () => MainApp.ModifierOption14, () => MainApp.ModifierOption15);
-        Set((p, s) => { SV.ShortcutSlot8PrimaryModifier = p; SV.ShortcutSlot8SecondaryModifier = s; }, () => MainApp.ModifierOption16, () => MainApp.ModifierOption17);
+        Set((p, s) => { SV.InkVisiblePrimaryModifier = p; SV.InkVisibleSecondaryModifier = s; }, () => MainApp.InkVisiblePrimaryModifier, () => MainApp.InkVisibleSecondaryModifier);
+        Set((p, s) => { SV.CursorPrimaryModifier = p; SV.CursorSecondaryModifier = s; }, () => MainApp.CursorPrimaryModifier, () => MainApp.CursorSecondaryModifier);
+        Set((p, s) => { SV.PencilPrimaryModifier = p; SV.PencilSecondaryModifier = s; }, () => MainApp.PencilPrimaryModifier, () => MainApp.PencilSecondaryModifier);
+        Set((p, s) => { SV.HighlighterPrimaryModifier = p; SV.HighlighterSecondaryModifier = s; }, () => MainApp.HighlighterPrimaryModifier, () => MainApp.HighlighterSecondaryModifier);
+        Set((p, s) => { SV.EraserPrimaryModifier = p; SV.EraserSecondaryModifier = s; }, () => MainApp.EraserPrimaryModifier, () => MainApp.EraserSecondaryModifier);
+        Set((p, s) => { SV.UndoPrimaryModifier = p; SV.UndoSecondaryModifier = s; }, () => MainApp.UndoPrimaryModifier, () => MainApp.UndoSecondaryModifier);
+        Set((p, s) => { SV.ClearPrimaryModifier = p; SV.ClearSecondaryModifier = s; }, () => MainApp.ClearPrimaryModifier, () => MainApp.ClearSecondaryModifier);
+        Set((p, s) => { SV.ScreenshotPrimaryModifier = p; SV.ScreenshotSecondaryModifier = s; }, () => MainApp.ScreenshotPrimaryModifier, () => MainApp.ScreenshotSecondaryModifier);
+        Set((p, s) => { SV.StrokeSizeUpPrimaryModifier = p; SV.StrokeSizeUpSecondaryModifier = s; }, () => MainApp.StrokeSizeUpPrimaryModifier, () => MainApp.StrokeSizeUpSecondaryModifier);
+        Set((p, s) => { SV.StrokeSizeDownPrimaryModifier = p; SV.StrokeSizeDownSecondaryModifier = s; }, () => MainApp.StrokeSizeDownPrimaryModifier, () => MainApp.StrokeSizeDownSecondaryModifier);
+        Set((p, s) => { SV.LinePrimaryModifier = p; SV.LineSecondaryModifier = s; }, () => MainApp.LinePrimaryModifier, () => MainApp.LineSecondaryModifier);
+        Set((p, s) => { SV.EllipsePrimaryModifier = p; SV.EllipseSecondaryModifier = s; }, () => MainApp.EllipsePrimaryModifier, () => MainApp.EllipseSecondaryModifier);
+        Set((p, s) => { SV.RectanglePrimaryModifier = p; SV.RectangleSecondaryModifier = s; }, () => MainApp.RectanglePrimaryModifier, () => MainApp.RectangleSecondaryModifier);
+        Set((p, s) => { SV.ArrowPrimaryModifier = p; SV.ArrowSecondaryModifier = s; }, () => MainApp.ArrowPrimaryModifier, () => MainApp.ArrowSecondaryModifier);
+        Set((p, s) => { SV.TextPrimaryModifier = p; SV.TextSecondaryModifier = s; }, () => MainApp.TextPrimaryModifier, () => MainApp.TextSecondaryModifier);
+        Set((p, s) => { SV.WhiteboardPrimaryModifier = p; SV.WhiteboardSecondaryModifier = s; }, () => MainApp.WhiteboardPrimaryModifier, () => MainApp.WhiteboardSecondaryModifier);
+        Set((p, s) => { SV.BlackboardPrimaryModifier = p; SV.BlackboardSecondaryModifier = s; }, () => MainApp.BlackboardPrimaryModifier, () => MainApp.BlackboardSecondaryModifier);
+        Set((p, s) => { SV.LastColorPrimaryModifier = p; SV.LastColorSecondaryModifier = s; }, () => MainApp.LastColorPrimaryModifier, () => MainApp.LastColorSecondaryModifier);
     }
 }

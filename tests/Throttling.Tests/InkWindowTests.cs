@@ -42,13 +42,13 @@ public class InkWindowTests
     public void ADisplayChangeReachesTheSignalTheOverlaysAreRebuiltOn()
     {
         var heard = 0;
-        using (InkWindow.amo.Subscribe(_ => heard++))
+        using (InkWindow.resolutionChanged.Subscribe(_ => heard++))
         {
             new InkWindow.ThrottledSignalTrigger().Invoke(null);
         }
         // The held value at subscription, then the change.
         Assert.Equal(2, heard);
-        Assert.Same(InkWindow.amo, Throttling.DisplayChangeMonitor.SharedSignal);
+        Assert.Same(InkWindow.resolutionChanged, Throttling.DisplayChangeMonitor.SharedSignal);
     }
 
     [Fact]

@@ -3,7 +3,7 @@ using Xunit;
 public class UpdateCheckTests
 {
     static bool Newer(string latest, string current) =>
-        MainApp.adl(MainApp.ParseVersion(latest), MainApp.ParseVersion(current), 0);
+        MainApp.isNewerVersion(MainApp.ParseVersion(latest), MainApp.ParseVersion(current), 0);
 
     [Fact]
     public void OnlyANewerVersionRaisesTheUpdateScreen()
