@@ -364,7 +364,7 @@ public static partial class InkWindow {
                     break;
                 }
                 case ViewModel.ViewModel.BrushMode.Tags.Highlighter: {
-                    window.inkCanvas.Cursor = TextSurface.Cursors.Highighter;
+                    window.inkCanvas.Cursor = TextSurface.Cursors.Highlighter;
                     window.inkCanvas.EditingMode = InkCanvasEditingMode.Ink;
                     window.inkCanvas.DefaultDrawingAttributes.IsHighlighter = true;
                     break;

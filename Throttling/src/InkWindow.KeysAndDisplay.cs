@@ -402,15 +402,15 @@ namespace Throttling
 {
     internal static class DisplayChangeMonitor
     {
-        internal static readonly BehaviorSubject<Unit> SharedSignal;
-        internal static readonly BehaviorSubject<Unit> UnitSubject;
+        internal static readonly BehaviorSubject<Unit> loadAndResChange;
+        internal static readonly BehaviorSubject<Unit> resolutionChanged;
         internal static readonly IDisposable ThrottledSubscription;
         internal static int PendingCount;
 
         static DisplayChangeMonitor()
         {
             // A BehaviorSubject needs a starting value; null is F#'s unit value here.
-            UnitSubject = new BehaviorSubject<Unit>(null);
+            resolutionChanged = new BehaviorSubject<Unit>(null);
 
             IObservable<object> displaySettingsChanged = RuntimeHelpers.CreateEvent<EventHandler, EventArgs>(
                 new InkWindow.DisplaySettingsSubscriber(),
@@ -423,9 +423,9 @@ namespace Throttling
                 new InkWindow.ThrottledSignalTrigger(),
                 Observable.Throttle(displaySettingsChanged, TimeSpan.FromSeconds(1)));
 
-            // SharedSignal is the same subject the throttled trigger pushes to, so subscribers to
+            // loadAndResChange is the same subject the throttled trigger pushes to, so subscribers to
             // it receive the throttled notices.
-            SharedSignal = InkWindow.resolutionChanged;
+            loadAndResChange = InkWindow.resolutionChanged;
         }
     }
 }

@@ -477,10 +477,10 @@ public static partial class InkWindow
 
     /// <summary>
     /// The display-change signal: the throttled DisplaySettingsChanged notices of
-    /// Throttling.DisplayChangeMonitor (its UnitSubject, also its SharedSignal). It holds unit from
+    /// Throttling.DisplayChangeMonitor; loadAndResChange is the same subject. It holds unit from
     /// the start, so a subscriber hears it at once, and again after each display change.
     /// </summary>
-    internal static BehaviorSubject<Unit> resolutionChanged => Throttling.DisplayChangeMonitor.UnitSubject;
+    internal static BehaviorSubject<Unit> resolutionChanged => Throttling.DisplayChangeMonitor.resolutionChanged;
 
-    public static BehaviorSubject<Unit> loadAndResChange => resolutionChanged;
+    public static BehaviorSubject<Unit> loadAndResChange => Throttling.DisplayChangeMonitor.loadAndResChange;
 }

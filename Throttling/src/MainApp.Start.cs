@@ -106,7 +106,7 @@ public static partial class MainApp
             new AddLoadedHandler(parentWindow), new RemoveLoadedHandler(parentWindow), new RoutedEventHandlerFactory()),
             new HotkeyBindingHandler(viewModel, settingsVewModel, toggleLastColor, parentWindow));
         // A display change rebuilds the overlays (DisplayChangeMonitor throttles the system event).
-        ObservableModule.subscribe(new ScreensRebuilder(refreshScreens, strokeHistory, strokeHistoryPlusHead), System.Reactive.Linq.Observable.Skip(Throttling.DisplayChangeMonitor.SharedSignal, 1));
+        ObservableModule.subscribe(new ScreensRebuilder(refreshScreens, strokeHistory, strokeHistoryPlusHead), System.Reactive.Linq.Observable.Skip(InkWindow.loadAndResChange, 1));
 
         FSharpAsync.Start(new DelayedUpdateCheck(viewModel, new FSharpRef<string>(""), new FSharpRef<string>(""),
             new FSharpRef<string>(""), parentWindow).Invoke(null), null);

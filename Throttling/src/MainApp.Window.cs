@@ -10,15 +10,15 @@ public static partial class MainApp
 {
     /// <summary>
     /// The window-long setter chosen for the process (SetWindowLong or SetWindowLongPtr); the
-    /// startup cell Throttling.StartupValues.WindowLongSetter.
+    /// startup cell Throttling.StartupValues.setWindowLong.
     /// </summary>
-    internal static FSharpRef<FSharpOption<FSharpFunc<Tuple<IntPtr, int, int>, int>>> setWindowLong => Throttling.StartupValues.WindowLongSetter;
+    internal static FSharpRef<FSharpOption<FSharpFunc<Tuple<IntPtr, int, int>, int>>> setWindowLong => Throttling.StartupValues.setWindowLong;
 
     /// <summary>
     /// An overlay's extended style (GWL_EXSTYLE) before cursor mode; the startup cell
-    /// Throttling.StartupValues.ExtendedStyle.
+    /// Throttling.StartupValues.extendedStyle.
     /// </summary>
-    internal static FSharpRef<FSharpOption<int>> extendedStyle => Throttling.StartupValues.ExtendedStyle;
+    internal static FSharpRef<FSharpOption<int>> extendedStyle => Throttling.StartupValues.extendedStyle;
 
     [DllImport("user32.dll", EntryPoint = "SetWindowLongW")]
     internal static extern int SetWindowLong(IntPtr hWnd, int nIndex, int dwNewLong);

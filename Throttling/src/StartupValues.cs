@@ -24,10 +24,10 @@ namespace Throttling
         /// To see their values, read them through a watch expression or from code.
         /// </summary>
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-        internal static FSharpRef<FSharpOption<FSharpFunc<Tuple<IntPtr, int, int>, int>>> WindowLongSetter;
+        internal static FSharpRef<FSharpOption<FSharpFunc<Tuple<IntPtr, int, int>, int>>> setWindowLong;
 
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-        internal static FSharpRef<FSharpOption<int>> ExtendedStyle;
+        internal static FSharpRef<FSharpOption<int>> extendedStyle;
 
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
         internal static MainApp.EPSettings Settings;
@@ -200,8 +200,8 @@ namespace Throttling
             // FSharpRef is a mutable cell. Its contents start as None, because null is how F#
             // represents None for an option. The field keeps the same cell, so whatever is later
             // stored in it is seen by every holder of that cell.
-            WindowLongSetter = new FSharpRef<FSharpOption<FSharpFunc<Tuple<IntPtr, int, int>, int>>>(null);
-            ExtendedStyle = new FSharpRef<FSharpOption<int>>(null);
+            setWindowLong = new FSharpRef<FSharpOption<FSharpFunc<Tuple<IntPtr, int, int>, int>>>(null);
+            extendedStyle = new FSharpRef<FSharpOption<int>>(null);
             DefaultPenSize = ViewModel.ViewModel.PenSize.Medium;
             // Some(false) counts as a set value, which is not the same as None. Code that matches
             // on the option takes the Some branch here.

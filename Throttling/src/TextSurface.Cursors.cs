@@ -15,7 +15,7 @@ public static partial class TextSurface
 
         public static Cursor Eraser => Throttling.ToolCursors.EraserCursor;
 
-        public static Cursor Highighter => Throttling.ToolCursors.HighlighterCursor;
+        public static Cursor Highlighter => Throttling.ToolCursors.HighlighterCursor;
 
         /// <summary>
         /// The cursor in the embedded resource name + ".cur".

@@ -48,7 +48,7 @@ public class InkWindowTests
         }
         // The held value at subscription, then the change.
         Assert.Equal(2, heard);
-        Assert.Same(InkWindow.resolutionChanged, Throttling.DisplayChangeMonitor.SharedSignal);
+        Assert.Same(InkWindow.resolutionChanged, Throttling.DisplayChangeMonitor.loadAndResChange);
     }
 
     [Fact]
