@@ -69,9 +69,9 @@ public static class UIUtils
             public const int MouseDown = 2;
         }
 
-        internal static readonly ButtonState _unique_Normal = new ButtonState(0);
-        internal static readonly ButtonState _unique_Hover = new ButtonState(1);
-        internal static readonly ButtonState _unique_MouseDown = new ButtonState(2);
+        internal static readonly ButtonState _unique_Normal = new ButtonState(Tags.Normal);
+        internal static readonly ButtonState _unique_Hover = new ButtonState(Tags.Hover);
+        internal static readonly ButtonState _unique_MouseDown = new ButtonState(Tags.MouseDown);
 
         internal ButtonState(int tag) { this.Tag = tag; }
 

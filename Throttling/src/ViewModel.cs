@@ -86,19 +86,19 @@ namespace ViewModel
             public static BrushMode Rectangle { [CompilationMapping(SourceConstructFlags.UnionCase, 7)] get => cases[7]; }
             public static BrushMode Arrow { [CompilationMapping(SourceConstructFlags.UnionCase, 8)] get => cases[8]; }
             public static BrushMode Screenshot { [CompilationMapping(SourceConstructFlags.UnionCase, 9)] get => cases[9]; }
-            public bool IsCursor => _tag == 0;
-            public bool IsPen => _tag == 1;
-            public bool IsHighlighter => _tag == 2;
-            public bool IsEraser => _tag == 3;
-            public bool IsText => _tag == 4;
-            public bool IsLine => _tag == 5;
-            public bool IsEllipse => _tag == 6;
-            public bool IsRectangle => _tag == 7;
-            public bool IsArrow => _tag == 8;
-            public bool IsScreenshot => _tag == 9;
-            public bool IsScreenshotMode => _tag == 9;
-            public bool IsScreenshotRegionMode => _tag == 9;
-            public bool IsToolCut => _tag == 9;
+            public bool IsCursor => _tag == Tags.Cursor;
+            public bool IsPen => _tag == Tags.Pen;
+            public bool IsHighlighter => _tag == Tags.Highlighter;
+            public bool IsEraser => _tag == Tags.Eraser;
+            public bool IsText => _tag == Tags.Text;
+            public bool IsLine => _tag == Tags.Line;
+            public bool IsEllipse => _tag == Tags.Ellipse;
+            public bool IsRectangle => _tag == Tags.Rectangle;
+            public bool IsArrow => _tag == Tags.Arrow;
+            public bool IsScreenshot => _tag == Tags.Screenshot;
+            public bool IsScreenshotMode => _tag == Tags.Screenshot;
+            public bool IsScreenshotRegionMode => _tag == Tags.Screenshot;
+            public bool IsToolCut => _tag == Tags.Screenshot;
         }
 
         /// <summary>Ordered by size, so PenSizeUp and PenSizeDown step along the tags.</summary>
@@ -141,9 +141,9 @@ namespace ViewModel
             public static WhiteboardMode White { [CompilationMapping(SourceConstructFlags.UnionCase, 0)] get => cases[0]; }
             public static WhiteboardMode Black { [CompilationMapping(SourceConstructFlags.UnionCase, 1)] get => cases[1]; }
             public static WhiteboardMode Off { [CompilationMapping(SourceConstructFlags.UnionCase, 2)] get => cases[2]; }
-            public bool IsWhite => _tag == 0;
-            public bool IsBlack => _tag == 1;
-            public bool IsOff => _tag == 2;
+            public bool IsWhite => _tag == Tags.White;
+            public bool IsBlack => _tag == Tags.Black;
+            public bool IsOff => _tag == Tags.Off;
         }
 
         [Serializable]
@@ -276,8 +276,8 @@ namespace ViewModel
 
             internal ActivationResult() { }
             public abstract int Tag { get; }
-            public bool IsSuccess => Tag == 0;
-            public bool IsFailure => Tag == 1;
+            public bool IsSuccess => Tag == Tags.Success;
+            public bool IsFailure => Tag == Tags.Failure;
             [CompilationMapping(SourceConstructFlags.UnionCase, 0)] public static ActivationResult NewSuccess(LicenceInfo item) => new Success(item);
             [CompilationMapping(SourceConstructFlags.UnionCase, 1)] public static ActivationResult NewFailure(ActivationFailure item) => new Failure(item);
 
@@ -286,7 +286,7 @@ namespace ViewModel
             {
                 internal Success(LicenceInfo item) { Item = item; }
                 [CompilationMapping(SourceConstructFlags.Field, 0, 0)] public LicenceInfo Item { get; }
-                public override int Tag => 0;
+                public override int Tag => Tags.Success;
                 public override string ToString() => "Success " + Item;
             }
 
@@ -295,7 +295,7 @@ namespace ViewModel
             {
                 internal Failure(ActivationFailure item) { Item = item; }
                 [CompilationMapping(SourceConstructFlags.Field, 1, 0)] public ActivationFailure Item { get; }
-                public override int Tag => 1;
+                public override int Tag => Tags.Failure;
                 public override string ToString() => "Failure " + Item;
             }
         }

@@ -10,14 +10,14 @@ using FsXaml;
 public static class main
 {
 	
-	public sealed class MainWindow : XamlTypeFactory<global::System.Windows.Window>
+	public sealed class MainWindow : XamlTypeFactory<Window>
 	{
 		public MainWindow()
 			: base(null, "MainWindow.xaml")
 		{
 		}
     
-		public MainWindow(global::System.Windows.Window existingElement)
+		public MainWindow(Window existingElement)
 			: base(existingElement, "")
 		{
 		}
@@ -30,7 +30,7 @@ public static class main
 		{
 		}
     
-		public App(global::System.Windows.Application existingElement)
+		public App(Application existingElement)
 			: base(existingElement, "")
 		{
 		}

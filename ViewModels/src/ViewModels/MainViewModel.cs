@@ -102,8 +102,7 @@ namespace ViewModels
                     countTo,
                     timerElapsed));
 
-            FSharpAsyncBuilder builder = ExtraTopLevelOperators.DefaultAsyncBuilder;
-            return builder.Delay(FSharpFunc<Unit, FSharpAsync<Unit>>.FromConverter(_ =>
+            return ExtraTopLevelOperators.DefaultAsyncBuilder.Delay(FSharpFunc<Unit, FSharpAsync<Unit>>.FromConverter(_ =>
             {
                 timer.Start();
                 return FSharpAsync.AwaitTask(finished.Task);
