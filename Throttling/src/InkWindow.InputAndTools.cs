@@ -353,8 +353,8 @@ public static partial class InkWindow {
         /// IsHighlighter to false in Pen and Eraser stops it carrying over after Highlighter was
         /// chosen. A tag with no case leaves the canvas unchanged.
         /// </summary>
-        public override Unit Invoke(ViewModel.ViewModel.BrushMode _arg1) {
-            switch (_arg1.Tag) {
+        public override Unit Invoke(ViewModel.ViewModel.BrushMode brushMode) {
+            switch (brushMode.Tag) {
                 case ViewModel.ViewModel.BrushMode.Tags.Pen: {
                     window.inkCanvas.Cursor = TextSurface.Cursors.Pencil;
                     window.inkCanvas.EditingMode = InkCanvasEditingMode.Ink;
@@ -451,7 +451,6 @@ public static partial class InkWindow {
         /// so the ink sits straight over the screen.
         /// </summary>
         public override Unit Invoke(ViewModel.ViewModel.WhiteboardMode mode) {
-            Panel whiteboard1 = window.whiteboard;
             Color color;
             switch (mode.Tag) {
                 case ViewModel.ViewModel.WhiteboardMode.Tags.White: {
@@ -469,8 +468,7 @@ public static partial class InkWindow {
             }
             // A new brush is created on each call, so no brush instance is shared or changed
             // between modes.
-            var solidColorBrush = new SolidColorBrush(color);
-            whiteboard1.Background = solidColorBrush;
+            window.whiteboard.Background = new SolidColorBrush(color);
             return null;
         }
     }

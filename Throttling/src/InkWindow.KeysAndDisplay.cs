@@ -44,7 +44,7 @@ public static partial class InkWindow
 
         public override Unit Invoke(KeyEventArgs args)
         {
-            if (InkWindow.isShiftKey(args.Key))
+            if (isShiftKey(args.Key))
             {
                 BoolSubject.OnNext(true);
             }
@@ -67,7 +67,7 @@ public static partial class InkWindow
 
         public override Unit Invoke(KeyEventHandler eventDelegate)
         {
-            ((UIElement)window).KeyUp += eventDelegate;
+            window.KeyUp += eventDelegate;
             return null;
         }
     }
@@ -83,7 +83,7 @@ public static partial class InkWindow
 
         public override Unit Invoke(KeyEventHandler eventDelegate)
         {
-            ((UIElement)window).KeyUp -= eventDelegate;
+            window.KeyUp -= eventDelegate;
             return null;
         }
     }
@@ -132,7 +132,7 @@ public static partial class InkWindow
 
         public override Unit Invoke(KeyEventArgs args)
         {
-            if (InkWindow.isShiftKey(args.Key))
+            if (isShiftKey(args.Key))
             {
                 BoolSubject.OnNext(false);
             }
@@ -284,10 +284,9 @@ public static partial class InkWindow
         /// </summary>
         public override IEnumerable<Stroke> Invoke(Unit unit)
         {
-            StrokeCollection strokes = window.inkCanvas.Strokes;
             // The cast enumerates the live StrokeCollection lazily; changing the strokes while
             // enumerating can make the enumeration fail.
-            return SeqModule.Cast<Stroke>(strokes);
+            return SeqModule.Cast<Stroke>(window.inkCanvas.Strokes);
         }
     }
 
@@ -318,8 +317,7 @@ public static partial class InkWindow
 
         public override bool Invoke(Tuple<Point, Point, MouseUtils.DragState> args)
         {
-            MouseUtils.DragState dragState = args.Item3;
-            return !dragState.IsEnd;
+            return !args.Item3.IsEnd;
         }
     }
 

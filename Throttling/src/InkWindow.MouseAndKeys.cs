@@ -24,10 +24,8 @@ public static partial class InkWindow
       this.callback = callback;
     }
 
-    internal void Invoke(object delegateArg0, EventArgs delegateArg1)
+    internal void Invoke(object sender, EventArgs e)
     {
-      object sender = delegateArg0;
-      EventArgs e = delegateArg1;
       // InvokeFast passes both arguments in one call instead of building a partly applied function
       // for each event.
       FSharpFunc<object, EventArgs>.InvokeFast<Unit>(callback, sender, e);
@@ -61,7 +59,7 @@ public static partial class InkWindow
       this.StateSubject = stateSubject;
     }
 
-    public override Unit Invoke(EventArgs _arg5)
+    public override Unit Invoke(EventArgs args)
     {
       // BehaviorSubject stores the latest value and gives it to new subscribers, so late
       // subscribers still see the current focus state.
@@ -74,10 +72,10 @@ public static partial class InkWindow
   [Serializable]
   internal sealed class DeactivatedAdder : FSharpFunc<EventHandler, Unit>
   {
-    public InkWindow.InkOverlayWindow window;
+    public InkOverlayWindow window;
 
     [DebuggerNonUserCode]
-    internal DeactivatedAdder(InkWindow.InkOverlayWindow window)
+    internal DeactivatedAdder(InkOverlayWindow window)
     {
       this.window = window;
     }
@@ -94,10 +92,10 @@ public static partial class InkWindow
   [Serializable]
   internal sealed class DeactivatedRemover : FSharpFunc<EventHandler, Unit>
   {
-    public InkWindow.InkOverlayWindow window;
+    public InkOverlayWindow window;
 
     [DebuggerNonUserCode]
-    internal DeactivatedRemover(InkWindow.InkOverlayWindow window)
+    internal DeactivatedRemover(InkOverlayWindow window)
     {
       this.window = window;
     }
@@ -121,10 +119,8 @@ public static partial class InkWindow
       this.callback = callback;
     }
 
-    internal void Invoke(object delegateArg0, EventArgs delegateArg1)
+    internal void Invoke(object sender, EventArgs e)
     {
-      object sender = delegateArg0;
-      EventArgs e = delegateArg1;
       FSharpFunc<object, EventArgs>.InvokeFast<Unit>(callback, sender, e);
     }
   }
@@ -154,7 +150,7 @@ public static partial class InkWindow
       this.StateSubject = stateSubject;
     }
 
-    public override Unit Invoke(EventArgs _arg6)
+    public override Unit Invoke(EventArgs args)
     {
       // This is the counterpart of SetBehaviorTrue. Both write to the same subject, so the last
       // event to fire sets the state.
@@ -166,10 +162,10 @@ public static partial class InkWindow
   [Serializable]
   internal sealed class MousePositionGetter : FSharpFunc<MouseEventArgs, Point>
   {
-    public InkWindow.InkOverlayWindow window;
+    public InkOverlayWindow window;
 
     [DebuggerNonUserCode]
-    internal MousePositionGetter(InkWindow.InkOverlayWindow window)
+    internal MousePositionGetter(InkOverlayWindow window)
     {
       this.window = window;
     }
@@ -234,10 +230,8 @@ public static partial class InkWindow
       this.callback = callback;
     }
 
-    internal void Invoke(object delegateArg0, MouseEventArgs delegateArg1)
+    internal void Invoke(object sender, MouseEventArgs e)
     {
-      object sender = delegateArg0;
-      MouseEventArgs e = delegateArg1;
       FSharpFunc<object, MouseEventArgs>.InvokeFast<Unit>(callback, sender, e);
     }
   }
@@ -277,19 +271,19 @@ public static partial class InkWindow
   [Serializable]
   internal sealed class TextUndoRecorder : FSharpFunc<UIElement[], Unit>
   {
-    public FSharpFunc<InkWindow.UndoState, Unit> addNewUndoState;
+    public FSharpFunc<UndoState, Unit> addNewUndoState;
 
     [DebuggerNonUserCode]
-    internal TextUndoRecorder(FSharpFunc<InkWindow.UndoState, Unit> addNewUndoState)
+    internal TextUndoRecorder(FSharpFunc<UndoState, Unit> addNewUndoState)
     {
       this.addNewUndoState = addNewUndoState;
     }
 
-    public override Unit Invoke(UIElement[] tcs)
+    public override Unit Invoke(UIElement[] textElements)
     {
       // The text elements array is stored as given. Changing it later also changes the recorded
       // undo state.
-      return addNewUndoState.Invoke(InkWindow.UndoState.NewText(tcs));
+      return addNewUndoState.Invoke(UndoState.NewText(textElements));
     }
   }
 
@@ -297,7 +291,7 @@ public static partial class InkWindow
   internal sealed class ClearStrokesHandler<T> : FSharpFunc<T, Unit>
   {
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    public InkWindow.InkOverlayWindow window;
+    public InkOverlayWindow window;
 
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
     public FSharpRef<bool> undoInProgress;
@@ -306,7 +300,7 @@ public static partial class InkWindow
     public FSharpFunc<Unit, Unit> clearText;
 
     [DebuggerNonUserCode]
-    internal ClearStrokesHandler(InkWindow.InkOverlayWindow window, FSharpRef<bool> undoInProgress, FSharpFunc<Unit, Unit> clearText)
+    internal ClearStrokesHandler(InkOverlayWindow window, FSharpRef<bool> undoInProgress, FSharpFunc<Unit, Unit> clearText)
     {
       this.window = window;
       this.undoInProgress = undoInProgress;
@@ -378,10 +372,8 @@ public static partial class InkWindow
       this.callback = callback;
     }
 
-    internal void Invoke(object delegateArg0, MouseWheelEventArgs delegateArg1)
+    internal void Invoke(object sender, MouseWheelEventArgs e)
     {
-      object sender = delegateArg0;
-      MouseWheelEventArgs e = delegateArg1;
       FSharpFunc<object, MouseWheelEventArgs>.InvokeFast<Unit>(callback, sender, e);
     }
   }
@@ -454,14 +446,14 @@ public static partial class InkWindow
   [Serializable]
   internal sealed class ShapeStrokeRenderer : FSharpFunc<Tuple<ShapesSurface.DrawnShape, Color, double>, Unit>
   {
-    public FSharpFunc<InkWindow.UndoState, Unit> addNewUndoState;
+    public FSharpFunc<UndoState, Unit> addNewUndoState;
 
-    public InkWindow.InkOverlayWindow window;
+    public InkOverlayWindow window;
 
     public Point[] circlePoints;
 
     [DebuggerNonUserCode]
-    internal ShapeStrokeRenderer(FSharpFunc<InkWindow.UndoState, Unit> addNewUndoState, InkWindow.InkOverlayWindow window, Point[] circlePoints)
+    internal ShapeStrokeRenderer(FSharpFunc<UndoState, Unit> addNewUndoState, InkOverlayWindow window, Point[] circlePoints)
     {
       this.addNewUndoState = addNewUndoState;
       this.window = window;
@@ -470,16 +462,16 @@ public static partial class InkWindow
 
     public override Unit Invoke(Tuple<ShapesSurface.DrawnShape, Color, double> tupledArg)
     {
-      ShapesSurface.DrawnShape a3 = tupledArg.Item1;
+      ShapesSurface.DrawnShape shape = tupledArg.Item1;
       Color c = tupledArg.Item2;
       double w = tupledArg.Item3;
       // Tags 1, 2 and 3 select rectangle, ellipse and arrow. Any other tag is treated as a line,
       // and the cast throws if the shape is not a Line.
-      switch (a3.Tag)
+      switch (shape.Tag)
       {
         case 1:
         {
-          ShapesSurface.DrawnShape.Rectangle rectangle = (ShapesSurface.DrawnShape.Rectangle)a3;
+          ShapesSurface.DrawnShape.Rectangle rectangle = (ShapesSurface.DrawnShape.Rectangle)shape;
           double rectWidth = rectangle.item2;
           Point origin = rectangle.item1;
           double rectHeight = rectangle.item3;
@@ -489,7 +481,7 @@ public static partial class InkWindow
           FSharpList<Point> corners = FSharpList<Point>.Cons(origin, FSharpList<Point>.Cons(new Point(origin.X + rectWidth, origin.Y), FSharpList<Point>.Cons(new Point(origin.X + rectWidth, origin.Y + rectHeight), FSharpList<Point>.Cons(new Point(origin.X, origin.Y + rectHeight), FSharpList<Point>.Cons(origin, FSharpList<Point>.Empty)))));
           // Every shape uses round-free DrawingAttributes with height equal to width, so the pen
           // tip is square in proportion and the line width matches the chosen size w.
-          window.inkCanvas.Strokes.Add(new Stroke(new StylusPointCollection((IEnumerable<Point>)corners), new DrawingAttributes
+          window.inkCanvas.Strokes.Add(new Stroke(new StylusPointCollection(corners), new DrawingAttributes
           {
             Color = c,
             Height = w,
@@ -499,7 +491,7 @@ public static partial class InkWindow
         }
         case 2:
         {
-          ShapesSurface.DrawnShape.Ellipse ellipse = (ShapesSurface.DrawnShape.Ellipse)a3;
+          ShapesSurface.DrawnShape.Ellipse ellipse = (ShapesSurface.DrawnShape.Ellipse)shape;
           double radiusB = ellipse.item3;
           double radiusA = ellipse.item2;
           Point center = ellipse.item1;
@@ -517,10 +509,10 @@ public static partial class InkWindow
           {
             // Each unit-circle point is mapped onto this ellipse. The radii are passed in the
             // order the helper takes them.
-            ellipsePoints[index] = InkWindow.scaleToEllipse(radiusB, radiusA, center, circlePoints[index]);
+            ellipsePoints[index] = scaleToEllipse(radiusB, radiusA, center, circlePoints[index]);
           }
 
-          window.inkCanvas.Strokes.Add(new Stroke(new StylusPointCollection((IEnumerable<Point>)ellipsePoints), new DrawingAttributes
+          window.inkCanvas.Strokes.Add(new Stroke(new StylusPointCollection(ellipsePoints), new DrawingAttributes
           {
             Color = c,
             Height = w,
@@ -530,15 +522,15 @@ public static partial class InkWindow
         }
         case 3:
         {
-          ShapesSurface.DrawnShape.Arrow arrow = (ShapesSurface.DrawnShape.Arrow)a3;
-          Point b2 = arrow.item1;
-          Point p = arrow.item2;
-          Point b3 = arrow.item4;
-          Point b4 = arrow.item3;
+          ShapesSurface.DrawnShape.Arrow arrow = (ShapesSurface.DrawnShape.Arrow)shape;
+          Point tail = arrow.item1;
+          Point tip = arrow.item2;
+          Point barb2 = arrow.item4;
+          Point barb1 = arrow.item3;
           // One continuous stroke goes from item1 to the tip, then out to item3 and back, then out
           // to item4. Repeating the tip keeps both barbs attached to the tip instead of joined to
           // each other. The tip appears twice in a row at the start of that run.
-          window.inkCanvas.Strokes.Add(new Stroke(new StylusPointCollection((IEnumerable<Point>)FSharpList<Point>.Cons(b2, FSharpList<Point>.Cons(p, FSharpList<Point>.Cons(p, FSharpList<Point>.Cons(b4, FSharpList<Point>.Cons(p, FSharpList<Point>.Cons(b3, FSharpList<Point>.Empty))))))), new DrawingAttributes
+          window.inkCanvas.Strokes.Add(new Stroke(new StylusPointCollection(FSharpList<Point>.Cons(tail, FSharpList<Point>.Cons(tip, FSharpList<Point>.Cons(tip, FSharpList<Point>.Cons(barb1, FSharpList<Point>.Cons(tip, FSharpList<Point>.Cons(barb2, FSharpList<Point>.Empty))))))), new DrawingAttributes
           {
             Color = c,
             Height = w,
@@ -548,10 +540,10 @@ public static partial class InkWindow
         }
         default:
         {
-          ShapesSurface.DrawnShape.Line line = (ShapesSurface.DrawnShape.Line)a3;
-          Point b2 = line.item2;
-          Point p = line.item1;
-          window.inkCanvas.Strokes.Add(new Stroke(new StylusPointCollection((IEnumerable<Point>)FSharpList<Point>.Cons(p, FSharpList<Point>.Cons(b2, FSharpList<Point>.Empty))), new DrawingAttributes
+          ShapesSurface.DrawnShape.Line line = (ShapesSurface.DrawnShape.Line)shape;
+          Point lineEnd = line.item2;
+          Point lineStart = line.item1;
+          window.inkCanvas.Strokes.Add(new Stroke(new StylusPointCollection(FSharpList<Point>.Cons(lineStart, FSharpList<Point>.Cons(lineEnd, FSharpList<Point>.Empty))), new DrawingAttributes
           {
             Color = c,
             Height = w,
@@ -563,18 +555,17 @@ public static partial class InkWindow
 
       // The whole stroke collection is snapshotted after the add, so each undo state holds every
       // stroke on the canvas, not just the new shape.
-      Stroke[] x = SeqModule.ToArray<Stroke>((IEnumerable<Stroke>)window.inkCanvas.Strokes);
-      return addNewUndoState.Invoke(InkWindow.UndoState.NewStroke(x));
+      return addNewUndoState.Invoke(UndoState.NewStroke(SeqModule.ToArray<Stroke>(window.inkCanvas.Strokes)));
     }
   }
 
   [Serializable]
   internal sealed class KeyDownAdder : FSharpFunc<KeyEventHandler, Unit>
   {
-    public InkWindow.InkOverlayWindow window;
+    public InkOverlayWindow window;
 
     [DebuggerNonUserCode]
-    internal KeyDownAdder(InkWindow.InkOverlayWindow window)
+    internal KeyDownAdder(InkOverlayWindow window)
     {
       this.window = window;
     }
@@ -591,10 +582,10 @@ public static partial class InkWindow
   [Serializable]
   internal sealed class KeyDownRemover : FSharpFunc<KeyEventHandler, Unit>
   {
-    public InkWindow.InkOverlayWindow window;
+    public InkOverlayWindow window;
 
     [DebuggerNonUserCode]
-    internal KeyDownRemover(InkWindow.InkOverlayWindow window)
+    internal KeyDownRemover(InkOverlayWindow window)
     {
       this.window = window;
     }
@@ -618,10 +609,8 @@ public static partial class InkWindow
       this.callback = callback;
     }
 
-    internal void Invoke(object delegateArg0, KeyEventArgs delegateArg1)
+    internal void Invoke(object sender, KeyEventArgs e)
     {
-      object sender = delegateArg0;
-      KeyEventArgs e = delegateArg1;
       FSharpFunc<object, KeyEventArgs>.InvokeFast<Unit>(callback, sender, e);
     }
   }
