@@ -248,7 +248,7 @@ public static class MouseUtils
     {
       if (this != null)
       {
-        if ((object) obj != null)
+        if (obj != null)
         {
           int tag = this._tag;
           int objTag = obj._tag;
@@ -261,12 +261,12 @@ public static class MouseUtils
           return 1;
       }
       else
-        return (object) obj == null ? 0 : -1;
+        return obj == null ? 0 : -1;
     }
 
     public int CompareTo(object obj)
     {
-      return ((IComparable<DragState>) this).CompareTo((DragState) obj);
+      return this.CompareTo((DragState) obj);
     }
 
     /// <summary>
@@ -321,14 +321,14 @@ public static class MouseUtils
           return false;
       }
       else
-        return (object) obj == null;
+        return obj == null;
     }
 
     public bool Equals(DragState obj)
     {
       if (this != null)
       {
-        if ((object) obj != null)
+        if (obj != null)
         {
           int tag = this._tag;
           int objTag = obj._tag;
@@ -338,7 +338,7 @@ public static class MouseUtils
           return false;
       }
       else
-        return (object) obj == null;
+        return obj == null;
     }
 
     /// <summary>
@@ -348,7 +348,7 @@ public static class MouseUtils
     {
       DragState dragState = obj as MouseUtils.DragState;
       if (dragState != null)
-        return ((IEquatable<MouseUtils.DragState>) this).Equals(dragState);
+        return this.Equals(dragState);
       return false;
     }
   }
@@ -370,7 +370,7 @@ public static class MouseUtils
 
     public override Point Invoke(MouseButtonEventArgs args)
     {
-      return ((MouseEventArgs) args).GetPosition((IInputElement) this.canvas);
+      return args.GetPosition(this.canvas);
     }
   }
 
@@ -391,8 +391,8 @@ public static class MouseUtils
 
     public override Unit Invoke(MouseButtonEventHandler eventDelegate)
     {
-      ((UIElement) this.canvas).PreviewMouseLeftButtonDown += eventDelegate;
-      return (Unit) null;
+      this.canvas.PreviewMouseLeftButtonDown += eventDelegate;
+      return null;
     }
   }
 
@@ -409,8 +409,8 @@ public static class MouseUtils
 
     public override Unit Invoke(MouseButtonEventHandler eventDelegate)
     {
-      ((UIElement) this.canvas).PreviewMouseLeftButtonDown -= eventDelegate;
-      return (Unit) null;
+      this.canvas.PreviewMouseLeftButtonDown -= eventDelegate;
+      return null;
     }
   }
 
@@ -469,7 +469,7 @@ public static class MouseUtils
 
     public override Point Invoke(MouseEventArgs args)
     {
-      return args.GetPosition((IInputElement) this.canvas);
+      return args.GetPosition(this.canvas);
     }
   }
 
@@ -486,8 +486,8 @@ public static class MouseUtils
 
     public override Unit Invoke(MouseEventHandler eventDelegate)
     {
-      ((UIElement) this.canvas).MouseEnter += eventDelegate;
-      return (Unit) null;
+      this.canvas.MouseEnter += eventDelegate;
+      return null;
     }
   }
 
@@ -504,8 +504,8 @@ public static class MouseUtils
 
     public override Unit Invoke(MouseEventHandler eventDelegate)
     {
-      ((UIElement) this.canvas).MouseEnter -= eventDelegate;
-      return (Unit) null;
+      this.canvas.MouseEnter -= eventDelegate;
+      return null;
     }
   }
 
@@ -574,7 +574,7 @@ public static class MouseUtils
 
     public override Point Invoke(StylusDownEventArgs args)
     {
-      return ((StylusEventArgs) args).GetPosition((IInputElement) this.canvas);
+      return args.GetPosition(this.canvas);
     }
   }
 
@@ -591,8 +591,8 @@ public static class MouseUtils
 
     public override Unit Invoke(StylusDownEventHandler eventDelegate)
     {
-      ((UIElement) this.canvas).StylusDown += eventDelegate;
-      return (Unit) null;
+      this.canvas.StylusDown += eventDelegate;
+      return null;
     }
   }
 
@@ -609,8 +609,8 @@ public static class MouseUtils
 
     public override Unit Invoke(StylusDownEventHandler eventDelegate)
     {
-      ((UIElement) this.canvas).StylusDown -= eventDelegate;
-      return (Unit) null;
+      this.canvas.StylusDown -= eventDelegate;
+      return null;
     }
   }
 
@@ -661,7 +661,7 @@ public static class MouseUtils
 
     public override Point Invoke(StylusEventArgs args)
     {
-      return args.GetPosition((IInputElement) this.canvas);
+      return args.GetPosition(this.canvas);
     }
   }
 
@@ -678,8 +678,8 @@ public static class MouseUtils
 
     public override Unit Invoke(StylusEventHandler eventDelegate)
     {
-      ((UIElement) this.canvas).StylusEnter += eventDelegate;
-      return (Unit) null;
+      this.canvas.StylusEnter += eventDelegate;
+      return null;
     }
   }
 
@@ -696,8 +696,8 @@ public static class MouseUtils
 
     public override Unit Invoke(StylusEventHandler eventDelegate)
     {
-      ((UIElement) this.canvas).StylusEnter -= eventDelegate;
-      return (Unit) null;
+      this.canvas.StylusEnter -= eventDelegate;
+      return null;
     }
   }
 
@@ -766,7 +766,7 @@ public static class MouseUtils
 
     public override Point Invoke(MouseButtonEventArgs args)
     {
-      return ((MouseEventArgs) args).GetPosition((IInputElement) this.canvas);
+      return args.GetPosition(this.canvas);
     }
   }
 
@@ -783,8 +783,8 @@ public static class MouseUtils
 
     public override Unit Invoke(MouseButtonEventHandler eventDelegate)
     {
-      ((UIElement) this.canvas).MouseLeftButtonUp += eventDelegate;
-      return (Unit) null;
+      this.canvas.MouseLeftButtonUp += eventDelegate;
+      return null;
     }
   }
 
@@ -801,8 +801,8 @@ public static class MouseUtils
 
     public override Unit Invoke(MouseButtonEventHandler eventDelegate)
     {
-      ((UIElement) this.canvas).MouseLeftButtonUp -= eventDelegate;
-      return (Unit) null;
+      this.canvas.MouseLeftButtonUp -= eventDelegate;
+      return null;
     }
   }
 
@@ -853,7 +853,7 @@ public static class MouseUtils
 
     public override Point Invoke(MouseEventArgs args)
     {
-      return args.GetPosition((IInputElement) this.canvas);
+      return args.GetPosition(this.canvas);
     }
   }
 
@@ -884,8 +884,8 @@ public static class MouseUtils
 
     public override Unit Invoke(MouseEventHandler eventDelegate)
     {
-      ((UIElement) this.canvas).MouseLeave += eventDelegate;
-      return (Unit) null;
+      this.canvas.MouseLeave += eventDelegate;
+      return null;
     }
   }
 
@@ -902,8 +902,8 @@ public static class MouseUtils
 
     public override Unit Invoke(MouseEventHandler eventDelegate)
     {
-      ((UIElement) this.canvas).MouseLeave -= eventDelegate;
-      return (Unit) null;
+      this.canvas.MouseLeave -= eventDelegate;
+      return null;
     }
   }
 
@@ -954,7 +954,7 @@ public static class MouseUtils
 
     public override Point Invoke(StylusEventArgs args)
     {
-      return args.GetPosition((IInputElement) this.canvas);
+      return args.GetPosition(this.canvas);
     }
   }
 
@@ -971,8 +971,8 @@ public static class MouseUtils
 
     public override Unit Invoke(StylusEventHandler eventDelegate)
     {
-      ((UIElement) this.canvas).StylusUp += eventDelegate;
-      return (Unit) null;
+      this.canvas.StylusUp += eventDelegate;
+      return null;
     }
   }
 
@@ -989,8 +989,8 @@ public static class MouseUtils
 
     public override Unit Invoke(StylusEventHandler eventDelegate)
     {
-      ((UIElement) this.canvas).StylusUp -= eventDelegate;
-      return (Unit) null;
+      this.canvas.StylusUp -= eventDelegate;
+      return null;
     }
   }
 
@@ -1041,7 +1041,7 @@ public static class MouseUtils
 
     public override Point Invoke(StylusEventArgs args)
     {
-      return args.GetPosition((IInputElement) this.canvas);
+      return args.GetPosition(this.canvas);
     }
   }
 
@@ -1075,8 +1075,8 @@ public static class MouseUtils
 
     public override Unit Invoke(StylusEventHandler eventDelegate)
     {
-      ((UIElement) this.canvas).StylusLeave += eventDelegate;
-      return (Unit) null;
+      this.canvas.StylusLeave += eventDelegate;
+      return null;
     }
   }
 
@@ -1093,8 +1093,8 @@ public static class MouseUtils
 
     public override Unit Invoke(StylusEventHandler eventDelegate)
     {
-      ((UIElement) this.canvas).StylusLeave -= eventDelegate;
-      return (Unit) null;
+      this.canvas.StylusLeave -= eventDelegate;
+      return null;
     }
   }
 
@@ -1149,9 +1149,9 @@ public static class MouseUtils
     public override FSharpOption<Point> Invoke(MouseEventArgs args)
     {
       if (args.LeftButton == MouseButtonState.Pressed)
-        return FSharpOption<Point>.Some(args.GetPosition((IInputElement) this.canvas));
+        return FSharpOption<Point>.Some(args.GetPosition(this.canvas));
       else
-        return (FSharpOption<Point>) null;
+        return null;
     }
   }
 
@@ -1168,8 +1168,8 @@ public static class MouseUtils
 
     public override Unit Invoke(MouseEventHandler eventDelegate)
     {
-      ((UIElement) this.canvas).MouseMove += eventDelegate;
-      return (Unit) null;
+      this.canvas.MouseMove += eventDelegate;
+      return null;
     }
   }
 
@@ -1186,8 +1186,8 @@ public static class MouseUtils
 
     public override Unit Invoke(MouseEventHandler eventDelegate)
     {
-      ((UIElement) this.canvas).MouseMove -= eventDelegate;
-      return (Unit) null;
+      this.canvas.MouseMove -= eventDelegate;
+      return null;
     }
   }
 
@@ -1258,7 +1258,7 @@ public static class MouseUtils
         // With eight-way snapping, an angle within 22.5 degrees of horizontal (either direction)
         // pins Y to the start, giving a flat line. Everything else goes to SnapY. Example: start
         // (0,0) and drag (10,2) give about 11.3 degrees, so Y becomes 0.
-        snappedY = (angle <= -22.5 || angle > 22.5 ? (!(angle <= -180.0 + 22.5) ? (angle <= 180.0 - 22.5 ? 0 : (forceEightWay ? 1 : 0)) : (forceEightWay ? 1 : 0)) : (forceEightWay ? 1 : 0)) == 0 ? MouseUtils.SnapY(startPoint, dragPoint, angle, (Unit) null) : startPoint.Y;
+        snappedY = (angle <= -22.5 || angle > 22.5 ? (!(angle <= -180.0 + 22.5) ? (angle <= 180.0 - 22.5 ? 0 : (forceEightWay ? 1 : 0)) : (forceEightWay ? 1 : 0)) : (forceEightWay ? 1 : 0)) == 0 ? MouseUtils.SnapY(startPoint, dragPoint, angle, null) : startPoint.Y;
       }
       else
         snappedY = dragPoint.Y;
@@ -1270,14 +1270,13 @@ public static class MouseUtils
         // from the drag's Y offset, and every remaining angle goes to SnapX. Example: start (0,0)
         // and drag (-3,-10) give about -106.7 degrees, which lies in (-135,-90], so X = 0 - (-10 -
         // 0) = 10.
-        snappedX = angle <= -90.0 - 22.5 || angle > -90.0 + 22.5 || !forceEightWay ? (angle <= -90.0 || angle > -90.0 + 45.0 ? (angle > -90.0 || angle <= -90.0 - 45.0 ? MouseUtils.SnapX(forceEightWay, startPoint, dragPoint, angle, (Unit) null) : startPoint.X + (dragPoint.Y - startPoint.Y)) : startPoint.X - (dragPoint.Y - startPoint.Y)) : startPoint.X;
+        snappedX = angle <= -90.0 - 22.5 || angle > -90.0 + 22.5 || !forceEightWay ? (angle <= -90.0 || angle > -90.0 + 45.0 ? (angle > -90.0 || angle <= -90.0 - 45.0 ? MouseUtils.SnapX(forceEightWay, startPoint, dragPoint, angle, null) : startPoint.X + (dragPoint.Y - startPoint.Y)) : startPoint.X - (dragPoint.Y - startPoint.Y)) : startPoint.X;
       }
       else
         snappedX = dragPoint.X;
       // The X and Y branches are chosen independently from the same angle. Keep their band edges
       // consistent with SnapX and SnapY, or a single point can snap to two different directions.
-      Point second = new Point(snappedX, snappedY);
-      return new Tuple<Point, Point, MouseUtils.DragState>(startPoint, second, dragState);
+      return new Tuple<Point, Point, MouseUtils.DragState>(startPoint, new Point(snappedX, snappedY), dragState);
     }
   }
 
@@ -1352,8 +1351,7 @@ public static class MouseUtils
 
     public override Point Invoke(Tuple<Point, Tuple<Point, MouseUtils.DragState>> tupledArg)
     {
-      Tuple<Point, MouseUtils.DragState> tuple = tupledArg.Item2;
-      return tuple.Item1;
+      return tupledArg.Item2.Item1;
     }
   }
 

@@ -430,7 +430,7 @@ public static partial class ShapesSurface
         // Only left-button-down is logged here. The drag itself comes from
         // MouseUtils.getDragObservable.
         Microsoft.FSharp.Control.CommonExtensions.AddToObservable<MouseButtonEventArgs>(
-            (IObservable<MouseButtonEventArgs>)Microsoft.FSharp.Core.CompilerServices.RuntimeHelpers.CreateEvent<MouseButtonEventHandler, MouseButtonEventArgs>(
+            Microsoft.FSharp.Core.CompilerServices.RuntimeHelpers.CreateEvent<MouseButtonEventHandler, MouseButtonEventArgs>(
                 new MouseDownSubscriber(canvas),
                 new MouseDownUnsubscriber(canvas),
                 new MouseHandlerFactory()),
@@ -484,7 +484,7 @@ public static partial class ShapesSurface
         [CompilationMapping(SourceConstructFlags.UnionCase, 0)]
         public static DrawnShape NewLine(Point item1, Point item2)
         {
-            return (DrawnShape)new Line(item1, item2);
+            return new Line(item1, item2);
         }
 
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
@@ -501,7 +501,7 @@ public static partial class ShapesSurface
         [CompilationMapping(SourceConstructFlags.UnionCase, 1)]
         public static DrawnShape NewRectangle(Point item1, double item2, double item3)
         {
-            return (DrawnShape)new Rectangle(item1, item2, item3);
+            return new Rectangle(item1, item2, item3);
         }
 
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
@@ -518,7 +518,7 @@ public static partial class ShapesSurface
         [CompilationMapping(SourceConstructFlags.UnionCase, 2)]
         public static DrawnShape NewEllipse(Point item1, double item2, double item3)
         {
-            return (DrawnShape)new Ellipse(item1, item2, item3);
+            return new Ellipse(item1, item2, item3);
         }
 
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
@@ -535,7 +535,7 @@ public static partial class ShapesSurface
         [CompilationMapping(SourceConstructFlags.UnionCase, 3)]
         public static DrawnShape NewArrow(Point item1, Point item2, Point item3, Point item4)
         {
-            return (DrawnShape)new Arrow(item1, item2, item3, item4);
+            return new Arrow(item1, item2, item3, item4);
         }
 
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
@@ -564,19 +564,19 @@ public static partial class ShapesSurface
         [DebuggerNonUserCode]
         internal object __DebugDisplay()
         {
-            return ExtraTopLevelOperators.PrintFormatToString<FSharpFunc<ShapesSurface.DrawnShape, string>>((PrintfFormat<FSharpFunc<ShapesSurface.DrawnShape, string>, Unit, string, string>)new PrintfFormat<FSharpFunc<ShapesSurface.DrawnShape, string>, Unit, string, string, string>("%+0.8A")).Invoke(this);
+            return ExtraTopLevelOperators.PrintFormatToString<FSharpFunc<ShapesSurface.DrawnShape, string>>(new PrintfFormat<FSharpFunc<ShapesSurface.DrawnShape, string>, Unit, string, string, string>("%+0.8A")).Invoke(this);
         }
 
         public override string ToString()
         {
-            return ExtraTopLevelOperators.PrintFormatToString<FSharpFunc<ShapesSurface.DrawnShape, string>>((PrintfFormat<FSharpFunc<ShapesSurface.DrawnShape, string>, Unit, string, string>)new PrintfFormat<FSharpFunc<ShapesSurface.DrawnShape, string>, Unit, string, string, ShapesSurface.DrawnShape>("%+A")).Invoke(this);
+            return ExtraTopLevelOperators.PrintFormatToString<FSharpFunc<ShapesSurface.DrawnShape, string>>(new PrintfFormat<FSharpFunc<ShapesSurface.DrawnShape, string>, Unit, string, string, ShapesSurface.DrawnShape>("%+A")).Invoke(this);
         }
 
         public int GetHashCode(IEqualityComparer comp)
         {
             // this is never null in an instance call, so the 0 branch does not run when called
             // from C#.
-            return this != null ? ShapesSurface.ComputeShapeHash(comp, this, (Unit)null) : 0;
+            return this != null ? ShapesSurface.ComputeShapeHash(comp, this, null) : 0;
         }
 
         public sealed override int GetHashCode()
@@ -591,7 +591,7 @@ public static partial class ShapesSurface
                 ShapesSurface.DrawnShape drawnShape = obj as ShapesSurface.DrawnShape;
                 // Comparing tags first makes shapes of different cases unequal before any cast in
                 // ShapesStructurallyEqual.
-                return drawnShape != null && this._tag == drawnShape._tag && ShapesSurface.ShapesStructurallyEqual(this, drawnShape, comp, (Unit)null);
+                return drawnShape != null && this._tag == drawnShape._tag && ShapesSurface.ShapesStructurallyEqual(this, drawnShape, comp, null);
             }
             return obj == null;
         }
@@ -599,15 +599,15 @@ public static partial class ShapesSurface
         public bool Equals(ShapesSurface.DrawnShape obj)
         {
             if (this != null)
-                return obj != null && this._tag == obj._tag && ShapesSurface.ShapesEqual(this, obj, (Unit)null);
+                return obj != null && this._tag == obj._tag && ShapesSurface.ShapesEqual(this, obj, null);
             return obj == null;
         }
 
         public sealed override bool Equals(object obj)
         {
-            ShapesSurface.DrawnShape obj1 = obj as ShapesSurface.DrawnShape;
+            ShapesSurface.DrawnShape shape = obj as ShapesSurface.DrawnShape;
             // A non-DrawnShape argument, or null, is never equal.
-            return obj1 != null && this.Equals(obj1);
+            return shape != null && this.Equals(shape);
         }
 
         [DebuggerDisplay("{__DebugDisplay(),nq}")]
@@ -1038,22 +1038,21 @@ public static partial class ShapesSurface
         /// </summary>
         internal void Invoke(ViewModel.ViewModel.BrushMode mode)
         {
-            Trace.TraceInformation(PrintfModule.PrintFormatToStringThen<FSharpFunc<string, string>>((PrintfFormat<FSharpFunc<string, string>, Unit, string, string, string>)new PrintfFormat<FSharpFunc<string, string>, Unit, string, string, string>("shapes mode: %s")).Invoke(mode.ToString()));
-            Canvas canvas = this.canvas;
-            int num;
+            Trace.TraceInformation(PrintfModule.PrintFormatToStringThen<FSharpFunc<string, string>>(new PrintfFormat<FSharpFunc<string, string>, Unit, string, string, string>("shapes mode: %s")).Invoke(mode.ToString()));
+            int isShapeMode;
             switch (mode.Tag)
             {
                 case 5:
                 case 6:
                 case 7:
                 case 8:
-                    num = 1;
+                    isShapeMode = 1;
                     break;
                 default:
-                    num = 0;
+                    isShapeMode = 0;
                     break;
             }
-            canvas.IsHitTestVisible = num != 0;
+            this.canvas.IsHitTestVisible = isShapeMode != 0;
         }
     }
 
@@ -1073,7 +1072,7 @@ public static partial class ShapesSurface
         {
             this.transform.ScaleX = scale;
             this.transform.ScaleY = scale;
-            return (Unit)null;
+            return null;
         }
     }
 
@@ -1102,12 +1101,12 @@ public static partial class ShapesSurface
             // One brush is shared by all five preview elements, so they always show the same
             // colour.
             SolidColorBrush solidColorBrush = new SolidColorBrush(System.Windows.Media.Color.FromRgb(color.Red, color.Green, color.Blue));
-            this.line.Stroke = (Brush)solidColorBrush;
-            this.arrowLine1.Stroke = (Brush)solidColorBrush;
-            this.arrowLine2.Stroke = (Brush)solidColorBrush;
-            this.ellipse.Stroke = (Brush)solidColorBrush;
-            this.rectangle.Stroke = (Brush)solidColorBrush;
-            return (Unit)null;
+            this.line.Stroke = solidColorBrush;
+            this.arrowLine1.Stroke = solidColorBrush;
+            this.arrowLine2.Stroke = solidColorBrush;
+            this.ellipse.Stroke = solidColorBrush;
+            this.rectangle.Stroke = solidColorBrush;
+            return null;
         }
     }
 
@@ -1135,7 +1134,7 @@ public static partial class ShapesSurface
         {
             // ApplyStrokeThickness sets the same stroke thickness on all preview elements.
             ShapesSurface.ApplyStrokeThickness(this.line, this.ellipse, this.rectangle, this.arrowLine1, this.arrowLine2, Core.penSizeToFloat(x));
-            return (Unit)null;
+            return null;
         }
     }
 
@@ -1154,7 +1153,7 @@ public static partial class ShapesSurface
         public override Unit Invoke(MouseButtonEventHandler eventDelegate)
         {
             this.canvas.MouseLeftButtonDown += eventDelegate;
-            return (Unit)null;
+            return null;
         }
     }
 
@@ -1173,7 +1172,7 @@ public static partial class ShapesSurface
         public override Unit Invoke(MouseButtonEventHandler eventDelegate)
         {
             this.canvas.MouseLeftButtonDown -= eventDelegate;
-            return (Unit)null;
+            return null;
         }
     }
 
@@ -1228,7 +1227,7 @@ public static partial class ShapesSurface
         public override Unit Invoke(MouseButtonEventArgs _arg1)
         {
             Trace.TraceInformation("mouse down shapes");
-            return (Unit)null;
+            return null;
         }
     }
 
@@ -1318,8 +1317,7 @@ public static partial class ShapesSurface
         /// </summary>
         public override FSharpFunc<double, string> Invoke(double value)
         {
-            FSharpFunc<double, string> format = this.Prefix.Invoke(value);
-            return new FormatStringFunction(format);
+            return new FormatStringFunction(this.Prefix.Invoke(value));
         }
     }
 
@@ -1338,8 +1336,7 @@ public static partial class ShapesSurface
 
         public override FSharpFunc<double, FSharpFunc<double, string>> Invoke(string value)
         {
-            FSharpFunc<double, FSharpFunc<double, string>> prefix = this.Template.Invoke(value);
-            return new FormatCurriedDouble(prefix);
+            return new FormatCurriedDouble(this.Template.Invoke(value));
         }
     }
 
@@ -1386,7 +1383,7 @@ public static partial class ShapesSurface
                         break;
                     default:
 
-                        ShapesSurface.UpdatePreview(line, ellipse, rectangle, arrowLine1, arrowLine2, pointFrom, dragPoint, brushmode, lineThickness, (Unit)null);
+                        ShapesSurface.UpdatePreview(line, ellipse, rectangle, arrowLine1, arrowLine2, pointFrom, dragPoint, brushmode, lineThickness, null);
 
                         break;
                 }
@@ -1430,7 +1427,7 @@ public static partial class ShapesSurface
             Point startPoint = tupledArg.Item1;
             Point dragPoint = tupledArg.Item2;
             MouseUtils.DragState dragState = tupledArg.Item3;
-            FSharpFunc<string, FSharpFunc<double, FSharpFunc<double, string>>> format = PrintfModule.PrintFormatToStringThen<FSharpFunc<string, FSharpFunc<double, FSharpFunc<double, string>>>>((PrintfFormat<FSharpFunc<string, FSharpFunc<double, FSharpFunc<double, string>>>, Unit, string, string>)new PrintfFormat<FSharpFunc<string, FSharpFunc<double, FSharpFunc<double, string>>>, Unit, string, string, Tuple<string, double, double>>("mode change - mode: %s dragpoint: %f,%f"));
+            FSharpFunc<string, FSharpFunc<double, FSharpFunc<double, string>>> format = PrintfModule.PrintFormatToStringThen<FSharpFunc<string, FSharpFunc<double, FSharpFunc<double, string>>>>(new PrintfFormat<FSharpFunc<string, FSharpFunc<double, FSharpFunc<double, string>>>, Unit, string, string, Tuple<string, double, double>>("mode change - mode: %s dragpoint: %f,%f"));
             Trace.TraceInformation(FSharpFunc<string, double>.InvokeFast<double, string>(new FormatCurriedString(format), ShapesSurface.GetUnionCaseName<MouseUtils.DragState>(dragState), dragPoint.X, dragPoint.Y));
             // Only the finishing state produces a shape. Other transitions are logged and ignored.
             if (dragState.Tag == 2)
@@ -1438,7 +1435,7 @@ public static partial class ShapesSurface
                 // The finished shape reads colour and pen size from the subjects' current values,
                 // not from the tuple. This is the same source the preview uses, so the committed
                 // shape matches what was last shown.
-                ShapesSurface.CreateShapeFromDrag(penSize, newLine, color, brushMode, line, ellipse, rectangle, arrowLine1, arrowLine2, startPoint, dragPoint, (Unit)null);
+                ShapesSurface.CreateShapeFromDrag(penSize, newLine, color, brushMode, line, ellipse, rectangle, arrowLine1, arrowLine2, startPoint, dragPoint, null);
             }
             return null;
         }
@@ -1459,10 +1456,7 @@ public static partial class ShapesSurface
         /// </summary>
         public override MouseUtils.DragState Invoke(Tuple<Point, Point, MouseUtils.DragState> tupledArg)
         {
-            Point item1 = tupledArg.Item1;
-            Point item2 = tupledArg.Item2;
-            MouseUtils.DragState state = tupledArg.Item3;
-            return state;
+            return tupledArg.Item3;
         }
     }
 }
