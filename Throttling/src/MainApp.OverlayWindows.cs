@@ -50,7 +50,7 @@ public static partial class MainApp
     public override Unit Invoke(Unit unitVar0)
     {
       // Disposes each subscription from head to tail, newest first. The list is left as it is.
-      ListModule.Iterate<IDisposable>((FSharpFunc<IDisposable, Unit>) new MainApp.DisposeItem(), this.disList.contents);
+      ListModule.Iterate<IDisposable>(new MainApp.DisposeItem(), this.disList.contents);
       return (Unit) null;
     }
   }
@@ -150,18 +150,18 @@ public static partial class MainApp
       // An 8-byte IntPtr means a 64-bit process. There the Ptr variants of the Win32 window-long
       // calls are chosen, otherwise the 32-bit ones. The choice and the style read here go into
       // static cells shared by every overlay window.
-      bool flag = Marshal.SizeOf(typeof (IntPtr).IsGenericType ? typeof (IntPtr).GetGenericTypeDefinition() : typeof (IntPtr)) == 8;
+      bool is64Bit = Marshal.SizeOf(typeof (IntPtr)) == 8;
       IntPtr handle = new WindowInteropHelper(this.inkWindow).Handle;
-      if (flag)
+      if (is64Bit)
       {
-        MainApp.setWindowLong.contents = FSharpOption<FSharpFunc<Tuple<IntPtr, int, int>, int>>.Some((FSharpFunc<Tuple<IntPtr, int, int>, int>) new MainApp.SetWindowLongPtrFunc());
+        MainApp.setWindowLong.contents = FSharpOption<FSharpFunc<Tuple<IntPtr, int, int>, int>>.Some(new MainApp.SetWindowLongPtrFunc());
         // -20 is GWL_EXSTYLE. The window's original extended style is saved once, so that later
         // toggles can OR a flag onto it and restore it.
         MainApp.extendedStyle.contents = FSharpOption<int>.Some(MainApp.GetWindowLongPtr(handle, -20));
       }
       else
       {
-        MainApp.setWindowLong.contents = FSharpOption<FSharpFunc<Tuple<IntPtr, int, int>, int>>.Some((FSharpFunc<Tuple<IntPtr, int, int>, int>) new MainApp.SetWindowLongFunc());
+        MainApp.setWindowLong.contents = FSharpOption<FSharpFunc<Tuple<IntPtr, int, int>, int>>.Some(new MainApp.SetWindowLongFunc());
         MainApp.extendedStyle.contents = FSharpOption<int>.Some(MainApp.GetWindowLong(handle, -20));
       }
       return (Unit) null;
@@ -180,7 +180,7 @@ public static partial class MainApp
 
     public override Unit Invoke(RoutedEventHandler eventDelegate)
     {
-      ((FrameworkElement) this.inkWindow).Loaded += eventDelegate;
+      this.inkWindow.Loaded += eventDelegate;
       return (Unit) null;
     }
   }
@@ -197,7 +197,7 @@ public static partial class MainApp
 
     public override Unit Invoke(RoutedEventHandler eventDelegate)
     {
-      ((FrameworkElement) this.inkWindow).Loaded -= eventDelegate;
+      this.inkWindow.Loaded -= eventDelegate;
       return (Unit) null;
     }
   }
@@ -292,10 +292,10 @@ public static partial class MainApp
       // style setter and saved style are already filled in.
       IntPtr hwnd = new WindowInteropHelper(this.inkWindow).Handle;
       BehaviorSubject<BrushMode> brushMode = this.viewModel.BrushMode;
-      FSharpFunc<BrushMode, Unit> callback = (FSharpFunc<BrushMode, Unit>) new MainApp.ClickThroughStyleSetter(hwnd);
+      FSharpFunc<BrushMode, Unit> callback = new MainApp.ClickThroughStyleSetter(hwnd);
       // The BehaviorSubject replays its current value when subscribed, so the window gets the
       // right click-through state straight away.
-      IDisposable subscription = MainApp.SubscribeWith<BrushMode>(callback).Invoke((IObservable<BrushMode>) brushMode);
+      IDisposable subscription = MainApp.SubscribeWith<BrushMode>(callback).Invoke(brushMode);
       // The subscription is consed onto the shared list so DisposeAllSubscriptions can end it. The
       // list head is always the newest entry.
       this.disList.contents = FSharpList<IDisposable>.Cons(subscription, this.disList.contents);

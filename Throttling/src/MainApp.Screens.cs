@@ -1,6 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reactive.Subjects;
+using System.Windows;
+using System.Windows.Ink;
+using Microsoft.FSharp.Core;
+using Microsoft.FSharp.Collections;
 
 public static partial class MainApp
 {
@@ -10,35 +15,35 @@ public static partial class MainApp
     /// a visibility setter, and its pressed stream.
     /// </summary>
     [System.Serializable]
-    internal sealed class ScreenWindowFactory : Microsoft.FSharp.Core.OptimizedClosures.FSharpFunc<int, System.Windows.Forms.Screen, System.Tuple<System.Windows.Window, int, Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, System.Collections.Generic.IEnumerable<System.Windows.Ink.Stroke>>, Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, System.Collections.Generic.IEnumerable<TextSurface.TextItem>>, Microsoft.FSharp.Core.FSharpFunc<bool, Microsoft.FSharp.Core.Unit>, System.IObservable<bool>>>
+    internal sealed class ScreenWindowFactory : OptimizedClosures.FSharpFunc<int, System.Windows.Forms.Screen, Tuple<Window, int, FSharpFunc<Unit, IEnumerable<Stroke>>, FSharpFunc<Unit, IEnumerable<TextSurface.TextItem>>, FSharpFunc<bool, Unit>, IObservable<bool>>>
     {
-        public Microsoft.FSharp.Core.FSharpTypeFunc subscribeOnThread;
+        public FSharpTypeFunc subscribeOnThread;
 
         public ViewModel.ViewModel.ToolsViewModel viewModel;
 
         public ViewModel.ViewModel.SettingsViewModel settingsVewModel;
 
-        public System.Reactive.Subjects.BehaviorSubject<System.Windows.Ink.Stroke[]> inkStrokes;
+        public BehaviorSubject<Stroke[]> inkStrokes;
 
         public IEnumerable<TextSurface.TextItem> initialTextItems;
 
-        public System.Reactive.Subjects.Subject<Microsoft.FSharp.Collections.FSharpMap<int, System.Tuple<System.Windows.Ink.Stroke[], System.Windows.UIElement[]>>> newUndoStateObv;
+        public Subject<FSharpMap<int, Tuple<Stroke[], UIElement[]>>> newUndoStateObv;
 
-        public Microsoft.FSharp.Core.FSharpRef<Microsoft.FSharp.Collections.FSharpList<Microsoft.FSharp.Collections.FSharpMap<int, System.Tuple<System.Windows.Ink.Stroke[], System.Windows.UIElement[]>>>> strokeHistory;
+        public FSharpRef<FSharpList<FSharpMap<int, Tuple<Stroke[], UIElement[]>>>> strokeHistory;
 
-        public Microsoft.FSharp.Core.FSharpRef<Microsoft.FSharp.Collections.FSharpList<Microsoft.FSharp.Collections.FSharpMap<int, System.Tuple<System.Windows.Ink.Stroke[], System.Windows.UIElement[]>>>> strokeHistoryPlusHead;
+        public FSharpRef<FSharpList<FSharpMap<int, Tuple<Stroke[], UIElement[]>>>> strokeHistoryPlusHead;
 
-        public Microsoft.FSharp.Core.FSharpFunc<int, Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Collections.FSharpMap<int, System.Tuple<System.Windows.Ink.Stroke[], System.Windows.UIElement[]>>, System.Tuple<System.Windows.Ink.Stroke[], System.Windows.UIElement[]>>> getUndoStateFromMap;
+        public FSharpFunc<int, FSharpFunc<FSharpMap<int, Tuple<Stroke[], UIElement[]>>, Tuple<Stroke[], UIElement[]>>> getUndoStateFromMap;
 
-        public Microsoft.FSharp.Core.FSharpFunc<System.Tuple<Microsoft.FSharp.Core.FSharpOption<System.Windows.Rect>, bool>, Microsoft.FSharp.Core.Unit> takeScreenshot;
+        public FSharpFunc<Tuple<FSharpOption<Rect>, bool>, Unit> takeScreenshot;
 
-        public System.Reactive.Subjects.BehaviorSubject<bool> whiteScreen;
+        public BehaviorSubject<bool> whiteScreen;
 
-        public System.Windows.Window parentWindow;
+        public Window parentWindow;
 
         public bool first;
 
-        internal ScreenWindowFactory(Microsoft.FSharp.Core.FSharpTypeFunc subscribeOnThread, ViewModel.ViewModel.ToolsViewModel viewModel, ViewModel.ViewModel.SettingsViewModel settingsVewModel, System.Reactive.Subjects.BehaviorSubject<System.Windows.Ink.Stroke[]> inkStrokes, IEnumerable<TextSurface.TextItem> initialTextItems, System.Reactive.Subjects.Subject<Microsoft.FSharp.Collections.FSharpMap<int, System.Tuple<System.Windows.Ink.Stroke[], System.Windows.UIElement[]>>> newUndoStateObv, Microsoft.FSharp.Core.FSharpRef<Microsoft.FSharp.Collections.FSharpList<Microsoft.FSharp.Collections.FSharpMap<int, System.Tuple<System.Windows.Ink.Stroke[], System.Windows.UIElement[]>>>> strokeHistory, Microsoft.FSharp.Core.FSharpRef<Microsoft.FSharp.Collections.FSharpList<Microsoft.FSharp.Collections.FSharpMap<int, System.Tuple<System.Windows.Ink.Stroke[], System.Windows.UIElement[]>>>> strokeHistoryPlusHead, Microsoft.FSharp.Core.FSharpFunc<int, Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Collections.FSharpMap<int, System.Tuple<System.Windows.Ink.Stroke[], System.Windows.UIElement[]>>, System.Tuple<System.Windows.Ink.Stroke[], System.Windows.UIElement[]>>> getUndoStateFromMap, Microsoft.FSharp.Core.FSharpFunc<System.Tuple<Microsoft.FSharp.Core.FSharpOption<System.Windows.Rect>, bool>, Microsoft.FSharp.Core.Unit> takeScreenshot, System.Reactive.Subjects.BehaviorSubject<bool> whiteScreen, System.Windows.Window parentWindow, bool first)
+        internal ScreenWindowFactory(FSharpTypeFunc subscribeOnThread, ViewModel.ViewModel.ToolsViewModel viewModel, ViewModel.ViewModel.SettingsViewModel settingsVewModel, BehaviorSubject<Stroke[]> inkStrokes, IEnumerable<TextSurface.TextItem> initialTextItems, Subject<FSharpMap<int, Tuple<Stroke[], UIElement[]>>> newUndoStateObv, FSharpRef<FSharpList<FSharpMap<int, Tuple<Stroke[], UIElement[]>>>> strokeHistory, FSharpRef<FSharpList<FSharpMap<int, Tuple<Stroke[], UIElement[]>>>> strokeHistoryPlusHead, FSharpFunc<int, FSharpFunc<FSharpMap<int, Tuple<Stroke[], UIElement[]>>, Tuple<Stroke[], UIElement[]>>> getUndoStateFromMap, FSharpFunc<Tuple<FSharpOption<Rect>, bool>, Unit> takeScreenshot, BehaviorSubject<bool> whiteScreen, Window parentWindow, bool first)
         {
             this.subscribeOnThread = subscribeOnThread;
             this.viewModel = viewModel;
@@ -55,11 +60,11 @@ public static partial class MainApp
             this.first = first;
         }
 
-        public override System.Tuple<System.Windows.Window, int, Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, System.Collections.Generic.IEnumerable<System.Windows.Ink.Stroke>>, Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, System.Collections.Generic.IEnumerable<TextSurface.TextItem>>, Microsoft.FSharp.Core.FSharpFunc<bool, Microsoft.FSharp.Core.Unit>, System.IObservable<bool>> Invoke(int i, System.Windows.Forms.Screen screenInfo)
+        public override Tuple<Window, int, FSharpFunc<Unit, IEnumerable<Stroke>>, FSharpFunc<Unit, IEnumerable<TextSurface.TextItem>>, FSharpFunc<bool, Unit>, IObservable<bool>> Invoke(int i, System.Windows.Forms.Screen screenInfo)
         {
             // This cell lets the dispatched work hand its tuple back across the thread boundary,
             // since a System.Action cannot return a value.
-            Microsoft.FSharp.Core.FSharpRef<Microsoft.FSharp.Core.FSharpOption<System.Tuple<System.Windows.Window, int, Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, System.Collections.Generic.IEnumerable<System.Windows.Ink.Stroke>>, Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, System.Collections.Generic.IEnumerable<TextSurface.TextItem>>, Microsoft.FSharp.Core.FSharpFunc<bool, Microsoft.FSharp.Core.Unit>, System.IObservable<bool>>>> result = new Microsoft.FSharp.Core.FSharpRef<Microsoft.FSharp.Core.FSharpOption<System.Tuple<System.Windows.Window, int, Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, System.Collections.Generic.IEnumerable<System.Windows.Ink.Stroke>>, Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, System.Collections.Generic.IEnumerable<TextSurface.TextItem>>, Microsoft.FSharp.Core.FSharpFunc<bool, Microsoft.FSharp.Core.Unit>, System.IObservable<bool>>>>(null);
+            FSharpRef<FSharpOption<Tuple<Window, int, FSharpFunc<Unit, IEnumerable<Stroke>>, FSharpFunc<Unit, IEnumerable<TextSurface.TextItem>>, FSharpFunc<bool, Unit>, IObservable<bool>>>> result = new FSharpRef<FSharpOption<Tuple<Window, int, FSharpFunc<Unit, IEnumerable<Stroke>>, FSharpFunc<Unit, IEnumerable<TextSurface.TextItem>>, FSharpFunc<bool, Unit>, IObservable<bool>>>>(null);
             // The window has to be built on the dispatcher thread of the parent window, because
             // WPF objects belong to the thread that creates them. Dispatcher.Invoke blocks until
             // the work is done, so the result cell is filled in before it is read below.
@@ -71,7 +76,7 @@ public static partial class MainApp
     }
 
     [Serializable]
-    internal sealed class IdentityBool : Microsoft.FSharp.Core.FSharpFunc<bool, bool>
+    internal sealed class IdentityBool : FSharpFunc<bool, bool>
     {
         public override bool Invoke(bool x)
         {
@@ -87,12 +92,12 @@ public static partial class MainApp
     /// Reduces the latest pressed flags of all overlays to one value for the toolbar.
     /// </summary>
     [Serializable]
-    internal sealed class AnyTrueChecker : Microsoft.FSharp.Core.FSharpFunc<IList<bool>, bool>
+    internal sealed class AnyTrueChecker : FSharpFunc<IList<bool>, bool>
     {
         public override bool Invoke(IList<bool> pressedStates)
         {
             // Returns true when any overlay reports pressed. With no overlays the result is false.
-            return Microsoft.FSharp.Collections.SeqModule.Exists<bool>(new IdentityBool(), Microsoft.FSharp.Collections.SeqModule.Cast<bool>(pressedStates));
+            return SeqModule.Exists<bool>(new IdentityBool(), SeqModule.Cast<bool>(pressedStates));
         }
 
         internal AnyTrueChecker()
@@ -105,16 +110,16 @@ public static partial class MainApp
     /// name them.
     /// </summary>
     [Serializable]
-    internal sealed class SecondaryScreenObservableSelector : Microsoft.FSharp.Core.FSharpFunc<System.Tuple<System.Windows.Window, int, Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, System.Collections.Generic.IEnumerable<System.Windows.Ink.Stroke>>, Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, System.Collections.Generic.IEnumerable<TextSurface.TextItem>>, Microsoft.FSharp.Core.FSharpFunc<bool, Microsoft.FSharp.Core.Unit>, System.IObservable<bool>>, System.IObservable<bool>>
+    internal sealed class SecondaryScreenObservableSelector : FSharpFunc<Tuple<Window, int, FSharpFunc<Unit, IEnumerable<Stroke>>, FSharpFunc<Unit, IEnumerable<TextSurface.TextItem>>, FSharpFunc<bool, Unit>, IObservable<bool>>, IObservable<bool>>
     {
-        public override System.IObservable<bool> Invoke(System.Tuple<System.Windows.Window, int, Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, System.Collections.Generic.IEnumerable<System.Windows.Ink.Stroke>>, Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, System.Collections.Generic.IEnumerable<TextSurface.TextItem>>, Microsoft.FSharp.Core.FSharpFunc<bool, Microsoft.FSharp.Core.Unit>, System.IObservable<bool>> tupledArg)
+        public override IObservable<bool> Invoke(Tuple<Window, int, FSharpFunc<Unit, IEnumerable<Stroke>>, FSharpFunc<Unit, IEnumerable<TextSurface.TextItem>>, FSharpFunc<bool, Unit>, IObservable<bool>> tupledArg)
         {
-            System.Windows.Window window = tupledArg.Item1;
+            Window window = tupledArg.Item1;
             int index = tupledArg.Item2;
-            Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, System.Collections.Generic.IEnumerable<System.Windows.Ink.Stroke>> getStrokes = tupledArg.Item3;
-            Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, System.Collections.Generic.IEnumerable<TextSurface.TextItem>> getTextItems = tupledArg.Item4;
-            Microsoft.FSharp.Core.FSharpFunc<bool, Microsoft.FSharp.Core.Unit> setVisible = tupledArg.Item5;
-            System.IObservable<bool> pressed = tupledArg.Item6;
+            FSharpFunc<Unit, IEnumerable<Stroke>> getStrokes = tupledArg.Item3;
+            FSharpFunc<Unit, IEnumerable<TextSurface.TextItem>> getTextItems = tupledArg.Item4;
+            FSharpFunc<bool, Unit> setVisible = tupledArg.Item5;
+            IObservable<bool> pressed = tupledArg.Item6;
             return pressed;
         }
     }
@@ -124,17 +129,17 @@ public static partial class MainApp
     /// combined pressed state.
     /// </summary>
     [Serializable]
-    internal sealed class BehaviorSubjectPusher : Microsoft.FSharp.Core.FSharpFunc<bool, Microsoft.FSharp.Core.Unit>
+    internal sealed class BehaviorSubjectPusher : FSharpFunc<bool, Unit>
     {
         [System.Diagnostics.DebuggerBrowsableAttribute(System.Diagnostics.DebuggerBrowsableState.Never)]
-        public System.Reactive.Subjects.BehaviorSubject<bool> subject;
+        public BehaviorSubject<bool> subject;
 
-        internal BehaviorSubjectPusher(System.Reactive.Subjects.BehaviorSubject<bool> subject)
+        internal BehaviorSubjectPusher(BehaviorSubject<bool> subject)
         {
             this.subject = subject;
         }
 
-        public override Microsoft.FSharp.Core.Unit Invoke(bool value)
+        public override Unit Invoke(bool value)
         {
             this.subject.OnNext(value);
             return null;
@@ -147,37 +152,37 @@ public static partial class MainApp
     /// state from one call to the next.
     /// </summary>
     [Serializable]
-    internal sealed class SecondaryScreenRefresher : Microsoft.FSharp.Core.FSharpFunc<bool, Microsoft.FSharp.Core.Unit>
+    internal sealed class SecondaryScreenRefresher : FSharpFunc<bool, Unit>
     {
-        public Microsoft.FSharp.Core.FSharpTypeFunc subscribeOnThread;
+        public FSharpTypeFunc subscribeOnThread;
 
         public ViewModel.ViewModel.ToolsViewModel viewModel;
 
         public ViewModel.ViewModel.SettingsViewModel settingsVewModel;
 
-        public System.Reactive.Subjects.BehaviorSubject<System.Windows.Ink.Stroke[]> inkStrokes;
+        public BehaviorSubject<Stroke[]> inkStrokes;
 
         public IEnumerable<TextSurface.TextItem> initialTextItems;
 
-        public System.Reactive.Subjects.Subject<Microsoft.FSharp.Collections.FSharpMap<int, System.Tuple<System.Windows.Ink.Stroke[], System.Windows.UIElement[]>>> newUndoStateObv;
+        public Subject<FSharpMap<int, Tuple<Stroke[], UIElement[]>>> newUndoStateObv;
 
-        public Microsoft.FSharp.Core.FSharpRef<Microsoft.FSharp.Collections.FSharpList<Microsoft.FSharp.Collections.FSharpMap<int, System.Tuple<System.Windows.Ink.Stroke[], System.Windows.UIElement[]>>>> strokeHistory;
+        public FSharpRef<FSharpList<FSharpMap<int, Tuple<Stroke[], UIElement[]>>>> strokeHistory;
 
-        public Microsoft.FSharp.Core.FSharpRef<Microsoft.FSharp.Collections.FSharpList<Microsoft.FSharp.Collections.FSharpMap<int, System.Tuple<System.Windows.Ink.Stroke[], System.Windows.UIElement[]>>>> strokeHistoryPlusHead;
+        public FSharpRef<FSharpList<FSharpMap<int, Tuple<Stroke[], UIElement[]>>>> strokeHistoryPlusHead;
 
-        public Microsoft.FSharp.Core.FSharpFunc<int, Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Collections.FSharpMap<int, System.Tuple<System.Windows.Ink.Stroke[], System.Windows.UIElement[]>>, System.Tuple<System.Windows.Ink.Stroke[], System.Windows.UIElement[]>>> getUndoStateFromMap;
+        public FSharpFunc<int, FSharpFunc<FSharpMap<int, Tuple<Stroke[], UIElement[]>>, Tuple<Stroke[], UIElement[]>>> getUndoStateFromMap;
 
-        public Microsoft.FSharp.Core.FSharpFunc<System.Tuple<Microsoft.FSharp.Core.FSharpOption<System.Windows.Rect>, bool>, Microsoft.FSharp.Core.Unit> takeScreenshot;
+        public FSharpFunc<Tuple<FSharpOption<Rect>, bool>, Unit> takeScreenshot;
 
-        public System.Reactive.Subjects.BehaviorSubject<bool> whiteScreen;
+        public BehaviorSubject<bool> whiteScreen;
 
-        public System.Windows.Window parentWindow;
+        public Window parentWindow;
 
-        public Microsoft.FSharp.Core.FSharpRef<Microsoft.FSharp.Collections.FSharpList<System.Tuple<System.Windows.Window, int, Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, System.Collections.Generic.IEnumerable<System.Windows.Ink.Stroke>>, Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, System.Collections.Generic.IEnumerable<TextSurface.TextItem>>, Microsoft.FSharp.Core.FSharpFunc<bool, Microsoft.FSharp.Core.Unit>, System.IObservable<bool>>>> lastSecondaryScreens;
+        public FSharpRef<FSharpList<Tuple<Window, int, FSharpFunc<Unit, IEnumerable<Stroke>>, FSharpFunc<Unit, IEnumerable<TextSurface.TextItem>>, FSharpFunc<bool, Unit>, IObservable<bool>>>> lastSecondaryScreens;
 
-        public Microsoft.FSharp.Core.FSharpRef<Microsoft.FSharp.Core.FSharpOption<System.IDisposable>> mousePressedDisp;
+        public FSharpRef<FSharpOption<IDisposable>> mousePressedDisp;
 
-        internal SecondaryScreenRefresher(Microsoft.FSharp.Core.FSharpTypeFunc subscribeOnThread, ViewModel.ViewModel.ToolsViewModel viewModel, ViewModel.ViewModel.SettingsViewModel settingsVewModel, System.Reactive.Subjects.BehaviorSubject<System.Windows.Ink.Stroke[]> inkStrokes, IEnumerable<TextSurface.TextItem> initialTextItems, System.Reactive.Subjects.Subject<Microsoft.FSharp.Collections.FSharpMap<int, System.Tuple<System.Windows.Ink.Stroke[], System.Windows.UIElement[]>>> newUndoStateObv, Microsoft.FSharp.Core.FSharpRef<Microsoft.FSharp.Collections.FSharpList<Microsoft.FSharp.Collections.FSharpMap<int, System.Tuple<System.Windows.Ink.Stroke[], System.Windows.UIElement[]>>>> strokeHistory, Microsoft.FSharp.Core.FSharpRef<Microsoft.FSharp.Collections.FSharpList<Microsoft.FSharp.Collections.FSharpMap<int, System.Tuple<System.Windows.Ink.Stroke[], System.Windows.UIElement[]>>>> strokeHistoryPlusHead, Microsoft.FSharp.Core.FSharpFunc<int, Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Collections.FSharpMap<int, System.Tuple<System.Windows.Ink.Stroke[], System.Windows.UIElement[]>>, System.Tuple<System.Windows.Ink.Stroke[], System.Windows.UIElement[]>>> getUndoStateFromMap, Microsoft.FSharp.Core.FSharpFunc<System.Tuple<Microsoft.FSharp.Core.FSharpOption<System.Windows.Rect>, bool>, Microsoft.FSharp.Core.Unit> takeScreenshot, System.Reactive.Subjects.BehaviorSubject<bool> whiteScreen, System.Windows.Window parentWindow, Microsoft.FSharp.Core.FSharpRef<Microsoft.FSharp.Collections.FSharpList<System.Tuple<System.Windows.Window, int, Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, System.Collections.Generic.IEnumerable<System.Windows.Ink.Stroke>>, Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, System.Collections.Generic.IEnumerable<TextSurface.TextItem>>, Microsoft.FSharp.Core.FSharpFunc<bool, Microsoft.FSharp.Core.Unit>, System.IObservable<bool>>>> lastSecondaryScreens, Microsoft.FSharp.Core.FSharpRef<Microsoft.FSharp.Core.FSharpOption<System.IDisposable>> mousePressedDisp)
+        internal SecondaryScreenRefresher(FSharpTypeFunc subscribeOnThread, ViewModel.ViewModel.ToolsViewModel viewModel, ViewModel.ViewModel.SettingsViewModel settingsVewModel, BehaviorSubject<Stroke[]> inkStrokes, IEnumerable<TextSurface.TextItem> initialTextItems, Subject<FSharpMap<int, Tuple<Stroke[], UIElement[]>>> newUndoStateObv, FSharpRef<FSharpList<FSharpMap<int, Tuple<Stroke[], UIElement[]>>>> strokeHistory, FSharpRef<FSharpList<FSharpMap<int, Tuple<Stroke[], UIElement[]>>>> strokeHistoryPlusHead, FSharpFunc<int, FSharpFunc<FSharpMap<int, Tuple<Stroke[], UIElement[]>>, Tuple<Stroke[], UIElement[]>>> getUndoStateFromMap, FSharpFunc<Tuple<FSharpOption<Rect>, bool>, Unit> takeScreenshot, BehaviorSubject<bool> whiteScreen, Window parentWindow, FSharpRef<FSharpList<Tuple<Window, int, FSharpFunc<Unit, IEnumerable<Stroke>>, FSharpFunc<Unit, IEnumerable<TextSurface.TextItem>>, FSharpFunc<bool, Unit>, IObservable<bool>>>> lastSecondaryScreens, FSharpRef<FSharpOption<IDisposable>> mousePressedDisp)
         {
             this.subscribeOnThread = subscribeOnThread;
             this.viewModel = viewModel;
@@ -195,39 +200,39 @@ public static partial class MainApp
             this.mousePressedDisp = mousePressedDisp;
         }
 
-        public override Microsoft.FSharp.Core.Unit Invoke(bool first)
+        public override Unit Invoke(bool first)
         {
             // Every overlay built on the previous refresh is closed before any new window is
             // created, so an overlay is never left open for a screen that has since been removed.
             // On the first call the list may hold no entries, and the iteration then does nothing.
-            Microsoft.FSharp.Collections.ListModule.Iterate((Microsoft.FSharp.Core.FSharpFunc<System.Tuple<System.Windows.Window, int, Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, System.Collections.Generic.IEnumerable<System.Windows.Ink.Stroke>>, Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, System.Collections.Generic.IEnumerable<TextSurface.TextItem>>, Microsoft.FSharp.Core.FSharpFunc<bool, Microsoft.FSharp.Core.Unit>, System.IObservable<bool>>, Microsoft.FSharp.Core.Unit>)new CloseWindowOnDispatcher(), this.lastSecondaryScreens.contents);
+            ListModule.Iterate(new CloseWindowOnDispatcher(), this.lastSecondaryScreens.contents);
             // Screen.AllScreens is read afresh on each refresh, so the window count follows the
             // current display setup. MapIndexed passes each screen's position as the index, and
             // ToList forces every window to be built right here, not lazily later, so each overlay
             // exists before the pressed streams are wired up.
-            Microsoft.FSharp.Collections.FSharpList<System.Tuple<System.Windows.Window, int, Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, System.Collections.Generic.IEnumerable<System.Windows.Ink.Stroke>>, Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, System.Collections.Generic.IEnumerable<TextSurface.TextItem>>, Microsoft.FSharp.Core.FSharpFunc<bool, Microsoft.FSharp.Core.Unit>, System.IObservable<bool>>> secondaryScreens = Microsoft.FSharp.Collections.SeqModule.ToList((IEnumerable<System.Tuple<System.Windows.Window, int, Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, System.Collections.Generic.IEnumerable<System.Windows.Ink.Stroke>>, Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, System.Collections.Generic.IEnumerable<TextSurface.TextItem>>, Microsoft.FSharp.Core.FSharpFunc<bool, Microsoft.FSharp.Core.Unit>, System.IObservable<bool>>>)Microsoft.FSharp.Collections.SeqModule.MapIndexed((Microsoft.FSharp.Core.FSharpFunc<int, Microsoft.FSharp.Core.FSharpFunc<System.Windows.Forms.Screen, System.Tuple<System.Windows.Window, int, Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, System.Collections.Generic.IEnumerable<System.Windows.Ink.Stroke>>, Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, System.Collections.Generic.IEnumerable<TextSurface.TextItem>>, Microsoft.FSharp.Core.FSharpFunc<bool, Microsoft.FSharp.Core.Unit>, System.IObservable<bool>>>>)new ScreenWindowFactory(this.subscribeOnThread, this.viewModel, this.settingsVewModel, this.inkStrokes, this.initialTextItems, this.newUndoStateObv, this.strokeHistory, this.strokeHistoryPlusHead, this.getUndoStateFromMap, this.takeScreenshot, this.whiteScreen, this.parentWindow, first), (System.Collections.Generic.IEnumerable<System.Windows.Forms.Screen>)System.Windows.Forms.Screen.AllScreens));
+            FSharpList<Tuple<Window, int, FSharpFunc<Unit, IEnumerable<Stroke>>, FSharpFunc<Unit, IEnumerable<TextSurface.TextItem>>, FSharpFunc<bool, Unit>, IObservable<bool>>> secondaryScreens = SeqModule.ToList(SeqModule.MapIndexed(new ScreenWindowFactory(this.subscribeOnThread, this.viewModel, this.settingsVewModel, this.inkStrokes, this.initialTextItems, this.newUndoStateObv, this.strokeHistory, this.strokeHistoryPlusHead, this.getUndoStateFromMap, this.takeScreenshot, this.whiteScreen, this.parentWindow, first), System.Windows.Forms.Screen.AllScreens));
             // The old pressed subscription is disposed before the new one is stored, so events
             // from closed windows can no longer reach the toolbar. Without this, a stale stream
             // could keep pushing its last pressed state into InkWindowPressed.
-            Microsoft.FSharp.Core.FSharpOption<System.IDisposable> previousSubscription = this.mousePressedDisp.contents;
+            FSharpOption<IDisposable> previousSubscription = this.mousePressedDisp.contents;
             // An empty option is held as null, which is the state before the first refresh, when
             // there is no subscription yet to dispose.
             if (previousSubscription != null)
             {
                 previousSubscription.Value.Dispose();
             }
-            Microsoft.FSharp.Core.FSharpRef<Microsoft.FSharp.Core.FSharpOption<System.IDisposable>> subscriptionRef = this.mousePressedDisp;
+            FSharpRef<FSharpOption<IDisposable>> subscriptionRef = this.mousePressedDisp;
             AnyTrueChecker anyPressed = new AnyTrueChecker();
-            System.Collections.Generic.IEnumerable<System.IObservable<bool>> pressedStreams = Microsoft.FSharp.Collections.ListModule.Map((Microsoft.FSharp.Core.FSharpFunc<System.Tuple<System.Windows.Window, int, Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, System.Collections.Generic.IEnumerable<System.Windows.Ink.Stroke>>, Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, System.Collections.Generic.IEnumerable<TextSurface.TextItem>>, Microsoft.FSharp.Core.FSharpFunc<bool, Microsoft.FSharp.Core.Unit>, System.IObservable<bool>>, System.IObservable<bool>>)new SecondaryScreenObservableSelector(), secondaryScreens);
+            IEnumerable<IObservable<bool>> pressedStreams = ListModule.Map(new SecondaryScreenObservableSelector(), secondaryScreens);
             // CombineLatest emits only after every overlay's pressed stream has produced at least
             // one value, and after that on every change. The map then folds the latest set into
             // one flag, for example [false, true, false] gives true.
-            System.IObservable<bool> anyWindowPressed = FSharp.Control.Reactive.ObservableModule.map<System.Collections.Generic.IList<bool>, bool>(anyPressed, System.Reactive.Linq.Observable.CombineLatest<bool>(pressedStreams));
-            System.Reactive.Subjects.BehaviorSubject<bool> inkWindowPressed = this.viewModel.InkWindowPressed;
+            IObservable<bool> anyWindowPressed = FSharp.Control.Reactive.ObservableModule.map<IList<bool>, bool>(anyPressed, System.Reactive.Linq.Observable.CombineLatest<bool>(pressedStreams));
+            BehaviorSubject<bool> inkWindowPressed = this.viewModel.InkWindowPressed;
             // The toolbar's BehaviorSubject receives the combined flag. The handle is kept so the
             // next refresh can detach it, and the same reference cell is shared by every call of
             // this refresher.
-            subscriptionRef.contents = Microsoft.FSharp.Core.FSharpOption<System.IDisposable>.Some(FSharp.Control.Reactive.ObservableModule.subscribe<bool>(new BehaviorSubjectPusher(inkWindowPressed), anyWindowPressed));
+            subscriptionRef.contents = FSharpOption<IDisposable>.Some(FSharp.Control.Reactive.ObservableModule.subscribe<bool>(new BehaviorSubjectPusher(inkWindowPressed), anyWindowPressed));
             // The new list is stored only after the subscription is in place, so the next refresh
             // closes exactly the windows that this call created.
             this.lastSecondaryScreens.contents = secondaryScreens;
@@ -240,7 +245,7 @@ public static partial class MainApp
     /// consulted.
     /// </summary>
     [Serializable]
-    internal sealed class PrimaryScreenPredicate : Microsoft.FSharp.Core.OptimizedClosures.FSharpFunc<int, InkWindow.ScreenInfo, bool>
+    internal sealed class PrimaryScreenPredicate : OptimizedClosures.FSharpFunc<int, InkWindow.ScreenInfo, bool>
     {
         public override bool Invoke(int i, InkWindow.ScreenInfo screen)
         {
@@ -256,30 +261,30 @@ public static partial class MainApp
     /// Hides an overlay through its visibility setter and leaves the window open.
     /// </summary>
     [Serializable]
-    internal sealed class SecondaryWindowHider : Microsoft.FSharp.Core.FSharpFunc<System.Tuple<System.Windows.Window, int, Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, System.Collections.Generic.IEnumerable<System.Windows.Ink.Stroke>>, Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, System.Collections.Generic.IEnumerable<TextSurface.TextItem>>, Microsoft.FSharp.Core.FSharpFunc<bool, Microsoft.FSharp.Core.Unit>, System.IObservable<bool>>, Microsoft.FSharp.Core.Unit>
+    internal sealed class SecondaryWindowHider : FSharpFunc<Tuple<Window, int, FSharpFunc<Unit, IEnumerable<Stroke>>, FSharpFunc<Unit, IEnumerable<TextSurface.TextItem>>, FSharpFunc<bool, Unit>, IObservable<bool>>, Unit>
     {
-        public override Microsoft.FSharp.Core.Unit Invoke(System.Tuple<System.Windows.Window, int, Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, System.Collections.Generic.IEnumerable<System.Windows.Ink.Stroke>>, Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, System.Collections.Generic.IEnumerable<TextSurface.TextItem>>, Microsoft.FSharp.Core.FSharpFunc<bool, Microsoft.FSharp.Core.Unit>, System.IObservable<bool>> tupledArg)
+        public override Unit Invoke(Tuple<Window, int, FSharpFunc<Unit, IEnumerable<Stroke>>, FSharpFunc<Unit, IEnumerable<TextSurface.TextItem>>, FSharpFunc<bool, Unit>, IObservable<bool>> tupledArg)
         {
-            System.Windows.Window window = tupledArg.Item1;
+            Window window = tupledArg.Item1;
             int index = tupledArg.Item2;
-            Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, System.Collections.Generic.IEnumerable<System.Windows.Ink.Stroke>> getStrokes = tupledArg.Item3;
-            Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, System.Collections.Generic.IEnumerable<TextSurface.TextItem>> getTextItems = tupledArg.Item4;
-            Microsoft.FSharp.Core.FSharpFunc<bool, Microsoft.FSharp.Core.Unit> setVisible = tupledArg.Item5;
-            System.IObservable<bool> pressed = tupledArg.Item6;
+            FSharpFunc<Unit, IEnumerable<Stroke>> getStrokes = tupledArg.Item3;
+            FSharpFunc<Unit, IEnumerable<TextSurface.TextItem>> getTextItems = tupledArg.Item4;
+            FSharpFunc<bool, Unit> setVisible = tupledArg.Item5;
+            IObservable<bool> pressed = tupledArg.Item6;
             return setVisible.Invoke(false);
         }
     }
 
     [Serializable]
-    internal sealed partial class SecondaryScreenCloser : Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, Microsoft.FSharp.Core.Unit>
+    internal sealed partial class SecondaryScreenCloser : FSharpFunc<Unit, Unit>
     {
-        public Microsoft.FSharp.Core.FSharpRef<Microsoft.FSharp.Collections.FSharpList<Microsoft.FSharp.Collections.FSharpMap<int, System.Tuple<System.Windows.Ink.Stroke[], System.Windows.UIElement[]>>>> strokeHistory;
+        public FSharpRef<FSharpList<FSharpMap<int, Tuple<Stroke[], UIElement[]>>>> strokeHistory;
 
-        public Microsoft.FSharp.Core.FSharpRef<Microsoft.FSharp.Collections.FSharpList<Microsoft.FSharp.Collections.FSharpMap<int, System.Tuple<System.Windows.Ink.Stroke[], System.Windows.UIElement[]>>>> strokeHistoryPlusHead;
+        public FSharpRef<FSharpList<FSharpMap<int, Tuple<Stroke[], UIElement[]>>>> strokeHistoryPlusHead;
 
-        public Microsoft.FSharp.Core.FSharpRef<Microsoft.FSharp.Collections.FSharpList<System.Tuple<System.Windows.Window, int, Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, System.Collections.Generic.IEnumerable<System.Windows.Ink.Stroke>>, Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, System.Collections.Generic.IEnumerable<TextSurface.TextItem>>, Microsoft.FSharp.Core.FSharpFunc<bool, Microsoft.FSharp.Core.Unit>, System.IObservable<bool>>>> lastSecondaryScreens;
+        public FSharpRef<FSharpList<Tuple<Window, int, FSharpFunc<Unit, IEnumerable<Stroke>>, FSharpFunc<Unit, IEnumerable<TextSurface.TextItem>>, FSharpFunc<bool, Unit>, IObservable<bool>>>> lastSecondaryScreens;
 
-        internal SecondaryScreenCloser(Microsoft.FSharp.Core.FSharpRef<Microsoft.FSharp.Collections.FSharpList<Microsoft.FSharp.Collections.FSharpMap<int, System.Tuple<System.Windows.Ink.Stroke[], System.Windows.UIElement[]>>>> strokeHistory, Microsoft.FSharp.Core.FSharpRef<Microsoft.FSharp.Collections.FSharpList<Microsoft.FSharp.Collections.FSharpMap<int, System.Tuple<System.Windows.Ink.Stroke[], System.Windows.UIElement[]>>>> strokeHistoryPlusHead, Microsoft.FSharp.Core.FSharpRef<Microsoft.FSharp.Collections.FSharpList<System.Tuple<System.Windows.Window, int, Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, System.Collections.Generic.IEnumerable<System.Windows.Ink.Stroke>>, Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, System.Collections.Generic.IEnumerable<TextSurface.TextItem>>, Microsoft.FSharp.Core.FSharpFunc<bool, Microsoft.FSharp.Core.Unit>, System.IObservable<bool>>>> lastSecondaryScreens)
+        internal SecondaryScreenCloser(FSharpRef<FSharpList<FSharpMap<int, Tuple<Stroke[], UIElement[]>>>> strokeHistory, FSharpRef<FSharpList<FSharpMap<int, Tuple<Stroke[], UIElement[]>>>> strokeHistoryPlusHead, FSharpRef<FSharpList<Tuple<Window, int, FSharpFunc<Unit, IEnumerable<Stroke>>, FSharpFunc<Unit, IEnumerable<TextSurface.TextItem>>, FSharpFunc<bool, Unit>, IObservable<bool>>>> lastSecondaryScreens)
         {
             this.strokeHistory = strokeHistory;
             this.strokeHistoryPlusHead = strokeHistoryPlusHead;

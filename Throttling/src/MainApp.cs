@@ -1,4 +1,7 @@
 using System;
+using System.Reactive.Subjects;
+using System.Windows.Input;
+using Microsoft.FSharp.Core;
 
 public static partial class MainApp
 {
@@ -8,7 +11,7 @@ public static partial class MainApp
     /// call stage returns a new function object and keeps no state of its own.
     /// </summary>
     [System.Serializable]
-    internal sealed class BlackboardHotkeyHandler  : Microsoft.FSharp.Core.FSharpFunc<bool, Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, Microsoft.FSharp.Core.Unit>, Microsoft.FSharp.Core.FSharpFunc<System.Reactive.Subjects.BehaviorSubject<System.Tuple<System.Windows.Input.ModifierKeys, Microsoft.FSharp.Core.FSharpOption<System.Windows.Input.ModifierKeys>, Microsoft.FSharp.Core.FSharpOption<System.Windows.Input.ModifierKeys>, System.Windows.Input.Key>>, Microsoft.FSharp.Core.Unit>>>
+    internal sealed class BlackboardHotkeyHandler  : FSharpFunc<bool, FSharpFunc<FSharpFunc<Unit, Unit>, FSharpFunc<BehaviorSubject<Tuple<ModifierKeys, FSharpOption<ModifierKeys>, FSharpOption<ModifierKeys>, Key>>, Unit>>>
     {
         public ViewModel.ViewModel.ToolsViewModel viewModel;
 
@@ -37,15 +40,14 @@ public static partial class MainApp
         /// action and a key stream. The BinderFactoryAdapter wrapper lets that result accept a
         /// BehaviorSubject where CreateHotkeyRegistration expects an IObservable.
         /// </summary>
-        public override Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, Microsoft.FSharp.Core.Unit>, Microsoft.FSharp.Core.FSharpFunc<System.Reactive.Subjects.BehaviorSubject<System.Tuple<System.Windows.Input.ModifierKeys, Microsoft.FSharp.Core.FSharpOption<System.Windows.Input.ModifierKeys>, Microsoft.FSharp.Core.FSharpOption<System.Windows.Input.ModifierKeys>, System.Windows.Input.Key>>, Microsoft.FSharp.Core.Unit>> Invoke(bool arg00)
+        public override FSharpFunc<FSharpFunc<Unit, Unit>, FSharpFunc<BehaviorSubject<Tuple<ModifierKeys, FSharpOption<ModifierKeys>, FSharpOption<ModifierKeys>, Key>>, Unit>> Invoke(bool arg00)
         {
-            Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, Microsoft.FSharp.Core.Unit>, Microsoft.FSharp.Core.FSharpFunc<System.IObservable<System.Tuple<System.Windows.Input.ModifierKeys, Microsoft.FSharp.Core.FSharpOption<System.Windows.Input.ModifierKeys>, Microsoft.FSharp.Core.FSharpOption<System.Windows.Input.ModifierKeys>, System.Windows.Input.Key>>, Microsoft.FSharp.Core.Unit>> a = MainApp.CreateHotkeyRegistration(viewModel, settingsVewModel, parentWindow, context, arg00);
-            return new MainApp.BinderFactoryAdapter(a);
+            return new MainApp.BinderFactoryAdapter(MainApp.CreateHotkeyRegistration(viewModel, settingsVewModel, parentWindow, context, arg00));
         }
     }
 
     [System.Serializable]
-    internal sealed class BlackboardHotkeyAction  : Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, Microsoft.FSharp.Core.Unit>
+    internal sealed class BlackboardHotkeyAction  : FSharpFunc<Unit, Unit>
     {
         public ViewModel.ViewModel.ToolsViewModel viewModel;
 
@@ -55,12 +57,12 @@ public static partial class MainApp
             this.viewModel = viewModel;
         }
 
-        public override Microsoft.FSharp.Core.Unit Invoke(Microsoft.FSharp.Core.Unit unitVar0)
+        public override Unit Invoke(Unit unitVar0)
         {
             // The subject is read once into a local, but the test below reads
             // viewModel.WhiteboardMode again. Both reads must refer to the same subject; replacing
             // the property's subject between them would test one subject and push to another.
-            System.Reactive.Subjects.BehaviorSubject<ViewModel.ViewModel.WhiteboardMode> a = viewModel.WhiteboardMode;
+            BehaviorSubject<ViewModel.ViewModel.WhiteboardMode> subject = viewModel.WhiteboardMode;
             ViewModel.ViewModel.WhiteboardMode b;
             // Tag 2 is Off, the third case of WhiteboardMode (White, Black, Off): from Off the
             // shortcut switches the board to Black, and from Black or White it switches it Off.
@@ -75,7 +77,7 @@ public static partial class MainApp
                 b = ViewModel.ViewModel.WhiteboardMode.Off;
             }
 
-            ((System.Reactive.Subjects.SubjectBase<ViewModel.ViewModel.WhiteboardMode>)a).OnNext(b);
+            subject.OnNext(b);
             // F# represents unit as null in compiled code, so returning null here is the normal
             // unit result.
             return null;
@@ -87,23 +89,23 @@ public static partial class MainApp
     /// It makes no copy of the stream and adds no filtering of its own.
     /// </summary>
     [System.Serializable]
-    internal sealed class KeyStreamAdapter  : Microsoft.FSharp.Core.FSharpFunc<System.Reactive.Subjects.BehaviorSubject<System.Tuple<System.Windows.Input.ModifierKeys, Microsoft.FSharp.Core.FSharpOption<System.Windows.Input.ModifierKeys>, Microsoft.FSharp.Core.FSharpOption<System.Windows.Input.ModifierKeys>, System.Windows.Input.Key>>, Microsoft.FSharp.Core.Unit>
+    internal sealed class KeyStreamAdapter  : FSharpFunc<BehaviorSubject<Tuple<ModifierKeys, FSharpOption<ModifierKeys>, FSharpOption<ModifierKeys>, Key>>, Unit>
     {
         [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
-        public Microsoft.FSharp.Core.FSharpFunc<System.IObservable<System.Tuple<System.Windows.Input.ModifierKeys, Microsoft.FSharp.Core.FSharpOption<System.Windows.Input.ModifierKeys>, Microsoft.FSharp.Core.FSharpOption<System.Windows.Input.ModifierKeys>, System.Windows.Input.Key>>, Microsoft.FSharp.Core.Unit> innerHandler;
+        public FSharpFunc<IObservable<Tuple<ModifierKeys, FSharpOption<ModifierKeys>, FSharpOption<ModifierKeys>, Key>>, Unit> innerHandler;
 
         [System.Diagnostics.DebuggerNonUserCode]
-        internal KeyStreamAdapter(Microsoft.FSharp.Core.FSharpFunc<System.IObservable<System.Tuple<System.Windows.Input.ModifierKeys, Microsoft.FSharp.Core.FSharpOption<System.Windows.Input.ModifierKeys>, Microsoft.FSharp.Core.FSharpOption<System.Windows.Input.ModifierKeys>, System.Windows.Input.Key>>, Microsoft.FSharp.Core.Unit> innerHandler)
+        internal KeyStreamAdapter(FSharpFunc<IObservable<Tuple<ModifierKeys, FSharpOption<ModifierKeys>, FSharpOption<ModifierKeys>, Key>>, Unit> innerHandler)
         {
             this.innerHandler = innerHandler;
         }
 
-        public override Microsoft.FSharp.Core.Unit Invoke(System.Reactive.Subjects.BehaviorSubject<System.Tuple<System.Windows.Input.ModifierKeys, Microsoft.FSharp.Core.FSharpOption<System.Windows.Input.ModifierKeys>, Microsoft.FSharp.Core.FSharpOption<System.Windows.Input.ModifierKeys>, System.Windows.Input.Key>> arg20)
+        public override Unit Invoke(BehaviorSubject<Tuple<ModifierKeys, FSharpOption<ModifierKeys>, FSharpOption<ModifierKeys>, Key>> arg20)
         {
-            // The cast only widens BehaviorSubject to IObservable, so the inner handler subscribes
+            // The subject is passed on as an IObservable, so the inner handler subscribes
             // to the same subject. Because it is a BehaviorSubject, a new subscriber gets the
             // current shortcut tuple at once and then each later change.
-            return innerHandler.Invoke((System.IObservable<System.Tuple<System.Windows.Input.ModifierKeys, Microsoft.FSharp.Core.FSharpOption<System.Windows.Input.ModifierKeys>, Microsoft.FSharp.Core.FSharpOption<System.Windows.Input.ModifierKeys>, System.Windows.Input.Key>>)arg20);
+            return innerHandler.Invoke(arg20);
         }
     }
 
@@ -112,23 +114,22 @@ public static partial class MainApp
     /// around what the factory builds for it.
     /// </summary>
     [System.Serializable]
-    internal sealed class BinderFactoryAdapter  : Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, Microsoft.FSharp.Core.Unit>, Microsoft.FSharp.Core.FSharpFunc<System.Reactive.Subjects.BehaviorSubject<System.Tuple<System.Windows.Input.ModifierKeys, Microsoft.FSharp.Core.FSharpOption<System.Windows.Input.ModifierKeys>, Microsoft.FSharp.Core.FSharpOption<System.Windows.Input.ModifierKeys>, System.Windows.Input.Key>>, Microsoft.FSharp.Core.Unit>>
+    internal sealed class BinderFactoryAdapter  : FSharpFunc<FSharpFunc<Unit, Unit>, FSharpFunc<BehaviorSubject<Tuple<ModifierKeys, FSharpOption<ModifierKeys>, FSharpOption<ModifierKeys>, Key>>, Unit>>
     {
         [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
-        public Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, Microsoft.FSharp.Core.Unit>, Microsoft.FSharp.Core.FSharpFunc<System.IObservable<System.Tuple<System.Windows.Input.ModifierKeys, Microsoft.FSharp.Core.FSharpOption<System.Windows.Input.ModifierKeys>, Microsoft.FSharp.Core.FSharpOption<System.Windows.Input.ModifierKeys>, System.Windows.Input.Key>>, Microsoft.FSharp.Core.Unit>> binderFactory;
+        public FSharpFunc<FSharpFunc<Unit, Unit>, FSharpFunc<IObservable<Tuple<ModifierKeys, FSharpOption<ModifierKeys>, FSharpOption<ModifierKeys>, Key>>, Unit>> binderFactory;
 
         [System.Diagnostics.DebuggerNonUserCode]
-        internal BinderFactoryAdapter(Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, Microsoft.FSharp.Core.Unit>, Microsoft.FSharp.Core.FSharpFunc<System.IObservable<System.Tuple<System.Windows.Input.ModifierKeys, Microsoft.FSharp.Core.FSharpOption<System.Windows.Input.ModifierKeys>, Microsoft.FSharp.Core.FSharpOption<System.Windows.Input.ModifierKeys>, System.Windows.Input.Key>>, Microsoft.FSharp.Core.Unit>> binderFactory)
+        internal BinderFactoryAdapter(FSharpFunc<FSharpFunc<Unit, Unit>, FSharpFunc<IObservable<Tuple<ModifierKeys, FSharpOption<ModifierKeys>, FSharpOption<ModifierKeys>, Key>>, Unit>> binderFactory)
         {
             this.binderFactory = binderFactory;
         }
 
-        public override Microsoft.FSharp.Core.FSharpFunc<System.Reactive.Subjects.BehaviorSubject<System.Tuple<System.Windows.Input.ModifierKeys, Microsoft.FSharp.Core.FSharpOption<System.Windows.Input.ModifierKeys>, Microsoft.FSharp.Core.FSharpOption<System.Windows.Input.ModifierKeys>, System.Windows.Input.Key>>, Microsoft.FSharp.Core.Unit> Invoke(Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, Microsoft.FSharp.Core.Unit> arg10)
+        public override FSharpFunc<BehaviorSubject<Tuple<ModifierKeys, FSharpOption<ModifierKeys>, FSharpOption<ModifierKeys>, Key>>, Unit> Invoke(FSharpFunc<Unit, Unit> arg10)
         {
             // The action is passed straight to the factory; this adapter adds no behaviour beyond
             // wrapping the result so it can take a BehaviorSubject key stream.
-            Microsoft.FSharp.Core.FSharpFunc<System.IObservable<System.Tuple<System.Windows.Input.ModifierKeys, Microsoft.FSharp.Core.FSharpOption<System.Windows.Input.ModifierKeys>, Microsoft.FSharp.Core.FSharpOption<System.Windows.Input.ModifierKeys>, System.Windows.Input.Key>>, Microsoft.FSharp.Core.Unit> a = binderFactory.Invoke(arg10);
-            return new MainApp.KeyStreamAdapter(a);
+            return new MainApp.KeyStreamAdapter(binderFactory.Invoke(arg10));
         }
     }
 
@@ -138,7 +139,7 @@ public static partial class MainApp
     /// step if CreateHotkeyRegistration's signature changes.
     /// </summary>
     [System.Serializable]
-    internal sealed class ShortcutBindingFactoryAlt  : Microsoft.FSharp.Core.FSharpFunc<bool, Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, Microsoft.FSharp.Core.Unit>, Microsoft.FSharp.Core.FSharpFunc<System.Reactive.Subjects.BehaviorSubject<System.Tuple<System.Windows.Input.ModifierKeys, Microsoft.FSharp.Core.FSharpOption<System.Windows.Input.ModifierKeys>, Microsoft.FSharp.Core.FSharpOption<System.Windows.Input.ModifierKeys>, System.Windows.Input.Key>>, Microsoft.FSharp.Core.Unit>>>
+    internal sealed class ShortcutBindingFactoryAlt  : FSharpFunc<bool, FSharpFunc<FSharpFunc<Unit, Unit>, FSharpFunc<BehaviorSubject<Tuple<ModifierKeys, FSharpOption<ModifierKeys>, FSharpOption<ModifierKeys>, Key>>, Unit>>>
     {
         public ViewModel.ViewModel.ToolsViewModel viewModel;
 
@@ -157,18 +158,17 @@ public static partial class MainApp
             this.context = context;
         }
 
-        public override Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, Microsoft.FSharp.Core.Unit>, Microsoft.FSharp.Core.FSharpFunc<System.Reactive.Subjects.BehaviorSubject<System.Tuple<System.Windows.Input.ModifierKeys, Microsoft.FSharp.Core.FSharpOption<System.Windows.Input.ModifierKeys>, Microsoft.FSharp.Core.FSharpOption<System.Windows.Input.ModifierKeys>, System.Windows.Input.Key>>, Microsoft.FSharp.Core.Unit>> Invoke(bool arg00)
+        public override FSharpFunc<FSharpFunc<Unit, Unit>, FSharpFunc<BehaviorSubject<Tuple<ModifierKeys, FSharpOption<ModifierKeys>, FSharpOption<ModifierKeys>, Key>>, Unit>> Invoke(bool arg00)
         {
             // The four captured values are passed to CreateHotkeyRegistration in the same order as in the other
             // factories; swapping any of them here would bind the shortcut to the wrong window or
             // context.
-            Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, Microsoft.FSharp.Core.Unit>, Microsoft.FSharp.Core.FSharpFunc<System.IObservable<System.Tuple<System.Windows.Input.ModifierKeys, Microsoft.FSharp.Core.FSharpOption<System.Windows.Input.ModifierKeys>, Microsoft.FSharp.Core.FSharpOption<System.Windows.Input.ModifierKeys>, System.Windows.Input.Key>>, Microsoft.FSharp.Core.Unit>> a = MainApp.CreateHotkeyRegistration(viewModel, settingsVewModel, parentWindow, context, arg00);
-            return new MainApp.BinderFactoryAdapter(a);
+            return new MainApp.BinderFactoryAdapter(MainApp.CreateHotkeyRegistration(viewModel, settingsVewModel, parentWindow, context, arg00));
         }
     }
 
     [System.Serializable]
-    internal sealed class TriggerUndoHandler  : Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, Microsoft.FSharp.Core.Unit>
+    internal sealed class TriggerUndoHandler  : FSharpFunc<Unit, Unit>
     {
         public ViewModel.ViewModel.ToolsViewModel viewModel;
 
@@ -178,9 +178,9 @@ public static partial class MainApp
             this.viewModel = viewModel;
         }
 
-        public override Microsoft.FSharp.Core.Unit Invoke(Microsoft.FSharp.Core.Unit unitVar0)
+        public override Unit Invoke(Unit unitVar0)
         {
-            ((System.Reactive.Subjects.SubjectBase<Microsoft.FSharp.Core.Unit>)viewModel.UndoClicked).OnNext((Microsoft.FSharp.Core.Unit)null);
+            viewModel.UndoClicked.OnNext(null);
             return null;
         }
     }
@@ -190,20 +190,20 @@ public static partial class MainApp
     /// chain.
     /// </summary>
     [System.Serializable]
-    internal sealed class KeyStreamForwarder  : Microsoft.FSharp.Core.FSharpFunc<System.Reactive.Subjects.BehaviorSubject<System.Tuple<System.Windows.Input.ModifierKeys, Microsoft.FSharp.Core.FSharpOption<System.Windows.Input.ModifierKeys>, Microsoft.FSharp.Core.FSharpOption<System.Windows.Input.ModifierKeys>, System.Windows.Input.Key>>, Microsoft.FSharp.Core.Unit>
+    internal sealed class KeyStreamForwarder  : FSharpFunc<BehaviorSubject<Tuple<ModifierKeys, FSharpOption<ModifierKeys>, FSharpOption<ModifierKeys>, Key>>, Unit>
     {
         [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
-        public Microsoft.FSharp.Core.FSharpFunc<System.IObservable<System.Tuple<System.Windows.Input.ModifierKeys, Microsoft.FSharp.Core.FSharpOption<System.Windows.Input.ModifierKeys>, Microsoft.FSharp.Core.FSharpOption<System.Windows.Input.ModifierKeys>, System.Windows.Input.Key>>, Microsoft.FSharp.Core.Unit> innerHandler;
+        public FSharpFunc<IObservable<Tuple<ModifierKeys, FSharpOption<ModifierKeys>, FSharpOption<ModifierKeys>, Key>>, Unit> innerHandler;
 
         [System.Diagnostics.DebuggerNonUserCode]
-        internal KeyStreamForwarder(Microsoft.FSharp.Core.FSharpFunc<System.IObservable<System.Tuple<System.Windows.Input.ModifierKeys, Microsoft.FSharp.Core.FSharpOption<System.Windows.Input.ModifierKeys>, Microsoft.FSharp.Core.FSharpOption<System.Windows.Input.ModifierKeys>, System.Windows.Input.Key>>, Microsoft.FSharp.Core.Unit> innerHandler)
+        internal KeyStreamForwarder(FSharpFunc<IObservable<Tuple<ModifierKeys, FSharpOption<ModifierKeys>, FSharpOption<ModifierKeys>, Key>>, Unit> innerHandler)
         {
             this.innerHandler = innerHandler;
         }
 
-        public override Microsoft.FSharp.Core.Unit Invoke(System.Reactive.Subjects.BehaviorSubject<System.Tuple<System.Windows.Input.ModifierKeys, Microsoft.FSharp.Core.FSharpOption<System.Windows.Input.ModifierKeys>, Microsoft.FSharp.Core.FSharpOption<System.Windows.Input.ModifierKeys>, System.Windows.Input.Key>> arg20)
+        public override Unit Invoke(BehaviorSubject<Tuple<ModifierKeys, FSharpOption<ModifierKeys>, FSharpOption<ModifierKeys>, Key>> arg20)
         {
-            return innerHandler.Invoke((System.IObservable<System.Tuple<System.Windows.Input.ModifierKeys, Microsoft.FSharp.Core.FSharpOption<System.Windows.Input.ModifierKeys>, Microsoft.FSharp.Core.FSharpOption<System.Windows.Input.ModifierKeys>, System.Windows.Input.Key>>)arg20);
+            return innerHandler.Invoke(arg20);
         }
     }
 
@@ -211,21 +211,20 @@ public static partial class MainApp
     /// Identical in behaviour to BinderFactoryAdapter, returning KeyStreamForwarder instead.
     /// </summary>
     [System.Serializable]
-    internal sealed class BinderFactoryForwarder  : Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, Microsoft.FSharp.Core.Unit>, Microsoft.FSharp.Core.FSharpFunc<System.Reactive.Subjects.BehaviorSubject<System.Tuple<System.Windows.Input.ModifierKeys, Microsoft.FSharp.Core.FSharpOption<System.Windows.Input.ModifierKeys>, Microsoft.FSharp.Core.FSharpOption<System.Windows.Input.ModifierKeys>, System.Windows.Input.Key>>, Microsoft.FSharp.Core.Unit>>
+    internal sealed class BinderFactoryForwarder  : FSharpFunc<FSharpFunc<Unit, Unit>, FSharpFunc<BehaviorSubject<Tuple<ModifierKeys, FSharpOption<ModifierKeys>, FSharpOption<ModifierKeys>, Key>>, Unit>>
     {
         [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
-        public Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, Microsoft.FSharp.Core.Unit>, Microsoft.FSharp.Core.FSharpFunc<System.IObservable<System.Tuple<System.Windows.Input.ModifierKeys, Microsoft.FSharp.Core.FSharpOption<System.Windows.Input.ModifierKeys>, Microsoft.FSharp.Core.FSharpOption<System.Windows.Input.ModifierKeys>, System.Windows.Input.Key>>, Microsoft.FSharp.Core.Unit>> binderFactory;
+        public FSharpFunc<FSharpFunc<Unit, Unit>, FSharpFunc<IObservable<Tuple<ModifierKeys, FSharpOption<ModifierKeys>, FSharpOption<ModifierKeys>, Key>>, Unit>> binderFactory;
 
         [System.Diagnostics.DebuggerNonUserCode]
-        internal BinderFactoryForwarder(Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, Microsoft.FSharp.Core.Unit>, Microsoft.FSharp.Core.FSharpFunc<System.IObservable<System.Tuple<System.Windows.Input.ModifierKeys, Microsoft.FSharp.Core.FSharpOption<System.Windows.Input.ModifierKeys>, Microsoft.FSharp.Core.FSharpOption<System.Windows.Input.ModifierKeys>, System.Windows.Input.Key>>, Microsoft.FSharp.Core.Unit>> binderFactory)
+        internal BinderFactoryForwarder(FSharpFunc<FSharpFunc<Unit, Unit>, FSharpFunc<IObservable<Tuple<ModifierKeys, FSharpOption<ModifierKeys>, FSharpOption<ModifierKeys>, Key>>, Unit>> binderFactory)
         {
             this.binderFactory = binderFactory;
         }
 
-        public override Microsoft.FSharp.Core.FSharpFunc<System.Reactive.Subjects.BehaviorSubject<System.Tuple<System.Windows.Input.ModifierKeys, Microsoft.FSharp.Core.FSharpOption<System.Windows.Input.ModifierKeys>, Microsoft.FSharp.Core.FSharpOption<System.Windows.Input.ModifierKeys>, System.Windows.Input.Key>>, Microsoft.FSharp.Core.Unit> Invoke(Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, Microsoft.FSharp.Core.Unit> arg10)
+        public override FSharpFunc<BehaviorSubject<Tuple<ModifierKeys, FSharpOption<ModifierKeys>, FSharpOption<ModifierKeys>, Key>>, Unit> Invoke(FSharpFunc<Unit, Unit> arg10)
         {
-            Microsoft.FSharp.Core.FSharpFunc<System.IObservable<System.Tuple<System.Windows.Input.ModifierKeys, Microsoft.FSharp.Core.FSharpOption<System.Windows.Input.ModifierKeys>, Microsoft.FSharp.Core.FSharpOption<System.Windows.Input.ModifierKeys>, System.Windows.Input.Key>>, Microsoft.FSharp.Core.Unit> a = binderFactory.Invoke(arg10);
-            return new MainApp.KeyStreamForwarder(a);
+            return new MainApp.KeyStreamForwarder(binderFactory.Invoke(arg10));
         }
     }
 
@@ -234,7 +233,7 @@ public static partial class MainApp
     /// like ShortcutBindingFactoryAlt.
     /// </summary>
     [System.Serializable]
-    internal sealed class ShortcutBindingFactoryThird  : Microsoft.FSharp.Core.FSharpFunc<bool, Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, Microsoft.FSharp.Core.Unit>, Microsoft.FSharp.Core.FSharpFunc<System.Reactive.Subjects.BehaviorSubject<System.Tuple<System.Windows.Input.ModifierKeys, Microsoft.FSharp.Core.FSharpOption<System.Windows.Input.ModifierKeys>, Microsoft.FSharp.Core.FSharpOption<System.Windows.Input.ModifierKeys>, System.Windows.Input.Key>>, Microsoft.FSharp.Core.Unit>>>
+    internal sealed class ShortcutBindingFactoryThird  : FSharpFunc<bool, FSharpFunc<FSharpFunc<Unit, Unit>, FSharpFunc<BehaviorSubject<Tuple<ModifierKeys, FSharpOption<ModifierKeys>, FSharpOption<ModifierKeys>, Key>>, Unit>>>
     {
         public ViewModel.ViewModel.ToolsViewModel viewModel;
 
@@ -253,15 +252,14 @@ public static partial class MainApp
             this.context = context;
         }
 
-        public override Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, Microsoft.FSharp.Core.Unit>, Microsoft.FSharp.Core.FSharpFunc<System.Reactive.Subjects.BehaviorSubject<System.Tuple<System.Windows.Input.ModifierKeys, Microsoft.FSharp.Core.FSharpOption<System.Windows.Input.ModifierKeys>, Microsoft.FSharp.Core.FSharpOption<System.Windows.Input.ModifierKeys>, System.Windows.Input.Key>>, Microsoft.FSharp.Core.Unit>> Invoke(bool arg00)
+        public override FSharpFunc<FSharpFunc<Unit, Unit>, FSharpFunc<BehaviorSubject<Tuple<ModifierKeys, FSharpOption<ModifierKeys>, FSharpOption<ModifierKeys>, Key>>, Unit>> Invoke(bool arg00)
         {
-            Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, Microsoft.FSharp.Core.Unit>, Microsoft.FSharp.Core.FSharpFunc<System.IObservable<System.Tuple<System.Windows.Input.ModifierKeys, Microsoft.FSharp.Core.FSharpOption<System.Windows.Input.ModifierKeys>, Microsoft.FSharp.Core.FSharpOption<System.Windows.Input.ModifierKeys>, System.Windows.Input.Key>>, Microsoft.FSharp.Core.Unit>> a = MainApp.CreateHotkeyRegistration(viewModel, settingsVewModel, parentWindow, context, arg00);
-            return new MainApp.BinderFactoryForwarder(a);
+            return new MainApp.BinderFactoryForwarder(MainApp.CreateHotkeyRegistration(viewModel, settingsVewModel, parentWindow, context, arg00));
         }
     }
 
     [System.Serializable]
-    internal sealed class TakeScreenshotHotkeyAction  : Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, Microsoft.FSharp.Core.Unit>
+    internal sealed class TakeScreenshotHotkeyAction  : FSharpFunc<Unit, Unit>
     {
         public ViewModel.ViewModel.ToolsViewModel viewModel;
 
@@ -271,15 +269,15 @@ public static partial class MainApp
             this.viewModel = viewModel;
         }
 
-        public override Microsoft.FSharp.Core.Unit Invoke(Microsoft.FSharp.Core.Unit unitVar0)
+        public override Unit Invoke(Unit unitVar0)
         {
-            ((System.Reactive.Subjects.SubjectBase<Microsoft.FSharp.Core.Unit>)viewModel.TakeScreenshotClicked).OnNext((Microsoft.FSharp.Core.Unit)null);
+            viewModel.TakeScreenshotClicked.OnNext(null);
             return null;
         }
     }
 
     [System.Serializable]
-    internal sealed partial class HotkeyBindingHandler  : Microsoft.FSharp.Core.FSharpFunc<System.Windows.RoutedEventArgs, Microsoft.FSharp.Core.Unit>
+    internal sealed partial class HotkeyBindingHandler  : FSharpFunc<System.Windows.RoutedEventArgs, Unit>
     {
         public ViewModel.ViewModel.ToolsViewModel viewModel;
 
@@ -289,12 +287,12 @@ public static partial class MainApp
         /// A unit-to-unit action stored as-is for later calls; it is not invoked while this handler
         /// is being constructed.
         /// </summary>
-        public Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, Microsoft.FSharp.Core.Unit> toggleLastColor;
+        public FSharpFunc<Unit, Unit> toggleLastColor;
 
         public System.Windows.Window parentWindow;
 
         [System.Diagnostics.DebuggerNonUserCode]
-        internal HotkeyBindingHandler(ViewModel.ViewModel.ToolsViewModel viewModel, ViewModel.ViewModel.SettingsViewModel settingsVewModel, Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, Microsoft.FSharp.Core.Unit> toggleLastColor, System.Windows.Window parentWindow)
+        internal HotkeyBindingHandler(ViewModel.ViewModel.ToolsViewModel viewModel, ViewModel.ViewModel.SettingsViewModel settingsVewModel, FSharpFunc<Unit, Unit> toggleLastColor, System.Windows.Window parentWindow)
         {
             this.viewModel = viewModel;
             this.settingsVewModel = settingsVewModel;
