@@ -22,7 +22,7 @@ public static class CaptureSurface
     /// Shared by save and copy; clipboard is passed through to release unchanged, and the selection
     /// outline is cleared only after the capture has run.
     /// </summary>
-    internal static void StartDelayedCapture(System.Reactive.Subjects.BehaviorSubject<bool> whiteScreen, Rectangle selectionRectangle, RectangleGeometry selectionGeometry, FSharpFunc<Tuple<FSharpOption<Rect>, bool>, Unit> release, Path capturePath, FSharpRef<FSharpOption<Rect>> currentRect, bool clipboard)
+    internal static void StartDelayedCapture(BehaviorSubject<bool> whiteScreen, Rectangle selectionRectangle, RectangleGeometry selectionGeometry, FSharpFunc<Tuple<FSharpOption<Rect>, bool>, Unit> release, Path capturePath, FSharpRef<FSharpOption<Rect>> currentRect, bool clipboard)
     {
         whiteScreen.OnNext(true);
 

@@ -416,7 +416,7 @@ public static partial class TextSurface
         {
             // Compares with F# generic equality, so BrushMode values match structurally rather
             // than by reference.
-            return brushMode.Equals((object)y, LanguagePrimitives.GenericEqualityComparer);
+            return brushMode.Equals(y, LanguagePrimitives.GenericEqualityComparer);
         }
     }
 
@@ -447,21 +447,21 @@ public static partial class TextSurface
         /// </summary>
         public override Unit Invoke(bool animate)
         {
-            double num = animate ? 160 : 0;
+            double durationMs = animate ? 160 : 0;
             // Before the text box has laid out, this can return a rect whose Left is infinite. The
             // next line falls back to (0, 0) in that case so no infinite target reaches the
             // animation.
             Rect rectFromCharacterIndex = textBox.GetRectFromCharacterIndex(textBox.SelectionStart);
             Tuple<double, double> tuple = double.IsInfinity(rectFromCharacterIndex.Left) ? new Tuple<double, double>(0, 0) : new Tuple<double, double>(rectFromCharacterIndex.Left, rectFromCharacterIndex.Top);
-            // Item2 is the Top and Item1 the Left, so "item" feeds the Y animation and "item2"
+            // Item2 is the Top and Item1 the Left, so "top" feeds the Y animation and "left"
             // feeds the X animation.
-            double item = tuple.Item2;
-            double item2 = tuple.Item1;
+            double top = tuple.Item2;
+            double left = tuple.Item1;
             // Each animation starts from the transform's current X, so a retarget in mid-slide
             // continues from where the caret is. The target is Left minus sizeToNum(pen size),
             // because 5.0/5.0 is 1. For example, Left 30 with sizeToNum 4 gives X 26.
             // RenderTransform must be a TranslateTransform, or the cast throws.
-            textCarat.RenderTransform.BeginAnimation(TranslateTransform.XProperty, new DoubleAnimation(((TranslateTransform)textCarat.RenderTransform).X, item2 - 5.0 / 5.0 * sizeToNum(penSize.Value), new Duration(TimeSpan.FromMilliseconds(num))) {
+            textCarat.RenderTransform.BeginAnimation(TranslateTransform.XProperty, new DoubleAnimation(((TranslateTransform)textCarat.RenderTransform).X, left - 5.0 / 5.0 * sizeToNum(penSize.Value), new Duration(TimeSpan.FromMilliseconds(durationMs))) {
               // An exponent-4 ease-out covers most of the distance early and settles slowly near
               // the target.
               EasingFunction = new ExponentialEase {
@@ -471,7 +471,7 @@ public static partial class TextSurface
             });
             // The offset factor (57 - 12 - 45) / 5 is 0, so the Y target is just the character's
             // Top whatever the pen size.
-            textCarat.RenderTransform.BeginAnimation(TranslateTransform.YProperty, new DoubleAnimation(((TranslateTransform)textCarat.RenderTransform).Y, item + (57.0 - 12.0 - 45.0) / 5.0 * sizeToNum(penSize.Value), new Duration(TimeSpan.FromMilliseconds(num))) {
+            textCarat.RenderTransform.BeginAnimation(TranslateTransform.YProperty, new DoubleAnimation(((TranslateTransform)textCarat.RenderTransform).Y, top + (57.0 - 12.0 - 45.0) / 5.0 * sizeToNum(penSize.Value), new Duration(TimeSpan.FromMilliseconds(durationMs))) {
               EasingFunction = new ExponentialEase {
                 Exponent = 4.0,
                 EasingMode = EasingMode.EaseOut

@@ -478,11 +478,8 @@ public static partial class TextSurface
         public override Unit Invoke(MouseButtonEventArgs args)
         {
             // Clicks in any mode other than Text do nothing here and return unit.
-            BrushMode value = this.brushMode.Value;
-            BrushMode textMode = BrushMode.Text;
-            bool flag = value.Equals(textMode, LanguagePrimitives.GenericEqualityComparer);
             Unit result;
-            if (flag)
+            if (this.brushMode.Value.Equals(BrushMode.Text, LanguagePrimitives.GenericEqualityComparer))
             {
                 // Any text still being typed is committed first, so the earlier text stays at its
                 // old spot and is not dragged to the new click point.
@@ -491,17 +488,16 @@ public static partial class TextSurface
                 // The x offset is the pen size number minus 2, because 5.0 / 5.0 is 1; for example
                 // a click at x = 100 with a size number of 4 places the text at 102. The y
                 // coordinate is used unchanged.
-                double num = p.X + 5.0 / 5.0 * TextSurface.sizeToNum(this.penSize.Value) - 2.0;
+                double x = p.X + 5.0 / 5.0 * TextSurface.sizeToNum(this.penSize.Value) - 2.0;
                 double y = p.Y;
-                ((TranslateTransform)this.liveTextGrid.RenderTransform).SetValue(TranslateTransform.XProperty, num);
+                ((TranslateTransform)this.liveTextGrid.RenderTransform).SetValue(TranslateTransform.XProperty, x);
                 ((TranslateTransform)this.liveTextGrid.RenderTransform).SetValue(TranslateTransform.YProperty, y);
-                TextBox textBox = this.liveTextTextBox;
                 // This unboxes the Tag, so the live text box must already hold a TextItem here; a
                 // missing Tag or one of another type makes the cast fail.
                 TextSurface.TextItem textItem = LanguagePrimitives.IntrinsicFunctions.UnboxGeneric<TextSurface.TextItem>(this.liveTextTextBox.Tag);
                 // A new TextItem is built with the old text, size and colour but the new
                 // position, so the commit step reads the position the user clicked.
-                textBox.Tag = new TextSurface.TextItem(textItem.Text, textItem.Size, new WindowsPoint(num, y), textItem.Color);
+                this.liveTextTextBox.Tag = new TextSurface.TextItem(textItem.Text, textItem.Size, new WindowsPoint(x, y), textItem.Color);
                 // Focus goes to the text box so typing goes there right after the click.
                 this.liveTextTextBox.Focus();
                 // This signals the click to whoever listens on the delayed subject, after the text
@@ -548,8 +544,7 @@ public static partial class TextSurface
         public override bool Invoke(BrushMode bm)
         {
             // Used to drive hit-testing by tool, with Eraser as the mode being tested.
-            BrushMode eraserMode = BrushMode.Eraser;
-            return bm.Equals(eraserMode, LanguagePrimitives.GenericEqualityComparer);
+            return bm.Equals(BrushMode.Eraser, LanguagePrimitives.GenericEqualityComparer);
         }
     }
 

@@ -17,6 +17,8 @@ using ObservableModule = FSharp.Control.Reactive.ObservableModule;
 using ViewModel;
 using System.Windows.Media.Animation;
 using Microsoft.FSharp.Control;
+using static ViewModel.ViewModel;
+using Color = ViewModel.ViewModel.Color;
 
 public static partial class TextSurface
 {
@@ -24,7 +26,7 @@ public static partial class TextSurface
 	/// Returns the outer grid, a reset function for the commit canvas and a reader for the finished
 	/// text items. penSize and penColor must hold values, because .Value is read here.
 	/// </summary>
-	public static Tuple<Grid, FSharpFunc<Unit, Unit>, FSharpFunc<Unit, IEnumerable<TextSurface.TextItem>>> createTextSurface(IEnumerable<UIElement> initialTextItems, BehaviorSubject<ViewModel.ViewModel.BrushMode> brushMode, BehaviorSubject<bool> windowHasFocus, BehaviorSubject<ViewModel.ViewModel.PenSize> penSize, BehaviorSubject<ViewModel.ViewModel.Color> penColor, IObservable<UIElement[]> newUndoState, FSharpFunc<UIElement[], Unit> addNewUndoState, IObservable<Point> eraseMousePos)
+	public static Tuple<Grid, FSharpFunc<Unit, Unit>, FSharpFunc<Unit, IEnumerable<TextSurface.TextItem>>> createTextSurface(IEnumerable<UIElement> initialTextItems, BehaviorSubject<BrushMode> brushMode, BehaviorSubject<bool> windowHasFocus, BehaviorSubject<PenSize> penSize, BehaviorSubject<Color> penColor, IObservable<UIElement[]> newUndoState, FSharpFunc<UIElement[], Unit> addNewUndoState, IObservable<Point> eraseMousePos)
 	{
 		// Input layer, holding the text being edited and the pen preview.
 		Canvas canvas = new Canvas
@@ -39,7 +41,7 @@ public static partial class TextSurface
 			UseLayoutRounding = true
 		};
 		Subject<Unit> enterPresseds = new Subject<Unit>();
-		Subject<ViewModel.ViewModel.PenSize> subject = new Subject<ViewModel.ViewModel.PenSize>();
+		Subject<PenSize> subject = new Subject<PenSize>();
 		BehaviorSubject<bool> behaviorSubject = new BehaviorSubject<bool>(false);
 		// Set while a mouse button is held on the input canvas, cleared on release.
 		CommonExtensions.AddToObservable<MouseEventArgs>(RuntimeHelpers.CreateEvent<MouseEventHandler, MouseEventArgs>(new TextSurface.CanvasMouseDownAdder(canvas), new TextSurface.CanvasMouseDownRemover(canvas), new TextSurface.MouseDownHandlerFactory()), new TextSurface.BehaviorFlagSetter(behaviorSubject));
@@ -93,21 +95,21 @@ public static partial class TextSurface
 			UseLayoutRounding = true
 		};
 		TextBlock measuringTB = textBlock;
-		IDisposable disposable = ObservableModule.subscribe<ViewModel.ViewModel.PenSize>(new TextSurface.PenSizeLayoutUpdater(textBox2, measuringTB), penSize);
+		IDisposable disposable = ObservableModule.subscribe<PenSize>(new TextSurface.PenSizeLayoutUpdater(textBox2, measuringTB), penSize);
 		CommonExtensions.AddToObservable<TextChangedEventArgs>(RuntimeHelpers.CreateEvent<TextChangedEventHandler, TextChangedEventArgs>(new TextSurface.TextChangedAdder(textBox2), new TextSurface.TextChangedDetacher(textBox2), new TextSurface.TextChangedHandlerFactory()), new TextSurface.TextBoxSyncHandler(textBox2, measuringTB));
 		disposable = ObservableModule.subscribe<RoutedEventArgs>(new TextSurface.FocusColorUpdater(penColor, textBox2, measuringTB), RuntimeHelpers.CreateEvent<RoutedEventHandler, RoutedEventArgs>(new TextSurface.AttachSelectionChangedHandler(textBox2), new TextSurface.DetachSelectionChangedHandler(textBox2), new TextSurface.RoutedEventHandlerFactoryA()));
 		TextSurface.CaratVisibilitySetter caratVisibilitySetter = new TextSurface.CaratVisibilitySetter(cursorAnimated);
 		TextSurface.BoolPairConjunction boolPairConjunction = new TextSurface.BoolPairConjunction();
-		ViewModel.ViewModel.BrushMode brushMode2 = ViewModel.ViewModel.BrushMode.Text;
+		BrushMode brushMode2 = BrushMode.Text;
 		// Caret shows only in Text mode while the window has focus. Both sources are
 		// BehaviorSubjects, so this runs once at subscribe time.
-		disposable = ObservableModule.subscribe<bool>(caratVisibilitySetter, ObservableModule.map<Tuple<bool, bool>, bool>(boolPairConjunction, ObservableModule.combineLatest<bool, bool>(ObservableModule.map<ViewModel.ViewModel.BrushMode, bool>(new TextSurface.BrushModeEqualityPredicate(brushMode2), brushMode), windowHasFocus)));
+		disposable = ObservableModule.subscribe<bool>(caratVisibilitySetter, ObservableModule.map<Tuple<bool, bool>, bool>(boolPairConjunction, ObservableModule.combineLatest<bool, bool>(ObservableModule.map<BrushMode, bool>(new TextSurface.BrushModeEqualityPredicate(brushMode2), brushMode), windowHasFocus)));
 		// The TextBox's own undo is turned off. Undo goes through addNewUndoState.
 		textBox2.IsUndoEnabled = false;
 		TextSurface.CaratAnimator caratAnimator = new TextSurface.CaratAnimator(penSize, cursorAnimated, textBox2);
 		// Caret animation input: selection changes in the box send true; pen-size changes (through
 		// subject) and Enter presses send false.
-		IObservable<bool> left = Observable.Merge<bool>(Observable.Merge<bool>(ObservableModule.map<RoutedEventArgs, bool>(new TextSurface.AlwaysTrueRoutedEventPredicateB(), RuntimeHelpers.CreateEvent<RoutedEventHandler, RoutedEventArgs>(new TextSurface.AttachSelectionChangedHandlerC(textBox2), new TextSurface.DetachSelectionChangedHandlerC(textBox2), new TextSurface.RoutedEventHandlerFactoryE())), ObservableModule.map<ViewModel.ViewModel.PenSize, bool>(new TextSurface.AlwaysFalsePenSizePredicate(), subject)), ObservableModule.map<Unit, bool>(new TextSurface.AlwaysFalseUnitPredicate(), enterPresseds));
+		IObservable<bool> left = Observable.Merge<bool>(Observable.Merge<bool>(ObservableModule.map<RoutedEventArgs, bool>(new TextSurface.AlwaysTrueRoutedEventPredicateB(), RuntimeHelpers.CreateEvent<RoutedEventHandler, RoutedEventArgs>(new TextSurface.AttachSelectionChangedHandlerC(textBox2), new TextSurface.DetachSelectionChangedHandlerC(textBox2), new TextSurface.RoutedEventHandlerFactoryE())), ObservableModule.map<PenSize, bool>(new TextSurface.AlwaysFalsePenSizePredicate(), subject)), ObservableModule.map<Unit, bool>(new TextSurface.AlwaysFalseUnitPredicate(), enterPresseds));
 		// Fresh flag starting at false. Merging it in gives the caret animator an initial false
 		// before any selection, pen-size or Enter event.
 		behaviorSubject = new BehaviorSubject<bool>(false);
@@ -140,8 +142,8 @@ public static partial class TextSurface
 		disposable = ObservableModule.subscribe<TextChangedEventArgs>(new TextSurface.MoveCircleVisibilityUpdater(textBox2, textMoveCircle), RuntimeHelpers.CreateEvent<TextChangedEventHandler, TextChangedEventArgs>(new TextSurface.TextChangedAdder(textBox2), new TextSurface.TextChangedDetacher(textBox2), new TextSurface.TextChangedHandlerFactory()));
 		CommonExtensions.AddToObservable<DependencyPropertyChangedEventArgs>(RuntimeHelpers.CreateEvent<DependencyPropertyChangedEventHandler, DependencyPropertyChangedEventArgs>(new TextSurface.FocusableChangedSubscribe(textBox2), new TextSurface.FocusableChangedUnsubscribe(textBox2), new TextSurface.PropertyChangedHandlerFactory()), new TextSurface.FocusTraceLogger(textBox2));
 		// Pen-size changes also push into subject, which stops the caret animation.
-		disposable = ObservableModule.subscribe<ViewModel.ViewModel.PenSize>(new TextSurface.PenSizeChangedHandler(subject, textBox2, measuringTB, textMoveCircle), penSize);
-		disposable = ObservableModule.subscribe<ViewModel.ViewModel.Color>(new TextSurface.ColorChangedHandler(textBox2, measuringTB, textMoveCircle), penColor);
+		disposable = ObservableModule.subscribe<PenSize>(new TextSurface.PenSizeChangedHandler(subject, textBox2, measuringTB, textMoveCircle), penSize);
+		disposable = ObservableModule.subscribe<Color>(new TextSurface.ColorChangedHandler(textBox2, measuringTB, textMoveCircle), penColor);
 		Canvas panBorders = new Canvas
 		{
 			Opacity = 1.0
@@ -157,8 +159,8 @@ public static partial class TextSurface
 		// Combines hover over the text grid with the canvas mouse-down flag. Together with Text
 		// mode, this drives the pen preview's visibility.
 		left = ObservableModule.map<Tuple<bool, bool>, bool>(new TextSurface.TupleAndNotOperator(), ObservableModule.combineLatest<bool, bool>(behaviorSubject, behaviorSubject2));
-		brushMode2 = ViewModel.ViewModel.BrushMode.Text;
-		disposable = ObservableModule.subscribe<bool>(cursorVisibilitySetter, ObservableModule.map<Tuple<bool, bool>, bool>(tupleAndOperator, ObservableModule.combineLatest<bool, bool>(ObservableModule.map<ViewModel.ViewModel.BrushMode, bool>(new TextSurface.BrushModeMatcher(brushMode2), brushMode), left)));
+		brushMode2 = BrushMode.Text;
+		disposable = ObservableModule.subscribe<bool>(cursorVisibilitySetter, ObservableModule.map<Tuple<bool, bool>, bool>(tupleAndOperator, ObservableModule.combineLatest<bool, bool>(ObservableModule.map<BrushMode, bool>(new TextSurface.BrushModeMatcher(brushMode2), brushMode), left)));
 		num = grid.Children.Add(textBox2);
 		num = grid.Children.Add(measuringTB);
 		num = grid.Children.Add(panBorders);
@@ -182,25 +184,20 @@ public static partial class TextSurface
 		measuringTB = textBlock;
 		num = canvas2.Children.Add(measuringTB);
 		TextSurface.CanvasPointerDownHandler canvasPointerDownHandler = new TextSurface.CanvasPointerDownHandler(brushMode, addNewUndoState, canvas2, measuringTB);
-		IObservable<Point> observable = eraseMousePos;
 		IEvent<MouseButtonEventHandler, MouseButtonEventArgs> changed4 = RuntimeHelpers.CreateEvent<MouseButtonEventHandler, MouseButtonEventArgs>(new TextSurface.CommitCanvasMouseButtonSubscribe(canvas2), new TextSurface.CommitMouseDownRemover(canvas2), new TextSurface.MouseButtonHandlerFactory());
-		IObservable<Point> pointSource = Observable.Merge<Point>(observable, ObservableModule.map<MouseButtonEventArgs, Point>(new TextSurface.CommitCanvasButtonPosition(canvas2), changed4));
+		IObservable<Point> pointSource = Observable.Merge<Point>(eraseMousePos, ObservableModule.map<MouseButtonEventArgs, Point>(new TextSurface.CommitCanvasButtonPosition(canvas2), changed4));
 		TextSurface.CommitCanvasMousePosition commitCanvasMousePosition = new TextSurface.CommitCanvasMousePosition(canvas2);
 		IEvent<MouseEventHandler, MouseEventArgs> changed5 = RuntimeHelpers.CreateEvent<MouseEventHandler, MouseEventArgs>(new TextSurface.CommitMouseMoveAdder(canvas2), new TextSurface.CommitMouseMoveRemover(canvas2), new TextSurface.MouseMoveHandlerFactory());
 		// Points come from the eraser position, presses on canvas2, and moves on canvas2 while the
 		// left button is down.
 		disposable = ObservableModule.subscribe<Point>(canvasPointerDownHandler, Observable.Merge<Point>(pointSource, ObservableModule.map<MouseEventArgs, Point>(commitCanvasMousePosition, ObservableModule.filter<MouseEventArgs>(new TextSurface.IsLeftButtonPressed(), changed5))));
-		UIElementCollection children = canvas2.Children;
-		FSharpFunc<UIElement, int> addToCanvas = new TextSurface.AddToElementCollection(children);
+		FSharpFunc<UIElement, int> addToCanvas = new TextSurface.AddToElementCollection(canvas2.Children);
 		SeqModule.Iterate<UIElement>(new TextSurface.InvokeAndDiscard(addToCanvas), initialTextItems);
-		FSharpFunc<UIElement[], Unit> fSharpFunc2 = addNewUndoState;
-		children = canvas2.Children;
-		IEnumerable<UIElement> source2 = SeqModule.Cast<UIElement>(children);
-		UIElement measuringElement = measuringTB;
-		FSharpFunc<UIElement, bool> predicate = new TextSurface.ElementEquals(measuringElement);
+		IEnumerable<UIElement> commitChildren = SeqModule.Cast<UIElement>(canvas2.Children);
+		FSharpFunc<UIElement, bool> predicate = new TextSurface.ElementEquals(measuringTB);
 		// First undo state: everything on canvas2 after the initial items, except the hidden
 		// measuring block. It must run after those items are added.
-		fSharpFunc2.Invoke(SeqModule.ToArray<UIElement>(SeqModule.Filter<UIElement>(new TextSurface.NegatedElementPredicate(predicate), source2)));
+		addNewUndoState.Invoke(SeqModule.ToArray<UIElement>(SeqModule.Filter<UIElement>(new TextSurface.NegatedElementPredicate(predicate), commitChildren)));
 		// Only false values pass, so losing window focus triggers this. If the window is already
 		// unfocused, the BehaviorSubject replays false and it runs at once.
 		disposable = ObservableModule.subscribe<bool>(new TextSurface.OnTextModeToggled(penColor, addNewUndoState, canvas2, textBox2, grid, measuringTB), ObservableModule.filter<bool>(new TextSurface.NegateBool(), windowHasFocus));
@@ -213,11 +210,11 @@ public static partial class TextSurface
 		// grid that holds the TextBox and move handle.
 		grid = new Grid();
 		// The commit canvas takes hit tests only in eraser mode.
-		disposable = ObservableModule.subscribe<bool>(new TextSurface.SetCommitHitTestVisible(canvas2), ObservableModule.map<ViewModel.ViewModel.BrushMode, bool>(new TextSurface.IsEraserMode(), brushMode));
+		disposable = ObservableModule.subscribe<bool>(new TextSurface.SetCommitHitTestVisible(canvas2), ObservableModule.map<BrushMode, bool>(new TextSurface.IsEraserMode(), brushMode));
 		TextSurface.SetPreviewHitTestVisible setPreviewHitTestVisible = new TextSurface.SetPreviewHitTestVisible(canvas);
-		brushMode2 = ViewModel.ViewModel.BrushMode.Text;
+		brushMode2 = BrushMode.Text;
 		// The input canvas takes hit tests only in Text mode.
-		disposable = ObservableModule.subscribe<bool>(setPreviewHitTestVisible, ObservableModule.map<ViewModel.ViewModel.BrushMode, bool>(new TextSurface.BrushModeEquals(brushMode2), brushMode));
+		disposable = ObservableModule.subscribe<bool>(setPreviewHitTestVisible, ObservableModule.map<BrushMode, bool>(new TextSurface.BrushModeEquals(brushMode2), brushMode));
 		FSharpFunc<Unit, Unit> item3 = new TextSurface.ResetCommitCanvas(canvas2, measuringTB);
 		FSharpFunc<Unit, IEnumerable<TextSurface.TextItem>> item4 = new TextSurface.TextItemsProvider(canvas2);
 		// Each new undo state rebuilds canvas2. measuringTB is passed along with it.

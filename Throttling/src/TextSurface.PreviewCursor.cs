@@ -8,6 +8,8 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Shapes;
 using Microsoft.FSharp.Core;
+using static ViewModel.ViewModel;
+using Color = ViewModel.ViewModel.Color;
 
 public static partial class TextSurface
 {
@@ -100,14 +102,14 @@ public static partial class TextSurface
         }
     }
 
-    internal sealed class PenSizeChangedHandler : FSharpFunc<ViewModel.ViewModel.PenSize, Unit>
+    internal sealed class PenSizeChangedHandler : FSharpFunc<PenSize, Unit>
     {
-        public Subject<ViewModel.ViewModel.PenSize> penSizeDelayed;
+        public Subject<PenSize> penSizeDelayed;
         public TextBox textBox;
         public TextBlock textBlock;
         public TextMoveCircle moveCircle;
 
-        internal PenSizeChangedHandler(Subject<ViewModel.ViewModel.PenSize> penSizeDelayed, TextBox textBox, TextBlock textBlock, TextMoveCircle moveCircle)
+        internal PenSizeChangedHandler(Subject<PenSize> penSizeDelayed, TextBox textBox, TextBlock textBlock, TextMoveCircle moveCircle)
         {
             this.penSizeDelayed = penSizeDelayed;
             this.textBox = textBox;
@@ -115,7 +117,7 @@ public static partial class TextSurface
             this.moveCircle = moveCircle;
         }
 
-        public override Unit Invoke(ViewModel.ViewModel.PenSize size)
+        public override Unit Invoke(PenSize size)
         {
             // Clamp only the handle: a pen size whose number is below 3 still gives the handle a
             // diameter of 3. With 1 the handle becomes 36 wide and tall, while the fonts below use
@@ -146,9 +148,9 @@ public static partial class TextSurface
 
     internal sealed class FillInverter : FSharpFunc<Shape, Unit>
     {
-        public ViewModel.ViewModel.Color col;
+        public Color col;
 
-        internal FillInverter(ViewModel.ViewModel.Color col)
+        internal FillInverter(Color col)
         {
             this.col = col;
         }
@@ -165,7 +167,7 @@ public static partial class TextSurface
         }
     }
 
-    internal sealed class ColorChangedHandler : FSharpFunc<ViewModel.ViewModel.Color, Unit>
+    internal sealed class ColorChangedHandler : FSharpFunc<Color, Unit>
     {
         public TextBox textBox;
         public TextBlock textBlock;
@@ -178,7 +180,7 @@ public static partial class TextSurface
             this.moveCircle = moveCircle;
         }
 
-        public override Unit Invoke(ViewModel.ViewModel.Color col)
+        public override Unit Invoke(Color col)
         {
             // Each target gets a separate call to ColorToBrush instead of sharing one result.
             textBlock.Foreground = ColorToBrush(col);
@@ -554,12 +556,12 @@ public static partial class TextSurface
 
     internal sealed class CanvasPointerDownHandler : FSharpFunc<Point, Unit>
     {
-        public BehaviorSubject<ViewModel.ViewModel.BrushMode> brushMode;
+        public BehaviorSubject<BrushMode> brushMode;
         public FSharpFunc<UIElement[], Unit> addNewUndoState;
         public Canvas commitCanvas;
         public TextBlock hackTextBlock;
 
-        internal CanvasPointerDownHandler(BehaviorSubject<ViewModel.ViewModel.BrushMode> brushMode, FSharpFunc<UIElement[], Unit> addNewUndoState, Canvas commitCanvas, TextBlock hackTextBlock)
+        internal CanvasPointerDownHandler(BehaviorSubject<BrushMode> brushMode, FSharpFunc<UIElement[], Unit> addNewUndoState, Canvas commitCanvas, TextBlock hackTextBlock)
         {
             this.brushMode = brushMode;
             this.addNewUndoState = addNewUndoState;

@@ -126,8 +126,7 @@ public static partial class TextSurface {
     }
 
     public TextMoveCircle() {
-      TextMoveCircle _this = this;
-      ((IComponentConnector)_this).InitializeComponent();
+      ((IComponentConnector)this).InitializeComponent();
 
     }
 
@@ -230,18 +229,14 @@ public static partial class TextSurface {
           // Fields are compared in declaration order, and the method returns as soon as one
           // differs.
           if (string.Equals(this.textValue, textItem.textValue)) {
-            ViewModel.ViewModel.PenSize penSize = this.sizeValue;
-            ViewModel.ViewModel.PenSize penSize1 = textItem.sizeValue;
-            num = penSize.Equals(penSize1, comp) ? 0 : 1;
+            num = this.sizeValue.Equals(textItem.sizeValue, comp) ? 0 : 1;
           } else {
             num = 1;
           }
           if (num == 0) {
             int num1 = LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<Point>(comp, this.positionValue, textItem.positionValue) ? 0 : 1;
             if (num1 == 0) {
-              ViewModel.ViewModel.Color color = this.colorValue;
-              ViewModel.ViewModel.Color color1 = textItem.colorValue;
-              return color.Equals(color1, comp);
+              return this.colorValue.Equals(textItem.colorValue, comp);
             }
             return false;
           }
@@ -343,8 +338,7 @@ public static partial class TextSurface {
     }
 
     public override MouseEventHandler Invoke(FSharpFunc<object, FSharpFunc<MouseEventArgs, Unit>> callback) {
-      object obj = new MouseEventCallbackWrapper(callback);
-      return new MouseEventHandler(((MouseEventCallbackWrapper)obj).Invoke);
+      return new MouseEventHandler(new MouseEventCallbackWrapper(callback).Invoke);
     }
   }
 
@@ -421,8 +415,7 @@ public static partial class TextSurface {
     }
 
     public override MouseEventHandler Invoke(FSharpFunc<object, FSharpFunc<MouseEventArgs, Unit>> callback) {
-      object obj = new MouseCallbackWrapper(callback);
-      return new MouseEventHandler(((MouseCallbackWrapper)obj).Invoke);
+      return new MouseEventHandler(new MouseCallbackWrapper(callback).Invoke);
     }
   }
 
@@ -558,8 +551,7 @@ public static partial class TextSurface {
     }
 
     public override TextChangedEventHandler Invoke(FSharpFunc<object, FSharpFunc<TextChangedEventArgs, Unit>> callback) {
-      object obj = new TextChangedCallbackWrapper(callback);
-      return new TextChangedEventHandler(((TextChangedCallbackWrapper)obj).Invoke);
+      return new TextChangedEventHandler(new TextChangedCallbackWrapper(callback).Invoke);
     }
   }
 
@@ -578,11 +570,10 @@ public static partial class TextSurface {
       // The plain text is copied first so the display keeps up while typing. The three-run split
       // with the selection is rebuilt only on the focus event.
       this.textBlock.Text = this.textBox.Text;
-      TextBox textBox = this.textBox;
       // Tag must already hold a TextItem before the first TextChanged. If it holds anything else,
       // the reads below fail.
       TextItem textItem = LanguagePrimitives.IntrinsicFunctions.UnboxGeneric<TextItem>(this.textBox.Tag);
-      ((FrameworkElement)textBox).Tag = new TextItem(this.textBox.Text, textItem.sizeValue, textItem.positionValue, textItem.colorValue);
+      this.textBox.Tag = new TextItem(this.textBox.Text, textItem.sizeValue, textItem.positionValue, textItem.colorValue);
       return null;
     }
   }
@@ -605,11 +596,10 @@ public static partial class TextSurface {
       // rather than edit the existing one.
       this.textBefore.Foreground = ColorToBrush(col).GetAsFrozen() as Brush;
       this.textAfter.Foreground = ColorToBrush(col).GetAsFrozen() as Brush;
-      Run run = this.selTxt;
       // Only exact pure white (255, 255, 255) gives a black selected run. Every other colour,
       // including near-white, gives white selected text.
-      int num = col.Red == 255 && col.Green == 255 && col.Blue == 255 ? 1 : 0;
-      run.Foreground = new SolidColorBrush(num != 0 ? Colors.Black : Colors.White).GetAsFrozen() as Brush;
+      int isPureWhite = col.Red == 255 && col.Green == 255 && col.Blue == 255 ? 1 : 0;
+      this.selTxt.Foreground = new SolidColorBrush(isPureWhite != 0 ? Colors.Black : Colors.White).GetAsFrozen() as Brush;
       return null;
     }
   }
@@ -635,20 +625,19 @@ public static partial class TextSurface {
                     new Run((this.textBox.SelectionLength > 0 ? this.textBox.Text.Substring(this.textBox.SelectionStart, this.textBox.SelectionLength) : "")),
                     null
         };
-      Run[] runArr1 = runArr;
       int selectionStart = this.textBox.SelectionStart;
       // This run takes everything from the end of the selection to the end of the text. When the
       // selection reaches the end, the length is 0 and the run is empty.
-      runArr1[2] = new Run(this.textBox.Text.Substring(selectionStart + this.textBox.SelectionLength, this.textBox.Text.Length - (selectionStart + this.textBox.SelectionLength)));
+      runArr[2] = new Run(this.textBox.Text.Substring(selectionStart + this.textBox.SelectionLength, this.textBox.Text.Length - (selectionStart + this.textBox.SelectionLength)));
       // A BehaviorSubject pushes its current value to a new subscriber straight away. The three
       // runs are therefore coloured before they are added to the block. The runs this call
       // replaces are no longer coloured.
       this.runsColouring?.Dispose();
-      this.runsColouring = ObservableModule.subscribe<ViewModel.ViewModel.Color>((FSharpFunc<ViewModel.ViewModel.Color, Unit>)new ColorRunUpdater(runArr[0], runArr[1], runArr[2]), (IObservable<ViewModel.ViewModel.Color>)this.penColor);
+      this.runsColouring = ObservableModule.subscribe<ViewModel.ViewModel.Color>(new ColorRunUpdater(runArr[0], runArr[1], runArr[2]), this.penColor);
       // The block is cleared first so that it holds exactly these three runs afterwards. Otherwise
       // runs from earlier focus events would pile up after them.
       this.textBlock.Inlines.Clear();
-      this.textBlock.Inlines.AddRange((IEnumerable)FSharpList<Run>.Cons(runArr[0], FSharpList<Run>.Cons(runArr[1], FSharpList<Run>.Cons(runArr[2], FSharpList<Run>.Empty))));
+      this.textBlock.Inlines.AddRange(FSharpList<Run>.Cons(runArr[0], FSharpList<Run>.Cons(runArr[1], FSharpList<Run>.Cons(runArr[2], FSharpList<Run>.Empty))));
       return null;
     }
   }

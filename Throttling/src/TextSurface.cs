@@ -12,6 +12,8 @@ using System.Windows.Shapes;
 using Microsoft.FSharp.Collections;
 using Microsoft.FSharp.Core;
 using Microsoft.FSharp.Control;
+using static ViewModel.ViewModel;
+using Color = ViewModel.ViewModel.Color;
 
 public static partial class TextSurface
 {
@@ -19,27 +21,27 @@ public static partial class TextSurface
     /// This gives the size factor used for margins and font size. Any size other than the four
     /// named ones gets 6.
     /// </summary>
-    public static double sizeToNum(ViewModel.ViewModel.PenSize _arg1)
+    public static double sizeToNum(PenSize penSize)
     {
-        if (_arg1.IsSmall)
+        if (penSize.IsSmall)
         {
             return 0.4;
         }
         else
         {
-            if (_arg1.IsMedium)
+            if (penSize.IsMedium)
             {
                 return 0.7;
             }
             else
             {
-                if (_arg1.IsLarge)
+                if (penSize.IsLarge)
                 {
                     return 1.5;
                 }
                 else
                 {
-                    if (_arg1.IsParty)
+                    if (penSize.IsParty)
                     {
                         return 3.2;
                     }
@@ -52,7 +54,7 @@ public static partial class TextSurface
         }
     }
 
-    public static Thickness penSizeToMargin(ViewModel.ViewModel.PenSize penSize)
+    public static Thickness penSizeToMargin(PenSize penSize)
     {
         Thickness margin = new Thickness();
         // (-5 / 5) is integer division and gives -1, so Left is 1 minus the size factor. For Large
@@ -102,7 +104,7 @@ public static partial class TextSurface
         {
             var withBlock = textBlock;
             {
-                ViewModel.ViewModel.Color colorProxy = textItem.colorValue;
+                Color colorProxy = textItem.colorValue;
 
                 withBlock.Foreground = (Brush)new SolidColorBrush(System.Windows.Media.Color.FromRgb(colorProxy.Red, colorProxy.Green, colorProxy.Blue)).GetAsFrozen();
             }
@@ -121,7 +123,7 @@ public static partial class TextSurface
         return textBlock;
     }
 
-    internal static Rectangle CreatePenPreview(BehaviorSubject<ViewModel.ViewModel.PenSize> penSize, BehaviorSubject<ViewModel.ViewModel.Color> penColor, Unit unitVar0)
+    internal static Rectangle CreatePenPreview(BehaviorSubject<PenSize> penSize, BehaviorSubject<Color> penColor, Unit unitVar0)
     {
         Rectangle item = new Rectangle();
         {
@@ -138,16 +140,14 @@ public static partial class TextSurface
                 };
             }
         }
-        FSharpFunc<ViewModel.ViewModel.Color, Unit> colorHandler;
-        FSharpFunc<ViewModel.ViewModel.PenSize, Unit> sizeHandler;
         // Because penSize and penColor are BehaviorSubjects, subscribing replays their current
         // values and styles the preview at once.
-        IDisposable subscription = FSharp.Control.Reactive.ObservableModule.subscribe(sizeHandler = new PenSizeHandler(item), penSize);
-        subscription = FSharp.Control.Reactive.ObservableModule.subscribe(colorHandler = new PenColorHandler(item), penColor);
+        IDisposable subscription = FSharp.Control.Reactive.ObservableModule.subscribe(new PenSizeHandler(item), penSize);
+        subscription = FSharp.Control.Reactive.ObservableModule.subscribe(new PenColorHandler(item), penColor);
         return item;
     }
 
-    internal static void EraseElementsAt(BehaviorSubject<ViewModel.ViewModel.BrushMode> brushMode, FSharpFunc<UIElement[], Unit> addNewUndoState, Canvas commitCanvas, TextBlock hackTextBlock, Point pos, int count)
+    internal static void EraseElementsAt(BehaviorSubject<BrushMode> brushMode, FSharpFunc<UIElement[], Unit> addNewUndoState, Canvas commitCanvas, TextBlock hackTextBlock, Point pos, int count)
     {
         // Each pass hit-tests the topmost element at pos again. The loop ends when nothing is left
         // under the point, or at once in any mode but Eraser, which removes nothing.
@@ -160,7 +160,7 @@ public static partial class TextSurface
             }
             else
             {
-                if (brushMode.Value.Equals(ViewModel.ViewModel.BrushMode.Eraser, LanguagePrimitives.GenericEqualityComparer))
+                if (brushMode.Value.Equals(BrushMode.Eraser, LanguagePrimitives.GenericEqualityComparer))
                 {
                     commitCanvas.Children.Remove((UIElement)i);
                 }
@@ -175,13 +175,12 @@ public static partial class TextSurface
         // An undo step is recorded only if something was erased, counting any count passed in.
         if (count > 0)
         {
-            FSharpFunc<UIElement, bool> isHackTextBlock;
-            isHackTextBlock = new ElementEqualityPredicate(hackTextBlock);
+            FSharpFunc<UIElement, bool> isHackTextBlock = new ElementEqualityPredicate(hackTextBlock);
             addNewUndoState.Invoke(SeqModule.ToArray<UIElement>(SeqModule.Filter<UIElement>(new ElementPredicateNegation(isHackTextBlock), SeqModule.Cast<UIElement>(commitCanvas.Children))));
         }
     }
 
-    internal static void CommitLiveText(BehaviorSubject<ViewModel.ViewModel.Color> penColor, FSharpFunc<UIElement[], Unit> addNewUndoState, Canvas commitCanvas, TextBox liveTextTextBox, Grid liveTextGrid, TextBlock hackTextBlock, Unit unitVar0)
+    internal static void CommitLiveText(BehaviorSubject<Color> penColor, FSharpFunc<UIElement[], Unit> addNewUndoState, Canvas commitCanvas, TextBox liveTextTextBox, Grid liveTextGrid, TextBlock hackTextBlock, Unit unitVar0)
     {
         // Empty text adds nothing and records no undo step.
         if (!string.Equals(liveTextTextBox.Text, ""))
