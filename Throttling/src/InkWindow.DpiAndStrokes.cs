@@ -128,7 +128,7 @@ public static partial class InkWindow
 
         public override Unit Invoke(RoutedEventHandler eventDelegate)
         {
-            ((FrameworkElement)((object)window)).Loaded += eventDelegate;
+            window.Loaded += eventDelegate;
             return null;
         }
     }
@@ -146,7 +146,7 @@ public static partial class InkWindow
 
         public override Unit Invoke(RoutedEventHandler eventDelegate)
         {
-            ((FrameworkElement)((object)window)).Loaded -= eventDelegate;
+            window.Loaded -= eventDelegate;
             return null;
         }
     }
@@ -366,10 +366,10 @@ public static partial class InkWindow
             // 100-unit stroke is drawn 125 units long.
             inkTransform.ScaleX = scale;
             inkTransform.ScaleY = scale;
-            ((UIElement)window.rootGrid).Opacity = 0.0;
+            window.rootGrid.Opacity = 0.0;
             // Any ScreenInfo that is not Secondary is treated as Primary; each case holds its
             // Screen in a differently named field.
-            System.Windows.Forms.Screen screen = ((!((object)screenInfo is ScreenInfo.Secondary)) ? ((ScreenInfo.Primary)(object)screenInfo).item : ((ScreenInfo.Secondary)(object)screenInfo).item2);
+            System.Windows.Forms.Screen screen = ((!(screenInfo is ScreenInfo.Secondary)) ? ((ScreenInfo.Primary)screenInfo).item : ((ScreenInfo.Secondary)screenInfo).item2);
             window.Title = screen.DeviceName;
             // The caption puts the scale to two decimals on its own line, e.g. "UI Scale: 1.50";
             // the carriage return is the line break.
@@ -384,7 +384,7 @@ public static partial class InkWindow
             window.Width = bounds.Width;
             bounds = screen.Bounds;
             window.Height = bounds.Height;
-            ((UIElement)window.rootGrid).Opacity = 1.0;
+            window.rootGrid.Opacity = 1.0;
             // Rect is a value type, so it is copied, changed and assigned back; changing the copy
             // alone would leave the geometry as it was.
             Rect rect = window.captureGrayGeometry.Rect;

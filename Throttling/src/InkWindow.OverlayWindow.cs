@@ -20,8 +20,7 @@ public static partial class InkWindow
         /// </summary>
         public InkOverlayWindow()
         {
-            InkWindow.InkOverlayWindow window = this;
-            ((System.Windows.Markup.IComponentConnector)(window)).InitializeComponent();
+            ((System.Windows.Markup.IComponentConnector)this).InitializeComponent();
         }
 
         
@@ -29,8 +28,7 @@ public static partial class InkWindow
         {
             get
             {
-                InkWindow.InkOverlayWindow window = this;
-                return FsXaml.MemberAccessor.GetNamedMember<System.Windows.Shapes.Path>(((System.Windows.FrameworkElement)(window)), "closeStroke2");
+                return MemberAccessor.GetNamedMember<System.Windows.Shapes.Path>(this, "closeStroke2");
             }
         }
 
@@ -39,8 +37,7 @@ public static partial class InkWindow
         {
             get
             {
-                InkWindow.InkOverlayWindow window = this;
-                return FsXaml.MemberAccessor.GetNamedMember<System.Windows.Shapes.Path>(((System.Windows.FrameworkElement)(window)), "closeStroke1");
+                return MemberAccessor.GetNamedMember<System.Windows.Shapes.Path>(this, "closeStroke1");
             }
         }
 
@@ -49,8 +46,7 @@ public static partial class InkWindow
         {
             get
             {
-                InkWindow.InkOverlayWindow window = this;
-                return FsXaml.MemberAccessor.GetNamedMember<System.Windows.Shapes.Ellipse>(((System.Windows.FrameworkElement)(window)), "closeFillShape");
+                return MemberAccessor.GetNamedMember<System.Windows.Shapes.Ellipse>(this, "closeFillShape");
             }
         }
 
@@ -59,8 +55,7 @@ public static partial class InkWindow
         {
             get
             {
-                InkWindow.InkOverlayWindow window = this;
-                return FsXaml.MemberAccessor.GetNamedMember<System.Windows.Controls.Canvas>(((System.Windows.FrameworkElement)(window)), "g62");
+                return MemberAccessor.GetNamedMember<System.Windows.Controls.Canvas>(this, "g62");
             }
         }
 
@@ -69,8 +64,7 @@ public static partial class InkWindow
         {
             get
             {
-                InkWindow.InkOverlayWindow window = this;
-                return FsXaml.MemberAccessor.GetNamedMember<System.Windows.Controls.Canvas>(((System.Windows.FrameworkElement)(window)), "g27");
+                return MemberAccessor.GetNamedMember<System.Windows.Controls.Canvas>(this, "g27");
             }
         }
 
@@ -79,8 +73,7 @@ public static partial class InkWindow
         {
             get
             {
-                InkWindow.InkOverlayWindow window = this;
-                return FsXaml.MemberAccessor.GetNamedMember<System.Windows.Controls.Grid>(((System.Windows.FrameworkElement)(window)), "closeButtonGrid");
+                return MemberAccessor.GetNamedMember<System.Windows.Controls.Grid>(this, "closeButtonGrid");
             }
         }
 
@@ -89,8 +82,7 @@ public static partial class InkWindow
         {
             get
             {
-                InkWindow.InkOverlayWindow window = this;
-                return FsXaml.MemberAccessor.GetNamedMember<System.Windows.Shapes.Path>(((System.Windows.FrameworkElement)(window)), "copyStrokePath");
+                return MemberAccessor.GetNamedMember<System.Windows.Shapes.Path>(this, "copyStrokePath");
             }
         }
 
@@ -99,8 +91,7 @@ public static partial class InkWindow
         {
             get
             {
-                InkWindow.InkOverlayWindow window = this;
-                return FsXaml.MemberAccessor.GetNamedMember<System.Windows.Shapes.Polygon>(((System.Windows.FrameworkElement)(window)), "copyAccentPath");
+                return MemberAccessor.GetNamedMember<System.Windows.Shapes.Polygon>(this, "copyAccentPath");
             }
         }
 
@@ -109,8 +100,7 @@ public static partial class InkWindow
         {
             get
             {
-                InkWindow.InkOverlayWindow window = this;
-                return FsXaml.MemberAccessor.GetNamedMember<System.Windows.Shapes.Polygon>(((System.Windows.FrameworkElement)(window)), "copyFillPath");
+                return MemberAccessor.GetNamedMember<System.Windows.Shapes.Polygon>(this, "copyFillPath");
             }
         }
 
@@ -119,8 +109,7 @@ public static partial class InkWindow
         {
             get
             {
-                InkWindow.InkOverlayWindow window = this;
-                return FsXaml.MemberAccessor.GetNamedMember<System.Windows.Controls.Grid>(((System.Windows.FrameworkElement)(window)), "copyButtonGrid");
+                return MemberAccessor.GetNamedMember<System.Windows.Controls.Grid>(this, "copyButtonGrid");
             }
         }
 
@@ -129,8 +118,7 @@ public static partial class InkWindow
         {
             get
             {
-                InkWindow.InkOverlayWindow window = this;
-                return FsXaml.MemberAccessor.GetNamedMember<System.Windows.Shapes.Path>(((System.Windows.FrameworkElement)(window)), "saveLineStrokePath");
+                return MemberAccessor.GetNamedMember<System.Windows.Shapes.Path>(this, "saveLineStrokePath");
             }
         }
 
@@ -139,8 +127,7 @@ public static partial class InkWindow
         {
             get
             {
-                InkWindow.InkOverlayWindow window = this;
-                return FsXaml.MemberAccessor.GetNamedMember<System.Windows.Shapes.Path>(((System.Windows.FrameworkElement)(window)), "saveLineFillPath");
+                return MemberAccessor.GetNamedMember<System.Windows.Shapes.Path>(this, "saveLineFillPath");
             }
         }
 
@@ -149,8 +136,7 @@ public static partial class InkWindow
         {
             get
             {
-                InkWindow.InkOverlayWindow window = this;
-                return FsXaml.MemberAccessor.GetNamedMember<System.Windows.Controls.Grid>(((System.Windows.FrameworkElement)(window)), "saveButtonGrid");
+                return MemberAccessor.GetNamedMember<System.Windows.Controls.Grid>(this, "saveButtonGrid");
             }
         }
 
@@ -159,8 +145,7 @@ public static partial class InkWindow
         {
             get
             {
-                InkWindow.InkOverlayWindow window = this;
-                return FsXaml.MemberAccessor.GetNamedMember<System.Windows.Controls.Grid>(((System.Windows.FrameworkElement)(window)), "captureButtonsRevealGrid");
+                return MemberAccessor.GetNamedMember<System.Windows.Controls.Grid>(this, "captureButtonsRevealGrid");
             }
         }
 
@@ -169,8 +154,7 @@ public static partial class InkWindow
         {
             get
             {
-                InkWindow.InkOverlayWindow window = this;
-                return FsXaml.MemberAccessor.GetNamedMember<System.Windows.Controls.Grid>(((System.Windows.FrameworkElement)(window)), "captureButtonsGrid");
+                return MemberAccessor.GetNamedMember<System.Windows.Controls.Grid>(this, "captureButtonsGrid");
             }
         }
 
@@ -179,8 +163,7 @@ public static partial class InkWindow
         {
             get
             {
-                InkWindow.InkOverlayWindow window = this;
-                return FsXaml.MemberAccessor.GetNamedMember<System.Windows.Shapes.Rectangle>(((System.Windows.FrameworkElement)(window)), "captureCutoutRectangle");
+                return MemberAccessor.GetNamedMember<System.Windows.Shapes.Rectangle>(this, "captureCutoutRectangle");
             }
         }
 
@@ -189,8 +172,7 @@ public static partial class InkWindow
         {
             get
             {
-                InkWindow.InkOverlayWindow window = this;
-                return FsXaml.MemberAccessor.GetNamedMember<System.Windows.Media.RectangleGeometry>(((System.Windows.FrameworkElement)(window)), "captureCutoutGeometry");
+                return MemberAccessor.GetNamedMember<System.Windows.Media.RectangleGeometry>(this, "captureCutoutGeometry");
             }
         }
 
@@ -199,8 +181,7 @@ public static partial class InkWindow
         {
             get
             {
-                InkWindow.InkOverlayWindow window = this;
-                return FsXaml.MemberAccessor.GetNamedMember<System.Windows.Media.RectangleGeometry>(((System.Windows.FrameworkElement)(window)), "captureGrayGeometry");
+                return MemberAccessor.GetNamedMember<System.Windows.Media.RectangleGeometry>(this, "captureGrayGeometry");
             }
         }
 
@@ -209,8 +190,7 @@ public static partial class InkWindow
         {
             get
             {
-                InkWindow.InkOverlayWindow window = this;
-                return FsXaml.MemberAccessor.GetNamedMember<System.Windows.Shapes.Path>(((System.Windows.FrameworkElement)(window)), "capturePath");
+                return MemberAccessor.GetNamedMember<System.Windows.Shapes.Path>(this, "capturePath");
             }
         }
 
@@ -219,8 +199,7 @@ public static partial class InkWindow
         {
             get
             {
-                InkWindow.InkOverlayWindow window = this;
-                return FsXaml.MemberAccessor.GetNamedMember<System.Windows.Controls.Grid>(((System.Windows.FrameworkElement)(window)), "captureGrid");
+                return MemberAccessor.GetNamedMember<System.Windows.Controls.Grid>(this, "captureGrid");
             }
         }
 
@@ -229,8 +208,7 @@ public static partial class InkWindow
         {
             get
             {
-                InkWindow.InkOverlayWindow window = this;
-                return FsXaml.MemberAccessor.GetNamedMember<System.Windows.Controls.InkCanvas>(((System.Windows.FrameworkElement)(window)), "inkCanvas");
+                return MemberAccessor.GetNamedMember<System.Windows.Controls.InkCanvas>(this, "inkCanvas");
             }
         }
 
@@ -239,8 +217,7 @@ public static partial class InkWindow
         {
             get
             {
-                InkWindow.InkOverlayWindow window = this;
-                return FsXaml.MemberAccessor.GetNamedMember<System.Windows.Controls.Canvas>(((System.Windows.FrameworkElement)(window)), "whiteboard");
+                return MemberAccessor.GetNamedMember<System.Windows.Controls.Canvas>(this, "whiteboard");
             }
         }
 
@@ -249,8 +226,7 @@ public static partial class InkWindow
         {
             get
             {
-                InkWindow.InkOverlayWindow window = this;
-                return FsXaml.MemberAccessor.GetNamedMember<System.Windows.Controls.TextBlock>(((System.Windows.FrameworkElement)(window)), "titleTextBlock");
+                return MemberAccessor.GetNamedMember<System.Windows.Controls.TextBlock>(this, "titleTextBlock");
             }
         }
 
@@ -259,8 +235,7 @@ public static partial class InkWindow
         {
             get
             {
-                InkWindow.InkOverlayWindow window = this;
-                return FsXaml.MemberAccessor.GetNamedMember<System.Windows.Controls.TextBlock>(((System.Windows.FrameworkElement)(window)), "betaTextBlock");
+                return MemberAccessor.GetNamedMember<System.Windows.Controls.TextBlock>(this, "betaTextBlock");
             }
         }
 
@@ -269,8 +244,7 @@ public static partial class InkWindow
         {
             get
             {
-                InkWindow.InkOverlayWindow window = this;
-                return FsXaml.MemberAccessor.GetNamedMember<System.Windows.Controls.Grid>(((System.Windows.FrameworkElement)(window)), "BorderMarkersGrid");
+                return MemberAccessor.GetNamedMember<System.Windows.Controls.Grid>(this, "BorderMarkersGrid");
             }
         }
 
@@ -279,8 +253,7 @@ public static partial class InkWindow
         {
             get
             {
-                InkWindow.InkOverlayWindow window = this;
-                return FsXaml.MemberAccessor.GetNamedMember<System.Windows.Controls.Grid>(((System.Windows.FrameworkElement)(window)), "rootGrid");
+                return MemberAccessor.GetNamedMember<System.Windows.Controls.Grid>(this, "rootGrid");
             }
         }
 
@@ -295,7 +268,7 @@ public static partial class InkWindow
             if (!window.__components_initialized)
             {
                 window.__components_initialized = true;
-                InjectXaml.from("InkWindow.xaml", true, ((object)(window)));
+                InjectXaml.from("InkWindow.xaml", true, window);
             }
         }
 

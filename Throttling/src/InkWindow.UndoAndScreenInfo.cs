@@ -246,14 +246,14 @@ public abstract class ScreenInfo : IEquatable<ScreenInfo>, IStructuralEquatable 
       if (this != null) {
         int num = 0;
         if (this is Primary) {
-  ScreenInfo.Primary primary = (ScreenInfo.Primary)(object)this;
+  ScreenInfo.Primary primary = (ScreenInfo.Primary)this;
   num = 0;
    // Each step is num = C + (h + (num << 6) + (num >> 2)). Primary starts at 0, which adds
    // nothing, so its hash is -1640531527 + h(screen).
    num = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, primary.item) + ((num << 6) + (num >> 2)));
               return num;
 } else if (this is Secondary) {
-  ScreenInfo.Secondary secondary = (ScreenInfo.Secondary)(object)this;
+  ScreenInfo.Secondary secondary = (ScreenInfo.Secondary)this;
   // Secondary seeds with 1, so the first step adds (1 << 6) + (1 >> 2) = 64 + 0 = 64 before C and
   // the screen hash. This keeps its hash apart from a Primary on the same screen.
   num = 1;
