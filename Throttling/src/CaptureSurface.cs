@@ -101,7 +101,7 @@ public static class CaptureSurface
 
     internal static bool RegionBrushModePredicate(ViewModel.ViewModel.BrushMode mode)
     {
-        return mode.IsScreenshotMode || mode.IsScreenshotRegionMode;
+        return mode.IsScreenshot;
     }
 
     public static void initialiseCaptureSurface(

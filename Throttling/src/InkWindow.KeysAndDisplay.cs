@@ -185,9 +185,9 @@ public static partial class InkWindow
             FSharpOption<Rect> newPos = args.Item1;
             bool pressCtrl = args.Item2;
 
-            // A previous mode of the cut tool is swapped for Cursor, so finishing a screenshot
-            // never drops the user back into cutting.
-            BrushMode newPreviousBrushMode = previousBrushMode.Value.IsToolCut
+            // A previous Screenshot mode is swapped for Cursor, so finishing a screenshot never
+            // drops the user back into taking one.
+            BrushMode newPreviousBrushMode = previousBrushMode.Value.IsScreenshot
                 ? BrushMode.Cursor
                 : previousBrushMode.Value;
 

@@ -109,7 +109,7 @@ public static partial class ToolTipSurface {
                 // Each shape tool has its own flag, so the hint appears at most once per tool
                 // until that flag is reset to false.
                 switch (mode.Tag) {
-                    case BrushMode.Tags.lineBrushMode:
+                    case BrushMode.Tags.Line:
                         if (lineToolWasShown.Value == false) {
                             ShowToolTip(toolTip, null);
                             // The flag is set on the UI thread after the show call is queued, so
@@ -118,19 +118,19 @@ public static partial class ToolTipSurface {
                             InvokeOnUiThread(toolTip, FSharpFunc<Unit, Unit>.FromConverter(_ => { lineToolWasShown.OnNext(true); return null; }));
                         }
                         break;
-                    case BrushMode.Tags.ellipseBrushMode:
+                    case BrushMode.Tags.Ellipse:
                         if (ellipseToolWasShown.Value == false) {
                             ShowToolTip(toolTip, null);
                             InvokeOnUiThread(toolTip, FSharpFunc<Unit, Unit>.FromConverter(_ => { ellipseToolWasShown.OnNext(true); return null; }));
                         }
                         break;
-                    case BrushMode.Tags.rectangleBrushMode:
+                    case BrushMode.Tags.Rectangle:
                         if (rectangleToolWasShown.Value == false) {
                             ShowToolTip(toolTip, null);
                             InvokeOnUiThread(toolTip, FSharpFunc<Unit, Unit>.FromConverter(_ => { rectangleToolWasShown.OnNext(true); return null; }));
                         }
                         break;
-                    case BrushMode.Tags.arrowBrushMode:
+                    case BrushMode.Tags.Arrow:
                         if (arrowToolWasShown.Value == false) {
                             ShowToolTip(toolTip, null);
                             InvokeOnUiThread(toolTip, FSharpFunc<Unit, Unit>.FromConverter(_ => { arrowToolWasShown.OnNext(true); return null; }));
@@ -148,13 +148,13 @@ public static partial class ToolTipSurface {
                 var strings = tupledArg.Item2;
                 FSharpList<Tuple<Lang, string>> items;
                 switch (mode.Tag) {
-                    case BrushMode.Tags.lineBrushMode:
+                    case BrushMode.Tags.Line:
                         items = UIStrings.Strings.shapesurface_holdshiftline;
                         break;
-                    case BrushMode.Tags.ellipseBrushMode:
+                    case BrushMode.Tags.Ellipse:
                         items = UIStrings.Strings.shapesurface_holdshiftellipse;
                         break;
-                    case BrushMode.Tags.rectangleBrushMode:
+                    case BrushMode.Tags.Rectangle:
                         items = UIStrings.Strings.shapesurface_holdshiftrectangle;
                         break;
                     // Any mode other than line, ellipse or rectangle falls through to the arrow

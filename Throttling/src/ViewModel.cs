@@ -46,9 +46,8 @@ namespace ViewModel
         }
 
         /// <summary>
-        /// Tag 0 (Cursor) lets clicks through to the desktop; tags 5 to 8 are the shape tools. The
-        /// region screenshot (tag 9) is also the cut tool, and region mode, under the names its
-        /// callers give it.
+        /// Tag 0 (Cursor) lets clicks through to the desktop; tags 5 to 8 are the shape tools; tag 9
+        /// is the region screenshot.
         /// </summary>
         [Serializable]
         [CompilationMapping(SourceConstructFlags.SumType)]
@@ -66,10 +65,6 @@ namespace ViewModel
                 public const int Rectangle = 7;
                 public const int Arrow = 8;
                 public const int Screenshot = 9;
-                public const int lineBrushMode = Line;
-                public const int ellipseBrushMode = Ellipse;
-                public const int rectangleBrushMode = Rectangle;
-                public const int arrowBrushMode = Arrow;
             }
 
             private static readonly string[] names = { "Cursor", "Pen", "Highlighter", "Eraser", "Text", "Line", "Ellipse", "Rectangle", "Arrow", "Screenshot" };
@@ -96,9 +91,6 @@ namespace ViewModel
             public bool IsRectangle => _tag == Tags.Rectangle;
             public bool IsArrow => _tag == Tags.Arrow;
             public bool IsScreenshot => _tag == Tags.Screenshot;
-            public bool IsScreenshotMode => _tag == Tags.Screenshot;
-            public bool IsScreenshotRegionMode => _tag == Tags.Screenshot;
-            public bool IsToolCut => _tag == Tags.Screenshot;
         }
 
         /// <summary>Ordered by size, so PenSizeUp and PenSizeDown step along the tags.</summary>
