@@ -402,9 +402,9 @@ public static partial class InkWindow {
     /// changes into a scale plus the suggested window rectangle.
     /// </summary>
     internal sealed class DpiChangeWndProc {
-        private const int WM_MOUSEACTIVATE = 0x0021;
-        private const int MA_NOACTIVATE = 3;
-        private const int WM_DPICHANGED = 0x02E0;
+        internal const int WM_MOUSEACTIVATE = 0x0021;
+        internal const int MA_NOACTIVATE = 3;
+        internal const int WM_DPICHANGED = 0x02E0;
 
         public Subject<Tuple<double, FSharpOption<_RECT>>> onStartAndDPIChangeSubject;
 

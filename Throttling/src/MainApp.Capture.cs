@@ -414,19 +414,19 @@ public static partial class MainApp
     {
         public HotKeyWindowHook() { }
 
-        internal IntPtr Invoke(IntPtr a, int msg, IntPtr wParam, IntPtr d, ref bool handled)
+        internal IntPtr Invoke(IntPtr hwnd, int msg, IntPtr wParam, IntPtr lParam, ref bool handled)
         {
-            // Message 33 is marked handled and gets 3 back, so a click does not activate the
-            // window. Message 736 is marked handled so no default processing runs for it.
-            // Everything else returns zero unhandled.
-            if ((msg == 33))
+            // WM_MOUSEACTIVATE is marked handled and gets MA_NOACTIVATE back, so a click does not
+            // activate the window. WM_DPICHANGED is marked handled so no default processing runs
+            // for it. Everything else returns zero unhandled.
+            if (msg == InkWindow.DpiChangeWndProc.WM_MOUSEACTIVATE)
             {
                 handled = true;
-                return new IntPtr(3);
+                return new IntPtr(InkWindow.DpiChangeWndProc.MA_NOACTIVATE);
             }
             else
             {
-                if ((msg == 736))
+                if (msg == InkWindow.DpiChangeWndProc.WM_DPICHANGED)
                 {
                     handled = true;
                     return IntPtr.Zero;
