@@ -126,7 +126,7 @@ public static partial class MainApp
             }
             // The mode is read again here rather than captured, so a switch to Ask made by
             // CaptureScreenWorkflow takes effect.
-            if ((settingsVewModel.SaveScreenShotMode.Value.Tag == 1))
+            if (settingsVewModel.SaveScreenShotMode.Value.IsPresetFolder)
             {
                 var timeNow = DateTime.Now;
                 var filename = GetScreenshotFileName(settingsVewModel, timeNow, 1);
@@ -263,10 +263,10 @@ public static partial class MainApp
                 screenShot = image;
             }
             FSharpAsync<Unit> part10;
-            // When the save mode has tag 1 and the configured folder no longer exists, the mode is
+            // When the save mode is PresetFolder and the configured folder no longer exists, the mode is
             // switched to Ask before the save step runs. The save step re-reads the mode, so it
             // takes the stream branch instead of calling File.Create on a missing directory.
-            if (settingsVewModel.SaveScreenShotMode.Value.Tag == 1)
+            if (settingsVewModel.SaveScreenShotMode.Value.IsPresetFolder)
             {
                 if (Directory.Exists(settingsVewModel.SaveScreenFolderPath.Value))
                 {

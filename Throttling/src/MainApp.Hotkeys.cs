@@ -30,7 +30,7 @@ public static partial class MainApp
 
         public override Unit Invoke(Unit unitVar0)
         {
-            ((SubjectBase<BrushMode>)viewModel.BrushMode).OnNext(mode);
+            viewModel.BrushMode.OnNext(mode);
             return null;
         }
     }
@@ -48,7 +48,7 @@ public static partial class MainApp
 
         public override Unit Invoke(Unit unitVar0)
         {
-            ((SubjectBase<bool>)viewModel.InkVisible).OnNext(!viewModel.InkVisible.Value);
+            viewModel.InkVisible.OnNext(!viewModel.InkVisible.Value);
             return null;
         }
     }
@@ -70,18 +70,18 @@ public static partial class MainApp
 
         public override Unit Invoke(Unit unitVar0)
         {
-            BehaviorSubject<WhiteboardMode> a = viewModel.WhiteboardMode;
-            WhiteboardMode b;
-            if (viewModel.WhiteboardMode.Value.Tag == 2)
+            BehaviorSubject<WhiteboardMode> subject = viewModel.WhiteboardMode;
+            WhiteboardMode nextMode;
+            if (viewModel.WhiteboardMode.Value.Tag == WhiteboardMode.Tags.Off)
             {
-                b = WhiteboardMode.White;
+                nextMode = WhiteboardMode.White;
             }
             else
             {
-                b = WhiteboardMode.Off;
+                nextMode = WhiteboardMode.Off;
             }
 
-            ((SubjectBase<WhiteboardMode>)a).OnNext(b);
+            subject.OnNext(nextMode);
             return null;
         }
     }

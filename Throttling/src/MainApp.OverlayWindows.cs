@@ -239,7 +239,7 @@ public static partial class MainApp
       FSharpOption<FSharpFunc<Tuple<IntPtr, int, int>, int>> tag;
       FSharpFunc<Tuple<IntPtr, int, int>, int> some;
       int num;
-      if (_arg2.Tag == 0)
+      if (_arg2.Tag == BrushMode.Tags.Cursor)
       {
         tag = MainApp.setWindowLong.contents;
         // A null option is F# None. Before SourceInitialized no setter is chosen, so the mode

@@ -63,21 +63,19 @@ public static partial class MainApp
             // viewModel.WhiteboardMode again. Both reads must refer to the same subject; replacing
             // the property's subject between them would test one subject and push to another.
             BehaviorSubject<ViewModel.ViewModel.WhiteboardMode> subject = viewModel.WhiteboardMode;
-            ViewModel.ViewModel.WhiteboardMode b;
-            // Tag 2 is Off, the third case of WhiteboardMode (White, Black, Off): from Off the
-            // shortcut switches the board to Black, and from Black or White it switches it Off.
-            // Reordering the cases of WhiteboardMode changes which one is tag 2 and silently
-            // changes this branch.
-            if (viewModel.WhiteboardMode.Value.Tag == 2)
+            ViewModel.ViewModel.WhiteboardMode nextMode;
+            // From Off the shortcut switches the board to Black, and from Black or White it
+            // switches it Off.
+            if (viewModel.WhiteboardMode.Value.Tag == ViewModel.ViewModel.WhiteboardMode.Tags.Off)
             {
-                b = ViewModel.ViewModel.WhiteboardMode.Black;
+                nextMode = ViewModel.ViewModel.WhiteboardMode.Black;
             }
             else
             {
-                b = ViewModel.ViewModel.WhiteboardMode.Off;
+                nextMode = ViewModel.ViewModel.WhiteboardMode.Off;
             }
 
-            subject.OnNext(b);
+            subject.OnNext(nextMode);
             // F# represents unit as null in compiled code, so returning null here is the normal
             // unit result.
             return null;

@@ -257,10 +257,10 @@ public static partial class ShapesSurface
 
         switch (brushMode.Value.Tag)
         {
-            case 5:
+            case ViewModel.ViewModel.BrushMode.Tags.Line:
                 shape = DrawnShape.NewLine(startPoint, dragPoint);
                 break;
-            case 6:
+            case ViewModel.ViewModel.BrushMode.Tags.Ellipse:
                 // The ellipse is stored as a centre plus half-width and half-height, meaning
                 // radii, not a bounding box. For example, a drag from (10,20) to (50,80) gives
                 // centre (30,50), with radii 20 and 30.
@@ -269,7 +269,7 @@ public static partial class ShapesSurface
                 var height2 = Math.Abs((startPoint.Y - dragPoint.Y) / 2.0);
                 shape = DrawnShape.NewEllipse(centrePoint, width2, height2);
                 break;
-            case 7:
+            case ViewModel.ViewModel.BrushMode.Tags.Rectangle:
                 // The corners are normalised so that a drag in any direction gives a non-negative
                 // width and height. For example, a drag from (50,80) to (10,20) gives top-left
                 // (10,20), with width 40 and height 60.
@@ -279,7 +279,7 @@ public static partial class ShapesSurface
                 var height = botRight.Y - topLeft.Y;
                 shape = DrawnShape.NewRectangle(topLeft, width, height);
                 break;
-            case 8:
+            case ViewModel.ViewModel.BrushMode.Tags.Arrow:
                 var arrowPoints = ArrowHeadPoints(startPoint, dragPoint);
                 shape = DrawnShape.NewArrow(startPoint, dragPoint, arrowPoints.Item1, arrowPoints.Item2);
                 break;
@@ -312,14 +312,14 @@ public static partial class ShapesSurface
     {
         switch (brushMode.Tag)
         {
-            case 5:
+            case ViewModel.ViewModel.BrushMode.Tags.Line:
                 line.Visibility = System.Windows.Visibility.Visible;
                 line.X1 = startPoint.X;
                 line.Y1 = startPoint.Y;
                 line.X2 = dragPoint.X;
                 line.Y2 = dragPoint.Y;
                 break;
-            case 6:
+            case ViewModel.ViewModel.BrushMode.Tags.Ellipse:
                 ellipse.Visibility = System.Windows.Visibility.Visible;
                 // The preview is inflated by the stroke thickness and shifted left and up by half
                 // of it. This makes the stroke's centre run along the dragged bounds, because a
@@ -330,7 +330,7 @@ public static partial class ShapesSurface
                 Canvas.SetLeft(ellipse, Math.Min(startPoint.X, dragPoint.X) - lineThickness / 2.0);
                 Canvas.SetTop(ellipse, Math.Min(startPoint.Y, dragPoint.Y) - lineThickness / 2.0);
                 break;
-            case 7:
+            case ViewModel.ViewModel.BrushMode.Tags.Rectangle:
                 rectangle.Visibility = Visibility.Visible;
                 rectangle.Visibility = Visibility.Visible;
                 // Same stroke compensation as for the ellipse. The outer edge sits half a stroke
@@ -340,7 +340,7 @@ public static partial class ShapesSurface
                 Canvas.SetLeft(rectangle, Math.Min(startPoint.X, dragPoint.X) - lineThickness / 2.0);
                 Canvas.SetTop(rectangle, Math.Min(startPoint.Y, dragPoint.Y) - lineThickness / 2.0);
                 break;
-            case 8:
+            case ViewModel.ViewModel.BrushMode.Tags.Arrow:
                 line.Visibility = Visibility.Visible;
                 arrowLine1.Visibility = Visibility.Visible;
                 arrowLine2.Visibility = Visibility.Visible;
@@ -364,12 +364,12 @@ public static partial class ShapesSurface
                 break;
             // Non-shape brush modes leave the preview untouched. Every other tag not listed here
             // also falls through with no effect.
-            case 0:
-            case 1:
-            case 2:
-            case 3:
-            case 4:
-            case 9:
+            case ViewModel.ViewModel.BrushMode.Tags.Cursor:
+            case ViewModel.ViewModel.BrushMode.Tags.Pen:
+            case ViewModel.ViewModel.BrushMode.Tags.Highlighter:
+            case ViewModel.ViewModel.BrushMode.Tags.Eraser:
+            case ViewModel.ViewModel.BrushMode.Tags.Text:
+            case ViewModel.ViewModel.BrushMode.Tags.Screenshot:
             case 10:
                 break;
         }
@@ -1042,10 +1042,10 @@ public static partial class ShapesSurface
             int isShapeMode;
             switch (mode.Tag)
             {
-                case 5:
-                case 6:
-                case 7:
-                case 8:
+                case ViewModel.ViewModel.BrushMode.Tags.Line:
+                case ViewModel.ViewModel.BrushMode.Tags.Ellipse:
+                case ViewModel.ViewModel.BrushMode.Tags.Rectangle:
+                case ViewModel.ViewModel.BrushMode.Tags.Arrow:
                     isShapeMode = 1;
                     break;
                 default:
@@ -1245,8 +1245,8 @@ public static partial class ShapesSurface
             bool result;
             switch (_arg1.Tag)
             {
-                case 5:
-                case 8:
+                case ViewModel.ViewModel.BrushMode.Tags.Line:
+                case ViewModel.ViewModel.BrushMode.Tags.Arrow:
                     result = true;
                     break;
                 default:
