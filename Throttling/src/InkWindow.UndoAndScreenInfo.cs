@@ -280,12 +280,12 @@ public abstract class ScreenInfo : IEquatable<ScreenInfo>, IStructuralEquatable 
           var tag11 = ((objTemp is Secondary) ? 1 : 0);
           if (tag10 == tag11) {
         if (this is Primary) {
-  ScreenInfo.Primary primary = (ScreenInfo.Primary)(object)this;
-  ScreenInfo.Primary primaryUnion = (ScreenInfo.Primary)(object)objTemp;
+  ScreenInfo.Primary primary = (ScreenInfo.Primary)this;
+  ScreenInfo.Primary primaryUnion = (ScreenInfo.Primary)objTemp;
     return LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, primary.item, primaryUnion.item);
 } else if (this is Secondary) {
-  ScreenInfo.Secondary secondary = (ScreenInfo.Secondary)(object)this;
-  ScreenInfo.Secondary secondaryUnion = (ScreenInfo.Secondary)(object)objTemp;
+  ScreenInfo.Secondary secondary = (ScreenInfo.Secondary)this;
+  ScreenInfo.Secondary secondaryUnion = (ScreenInfo.Secondary)objTemp;
               // The cheap int comparison runs first, and the screen comparison only runs when the
               // ints match.
               if(secondary.item1 == secondaryUnion.item1) {
@@ -312,12 +312,12 @@ public abstract class ScreenInfo : IEquatable<ScreenInfo>, IStructuralEquatable 
           if (tag10 == tag11) {
         // The tags are already equal here, so the cast of obj to the same case cannot fail.
         if (this is Primary) {
-  ScreenInfo.Primary primary = (ScreenInfo.Primary)(object)this;
-  ScreenInfo.Primary primaryUnion = (ScreenInfo.Primary)(object)obj;
+  ScreenInfo.Primary primary = (ScreenInfo.Primary)this;
+  ScreenInfo.Primary primaryUnion = (ScreenInfo.Primary)obj;
     return LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic(primary.item, primaryUnion.item);
 } else if (this is Secondary) {
-  ScreenInfo.Secondary secondary = (ScreenInfo.Secondary)(object)this;
-  ScreenInfo.Secondary secondaryUnion = (ScreenInfo.Secondary)(object)obj;
+  ScreenInfo.Secondary secondary = (ScreenInfo.Secondary)this;
+  ScreenInfo.Secondary secondaryUnion = (ScreenInfo.Secondary)obj;
               if(secondary.item1 == secondaryUnion.item1) {
                 return LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic(secondary.item2, secondaryUnion.item2);
               } else {

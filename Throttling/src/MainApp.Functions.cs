@@ -12,6 +12,7 @@ using System.Threading;
 using System.Windows;
 using System.Windows.Forms;
 using System.Windows.Ink;
+using Layer = System.Tuple<System.Windows.Ink.Stroke[], System.Windows.UIElement[]>;
 
 
     public static partial class MainApp
@@ -55,33 +56,33 @@ using System.Windows.Ink;
             return new InkWindow.ObservableSubscriber<T>(func);
         }
 
-        internal static void PushCopyOfLatest(FSharpRef<FSharpList<FSharpMap<int, Tuple<Stroke[], global::System.Windows.UIElement[]>>>> strokeHistory, FSharpRef<FSharpList<FSharpMap<int, Tuple<Stroke[], global::System.Windows.UIElement[]>>>> strokeHistoryPlusHead, Unit unit)
+        internal static void PushCopyOfLatest(FSharpRef<FSharpList<FSharpMap<int, Layer>>> strokeHistory, FSharpRef<FSharpList<FSharpMap<int, Layer>>> strokeHistoryPlusHead, Unit unit)
         {
-            FSharpList<FSharpMap<int, Tuple<Stroke[], global::System.Windows.UIElement[]>>> history = strokeHistoryPlusHead.contents;
-            FSharpMap<int, Tuple<Stroke[], global::System.Windows.UIElement[]>> latest;
+            FSharpList<FSharpMap<int, Layer>> history = strokeHistoryPlusHead.contents;
+            FSharpMap<int, Layer> latest;
             if (history.IsEmpty)
             {
-                latest = MapModule.OfList(FSharpList<Tuple<int, Tuple<Stroke[], global::System.Windows.UIElement[]>>>.Empty);
+                latest = MapModule.OfList(FSharpList<Tuple<int, Layer>>.Empty);
             }
             else
             {
                 latest = history.Head;
             }
-            PushHistoryState(strokeHistory, strokeHistoryPlusHead, MapModule.Map<int, Tuple<Stroke[], global::System.Windows.UIElement[]>, Tuple<Stroke[], global::System.Windows.UIElement[]>>(new LayerCopier(), latest));
+            PushHistoryState(strokeHistory, strokeHistoryPlusHead, MapModule.Map<int, Layer, Layer>(new LayerCopier(), latest));
         }
 
-        internal static FSharpFunc<InkWindow.UndoState, Unit> CreateUndoStateHandler(FSharpRef<FSharpList<FSharpMap<int, Tuple<Stroke[], global::System.Windows.UIElement[]>>>> strokeHistory, FSharpRef<FSharpList<FSharpMap<int, Tuple<Stroke[], global::System.Windows.UIElement[]>>>> strokeHistoryPlusHead, int index)
+        internal static FSharpFunc<InkWindow.UndoState, Unit> CreateUndoStateHandler(FSharpRef<FSharpList<FSharpMap<int, Layer>>> strokeHistory, FSharpRef<FSharpList<FSharpMap<int, Layer>>> strokeHistoryPlusHead, int index)
         {
             return new UndoStateRecorder(strokeHistory, strokeHistoryPlusHead, index);
         }
 
-        internal static Tuple<Stroke[], global::System.Windows.UIElement[]> GetLayerAt(int index, FSharpMap<int, Tuple<Stroke[], global::System.Windows.UIElement[]>> map)
+        internal static Layer GetLayerAt(int index, FSharpMap<int, Layer> map)
         {
             if (map.ContainsKey(index))
             {
                 return map[index];
             }
-            return new Tuple<Stroke[], global::System.Windows.UIElement[]>(new Stroke[0], new global::System.Windows.UIElement[0]);
+            return new Layer(new Stroke[0], new UIElement[0]);
         }
 
         internal static string GetScreenshotFileName(ViewModel.ViewModel.SettingsViewModel settingsVewModel, DateTime now, int count)
@@ -113,12 +114,12 @@ using System.Windows.Ink;
             FSharpAsync.Start(work, null);
         }
 
-        internal static FSharpFunc<FSharpFunc<Unit, Unit>, FSharpFunc<IObservable<Tuple<ModifierKeys, FSharpOption<ModifierKeys>, FSharpOption<ModifierKeys>, Key>>, Unit>> CreateHotkeyRegistration(ViewModel.ViewModel.ToolsViewModel viewModel, ViewModel.ViewModel.SettingsViewModel settingsVewModel, global::System.Windows.Window parentWindow, SynchronizationContext context, bool proTool)
+        internal static FSharpFunc<FSharpFunc<Unit, Unit>, FSharpFunc<IObservable<Tuple<ModifierKeys, FSharpOption<ModifierKeys>, FSharpOption<ModifierKeys>, Key>>, Unit>> CreateHotkeyRegistration(ViewModel.ViewModel.ToolsViewModel viewModel, ViewModel.ViewModel.SettingsViewModel settingsVewModel, Window parentWindow, SynchronizationContext context, bool proTool)
         {
             return new HotKeyBinder(viewModel, settingsVewModel, parentWindow, context, proTool);
         }
 
-        internal static FSharpFunc<Unit, Unit> AttachInkWindowEvents(FSharpTypeFunc subscribeOnThread, ViewModel.ViewModel.ToolsViewModel viewModel, global::System.Windows.Window inkWindow)
+        internal static FSharpFunc<Unit, Unit> AttachInkWindowEvents(FSharpTypeFunc subscribeOnThread, ViewModel.ViewModel.ToolsViewModel viewModel, Window inkWindow)
         {
             FSharpRef<FSharpList<IDisposable>> subscriptions = new FSharpRef<FSharpList<IDisposable>>(FSharpList<IDisposable>.Empty);
             FSharpFunc<Unit, Unit> disposeAll = new DisposeAllSubscriptions(subscriptions);

@@ -29,7 +29,7 @@ public static partial class MainApp
     {
       d.Dispose();
       // F# represents unit as null, so returning null is the normal unit result.
-      return (Unit)null;
+      return null;
     }
   }
 
@@ -51,7 +51,7 @@ public static partial class MainApp
     {
       // Disposes each subscription from head to tail, newest first. The list is left as it is.
       ListModule.Iterate<IDisposable>(new MainApp.DisposeItem(), this.disList.contents);
-      return (Unit) null;
+      return null;
     }
   }
 
@@ -71,7 +71,7 @@ public static partial class MainApp
     public override Unit Invoke(EventHandler eventDelegate)
     {
       this.inkWindow.SourceInitialized += eventDelegate;
-      return (Unit) null;
+      return null;
     }
   }
 
@@ -88,7 +88,7 @@ public static partial class MainApp
     public override Unit Invoke(EventHandler eventDelegate)
     {
       this.inkWindow.SourceInitialized -= eventDelegate;
-      return (Unit) null;
+      return null;
     }
   }
 
@@ -164,7 +164,7 @@ public static partial class MainApp
         MainApp.setWindowLong.contents = FSharpOption<FSharpFunc<Tuple<IntPtr, int, int>, int>>.Some(new MainApp.SetWindowLongFunc());
         MainApp.extendedStyle.contents = FSharpOption<int>.Some(MainApp.GetWindowLong(handle, -20));
       }
-      return (Unit) null;
+      return null;
     }
   }
 
@@ -181,7 +181,7 @@ public static partial class MainApp
     public override Unit Invoke(RoutedEventHandler eventDelegate)
     {
       this.inkWindow.Loaded += eventDelegate;
-      return (Unit) null;
+      return null;
     }
   }
 
@@ -198,7 +198,7 @@ public static partial class MainApp
     public override Unit Invoke(RoutedEventHandler eventDelegate)
     {
       this.inkWindow.Loaded -= eventDelegate;
-      return (Unit) null;
+      return null;
     }
   }
 
@@ -264,7 +264,7 @@ public static partial class MainApp
           num = some.Invoke(new Tuple<IntPtr, int, int>(this.hwnd, -20, MainApp.extendedStyle.contents.Value | 0));
         }
       }
-      return (Unit) null;
+      return null;
     }
   }
 
@@ -299,7 +299,7 @@ public static partial class MainApp
       // The subscription is consed onto the shared list so DisposeAllSubscriptions can end it. The
       // list head is always the newest entry.
       this.disList.contents = FSharpList<IDisposable>.Cons(subscription, this.disList.contents);
-      return (Unit) null;
+      return null;
     }
   }
 
@@ -328,7 +328,7 @@ public static partial class MainApp
       // waits until it returns. Only the window in the tuple is used; the other members are
       // ignored.
       item1.Dispatcher.Invoke(new Action(new MainApp.WindowCloser(item1).Invoke));
-      return (Unit) null;
+      return null;
     }
   }
 
@@ -355,7 +355,7 @@ public static partial class MainApp
       Canvas local = visualParent as Canvas;
       if (local != null)
         local.Children.Remove(t);
-      return (Unit) null;
+      return null;
     }
   }
 
@@ -375,7 +375,7 @@ public static partial class MainApp
       // Publishes a unit signal to current subscribers only. A Subject does not replay, so later
       // subscribers miss it.
       this.objectArg.OnNext(arg00);
-      return (Unit) null;
+      return null;
     }
   }
 
@@ -393,7 +393,7 @@ public static partial class MainApp
     public override Unit Invoke(Unit arg00)
     {
       this.objectArg.OnNext(arg00);
-      return (Unit) null;
+      return null;
     }
   }
 
